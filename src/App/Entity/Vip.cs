@@ -1,0 +1,42 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using App.Util;
+
+namespace App.Entity
+{
+    // VIP
+    [Serializable]
+    public class Vip : EntityBase
+    {
+        public string name;
+        public string openDate;
+        public string endDate;
+
+        public int price;
+        public string productId;
+        public string auId;
+        public string thumb;
+        public string detailedImage;
+
+        public Vip()
+            : base()
+        {
+        }
+
+        public override void initWithList(IList list)
+        {
+            this.id = int.Parse(list[0].ToString());
+
+            this.name = list[1].ToString();
+            this.openDate = list[2].ToString();
+            this.endDate = list[3].ToString();
+            this.price = int.Parse(list[4].ToString());
+            this.productId = list[5].ToString();
+            this.auId = list[6].ToString();
+            this.thumb = list[7].ToString();
+            this.detailedImage = list[8].ToString();
+
+        }
+        }
+}
