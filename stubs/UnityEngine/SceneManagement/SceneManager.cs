@@ -1,0 +1,51 @@
+// Stand-in for the engine's SceneManagement: scenes are not written; loading a scene destroys
+// what is not kept with DontDestroyOnLoad and builds the scene's root from its controller.
+using System;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public partial struct Scene
+    {
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
+        public bool isLoaded { get { return name != null; } }
+        public bool IsValid() { return name != null; }
+    }
+
+    public enum LoadSceneMode { Single, Additive }
+
+    public static partial class SceneManager
+    {
+        static Scene active = new Scene { name = "Boot" };
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static Scene GetActiveScene() { return active; }
+
+        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            EngineLoop.EndOfFrame.Enqueue(() => Load(sceneName, mode));
+        }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        {
+            var op = new AsyncOperation();
+            EngineLoop.EndOfFrame.Enqueue(() => { Load(sceneName, mode); op.Complete(); });
+            return op;
+        }
+
+        /// <summary>Builds a scene's objects; the player sets it (see stubs/Player).</summary>
+        public static Action<string> Builder = name => { };
+
+        static void Load(string sceneName, LoadSceneMode mode)
+        {
+            if (mode == LoadSceneMode.Single)
+                foreach (var go in GameObject.all.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
+                    EngineLoop.DestroyNow(go);
+            active = new Scene { name = sceneName };
+            Time.LevelLoaded();
+            Builder(sceneName);
+            sceneLoaded?.Invoke(active, mode);
+        }
+    }
+}
