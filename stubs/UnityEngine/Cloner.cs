@@ -23,6 +23,16 @@ namespace UnityEngine
                     if (IsSerialized(f)) yield return f;
         }
 
+        /// <summary>What a copy takes over: the serialized fields; for the engine's own types (this assembly)
+        /// every field below Behaviour, since their state is kept in properties here.</summary>
+        static IEnumerable<FieldInfo> CopiedFields(Type type)
+        {
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (t.Assembly == typeof(Object).Assembly ? !f.IsInitOnly && !f.IsLiteral : IsSerialized(f) && JsonUtility.FieldTypeOk(f.FieldType))
+                        yield return f;
+        }
+
         public static Object Clone(Object original, Transform parent)
         {
             if (original is Component comp)
@@ -34,7 +44,7 @@ namespace UnityEngine
             if (!(original is GameObject go))
             {
                 var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                foreach (var f in SerializedFields(original.GetType())) f.SetValue(copy, f.GetValue(original));
+                foreach (var f in CopiedFields(original.GetType())) f.SetValue(copy, Remap(f.GetValue(original), null, 0));
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -43,8 +53,8 @@ namespace UnityEngine
             root.name = go.name + "(Clone)";
             foreach (var pair in map)
                 if (pair.Key is Component from && !(from is Transform))
-                    foreach (var f in SerializedFields(from.GetType()))
-                        f.SetValue(pair.Value, Remap(f.GetValue(from), map));
+                    foreach (var f in CopiedFields(from.GetType()))
+                        f.SetValue(pair.Value, Remap(f.GetValue(from), map, 0));
             var wasActive = root.activeSelf;
             root.transform.SetParentQuiet(parent);
             if (wasActive && root.activeInHierarchy) EngineLoop.Activate(root);
@@ -92,22 +102,29 @@ namespace UnityEngine
             }
         }
 
-        static object Remap(object value, Dictionary<Object, Object> map)
+        /// <summary>A field's value for the copy: references into the copied hierarchy point at the copies;
+        /// serializable plain objects, lists and arrays are copied deeply (to the serializer's depth).</summary>
+        static object Remap(object value, Dictionary<Object, Object> map, int depth)
         {
-            if (value is Object o) return !ReferenceEquals(o, null) && map.TryGetValue(o, out var m) ? m : value;
-            if (value is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+            if (value is Object o) return map != null && map.TryGetValue(o, out var m) ? m : value;
+            if (value == null || value is string || depth > 10) return value;
+            var type = value.GetType();
+            if (value is Array arr)
             {
                 var copy = (Array)arr.Clone();
-                for (var i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
+                for (var i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map, depth + 1), i);
                 return copy;
             }
-            if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
+            if (value is IList list && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
-                var copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (var item in list) copy.Add(Remap(item, map));
+                var copy = (IList)Activator.CreateInstance(type);
+                foreach (var item in list) copy.Add(Remap(item, map, depth + 1));
                 return copy;
             }
-            return value;
+            if (type.IsPrimitive || type.IsEnum || !JsonUtility.FieldTypeOk(type) || type.IsValueType && type.Assembly == typeof(Object).Assembly) return value;
+            var plain = JsonUtility.New(type);
+            foreach (var f in JsonUtility.Fields(type)) f.SetValue(plain, Remap(f.GetValue(value), map, depth + 1));
+            return plain;
         }
     }
 

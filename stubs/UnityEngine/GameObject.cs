@@ -11,6 +11,8 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
         internal bool dontDestroyOnLoad;
+        /// <summary>A prefab asset: kept out of the scene, gets no messages, found by no Find.</summary>
+        internal bool asset;
         bool active = true;
 
         public GameObject() : this("New Game Object") { }
@@ -32,7 +34,7 @@ namespace UnityEngine
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy
         {
-            get { return active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return active && !destroyed && !asset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
         public bool isStatic { get; set; }
         public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }

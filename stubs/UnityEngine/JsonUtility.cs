@@ -64,7 +64,7 @@ namespace UnityEngine
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
 
-        static object New(Type t)
+        internal static object New(Type t)
         {
             if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 return Activator.CreateInstance(t, true);
@@ -96,7 +96,7 @@ namespace UnityEngine
             return null;
         }
 
-        static bool FieldTypeOk(Type t)
+        internal static bool FieldTypeOk(Type t)
         {
             var e = ElementType(t);
             return e != null ? ElementType(e) == null && ValueTypeOk(e) : ValueTypeOk(t);

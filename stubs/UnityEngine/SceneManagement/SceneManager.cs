@@ -34,8 +34,8 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        /// <summary>Builds a scene's objects; the player sets it (see stubs/Player).</summary>
-        public static Action<string> Builder = name => { };
+        /// <summary>Builds a scene's objects (SceneBuilder.Build unless replaced).</summary>
+        public static Action<string> Builder = SceneBuilder.Build;
 
         static void Load(string sceneName, LoadSceneMode mode)
         {

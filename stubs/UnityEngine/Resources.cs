@@ -1,0 +1,176 @@
+// Stand-in for the engine's Resources: text assets read from the folder src/Resources/ (a setting),
+// and for art and prefabs that are not there, a blank object of the asked type.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static string root;
+        static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
+        static readonly string[] textExtensions = { ".json", ".txt", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml" };
+
+        /// <summary>The Resources folder; by default src/Resources found by walking up from the app's folder.</summary>
+        public static string Root
+        {
+            get { return root ?? (root = FindRoot()); }
+            set { root = value; loaded.Clear(); }
+        }
+
+        static string FindRoot()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                var src = Path.Combine(dir.FullName, "src");
+                if (Directory.Exists(Path.Combine(src, "Resources")) || File.Exists(Path.Combine(src, "Assembly-CSharp.csproj")))
+                    return Path.Combine(src, "Resources");
+            }
+            return Path.Combine(AppContext.BaseDirectory, "Resources");
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            var key = (path, systemTypeInstance);
+            if (loaded.TryGetValue(key, out var cached) && cached) return cached;
+            var file = textExtensions.Select(e => Path.Combine(Root, path + e)).FirstOrDefault(File.Exists);
+            Object asset;
+            if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+            {
+                var data = File.ReadAllBytes(file);
+                asset = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path), data = file.EndsWith(".bytes") ? data : null };
+            }
+            else if (file != null || systemTypeInstance == typeof(TextAsset)) return null;
+            else asset = Blank.Asset(systemTypeInstance == typeof(Object) ? typeof(GameObject) : systemTypeInstance, Path.GetFileName(path));
+            if (asset != null) loaded[key] = asset;
+            return asset;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            var dir = Path.Combine(Root, path);
+            if (!Directory.Exists(dir)) return new T[0];
+            return Directory.GetFiles(dir).Where(f => textExtensions.Contains(Path.GetExtension(f)))
+                .Select(f => Load(Path.Combine(path, Path.GetFileNameWithoutExtension(f)), typeof(T))).OfType<T>().ToArray();
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
+    }
+
+    /// <summary>
+    /// Blank objects for what the scenes, prefabs and art held: a blank asset of a type, a prefab
+    /// (a GameObject kept out of the scene), and the filling of a component's null serialized references.
+    /// </summary>
+    public static class Blank
+    {
+        /// <summary>How deep Fill goes into the components it creates.</summary>
+        public static int Depth = 3;
+
+        /// <summary>A blank asset: for GameObject or a component type, a prefab named after the asset whose root
+        /// carries that component (or, for a GameObject, the project's component named like the asset, if any).</summary>
+        public static Object Asset(Type type, string name)
+        {
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var component = type == typeof(GameObject) ? ProjectTypes.Find(name) : type;
+                if (component != null && (!typeof(Component).IsAssignableFrom(component) || component.IsAbstract)) component = null;
+                var prefab = Prefab(name, component);
+                return type == typeof(GameObject) ? prefab : component == null ? null : (Object)prefab.GetComponent(component);
+            }
+            if (type.IsAbstract) return null;
+            try
+            {
+                var o = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
+                o.name = name;
+                return o;
+            }
+            catch (MissingMethodException) { return null; }
+        }
+
+        /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene.</summary>
+        public static GameObject Prefab(string name, Type component)
+        {
+            var go = new GameObject(name);
+            go.SetActiveQuiet(false);
+            if (component != null) Fill(go.AddComponent(component), Depth);
+            MarkAsset(go);
+            go.SetActiveQuiet(true);
+            return go;
+        }
+
+        static void MarkAsset(GameObject go)
+        {
+            go.asset = true;
+            GameObject.all.Remove(go);
+            foreach (Transform child in go.transform) MarkAsset(child.gameObject);
+        }
+
+        /// <summary>Fills each null serialized reference of an engine-object type, as a scene or prefab would have:
+        /// a component gets a new child GameObject carrying it (a field named "...Prefab" gets a prefab), a
+        /// GameObject a new child, an asset a blank one; null lists, arrays, strings and plain serializable
+        /// objects get empty ones. The created components are filled to depth - 1.</summary>
+        public static void Fill(Component owner, int depth)
+        {
+            if (depth <= 0 || owner == null) return;
+            foreach (var f in Cloner.SerializedFields(owner.GetType()))
+            {
+                var type = f.FieldType;
+                if (f.GetValue(owner) != null || !JsonUtility.FieldTypeOk(type)) continue;
+                object value = null;
+                if (type == typeof(string)) value = "";
+                else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
+                else if (type.IsGenericType) value = Activator.CreateInstance(type);
+                else if (!typeof(Object).IsAssignableFrom(type)) value = type.IsValueType ? null : JsonUtility.New(type);
+                else if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+                         && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Transform)))
+                    value = Asset(type, f.Name);
+                else if (type == typeof(GameObject)) value = Child(owner, f.Name).gameObject;
+                else if (typeof(Transform).IsAssignableFrom(type))
+                {
+                    value = Child(owner, f.Name, type == typeof(RectTransform));
+                }
+                else if (typeof(Component).IsAssignableFrom(type))
+                {
+                    if (type.IsAbstract) continue;
+                    var c = Child(owner, f.Name).gameObject.AddComponent(type);
+                    value = c;
+                    Fill(c, depth - 1);
+                }
+                else value = Asset(type, f.Name);
+                if (value != null) f.SetValue(owner, value);
+            }
+        }
+
+        static Transform Child(Component owner, string name, bool rect = false)
+        {
+            var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            go.transform.SetParentQuiet(owner.transform);
+            if (owner.gameObject.asset) MarkAsset(go);
+            return go.transform;
+        }
+    }
+
+    /// <summary>Finds the project's types by name, global or in any namespace.</summary>
+    public static class ProjectTypes
+    {
+        static readonly Dictionary<string, Type> found = new Dictionary<string, Type>();
+
+        public static Type Find(string name)
+        {
+            if (found.TryGetValue(name, out var t)) return t;
+            try { System.Reflection.Assembly.Load("Assembly-CSharp"); } catch (Exception) { }
+            var all = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+            {
+                try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
+            });
+            t = all.Where(x => x.FullName == name || x.Name == name && !x.IsNested && !x.IsGenericTypeDefinition)
+                   .OrderBy(x => x.FullName == name ? 0 : x.Assembly.GetName().Name == "Assembly-CSharp" ? 1 : 2).FirstOrDefault();
+            return found[name] = t;
+        }
+    }
+}
