@@ -1,0 +1,4 @@
+using Xunit;
+
+[CollectionDefinition("Engine", DisableParallelization = true)]
+public class EngineCollection { }
