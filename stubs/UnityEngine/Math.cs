@@ -1,4 +1,4 @@
-// Stand-in for the engine's value types: vectors, quaternions, colors, rects and Mathf.
+// Stand-in for the engine's value types (vectors, quaternions, colors, rects, Mathf), Random and SystemInfo.
 using System;
 
 namespace UnityEngine
