@@ -27,7 +27,6 @@ namespace UnityEngine
         {
             return IsManifest ? new[] { "assetbundlemanifest" } : lines.Select(l => l.Split(' ')[0].ToLowerInvariant()).ToArray();
         }
-        public bool Contains(string name) { return GetAllAssetNames().Contains(name.ToLowerInvariant()); }
 
         public Object LoadAsset(string name, Type type)
         {
@@ -54,7 +53,6 @@ namespace UnityEngine
     public partial class AssetBundleRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
-        public Object[] allAssets { get { return asset == null ? new Object[0] : new[] { asset }; } }
     }
 
     public partial class AssetBundleManifest : Object
@@ -74,7 +72,6 @@ namespace UnityEngine
             Hash128 h;
             return assetBundleName != null && bundles.TryGetValue(assetBundleName, out h) ? h : default(Hash128);
         }
-        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
     }
 
     public struct Hash128 : IEquatable<Hash128>

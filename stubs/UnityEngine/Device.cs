@@ -8,7 +8,6 @@ namespace UnityEngine
     public static class Handheld
     {
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { return true; }
-        public static void Vibrate() { }
     }
 
     public static class Random

@@ -24,7 +24,6 @@ namespace UnityEngine
             names.Add(layerName);
             return names.Count - 1;
         }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] ?? "" : ""; }
         public static int GetMask(params string[] layerNames)
         {
             var m = 0;
@@ -35,42 +34,28 @@ namespace UnityEngine
 
     public partial class Collider : Component
     {
-        [field: SerializeField] public bool enabled { get; set; } = true;
         [field: SerializeField] public bool isTrigger { get; set; }
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
 
     public partial class CapsuleCollider : Collider
     {
-        [field: SerializeField] public Vector3 center { get; set; }
         [field: SerializeField] public float radius { get; set; } = 0.5f;
-        [field: SerializeField] public float height { get; set; } = 2f;
-        [field: SerializeField] public int direction { get; set; } = 1;
     }
 
     public partial class Rigidbody : Component
     {
         [field: SerializeField] public bool isKinematic { get; set; }
-        [field: SerializeField] public bool useGravity { get; set; } = true;
-        public Vector3 velocity { get; set; }
     }
-
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
 
     public partial class Rigidbody2D : Component
     {
-        [field: SerializeField] public RigidbodyType2D bodyType { get; set; }
-        public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
-        [field: SerializeField] public float gravityScale { get; set; } = 1f;
-        public Vector2 velocity { get; set; }
-        public float angularVelocity { get; set; }
+        [field: SerializeField] public bool isKinematic { get; set; }
     }
 
     public abstract partial class Collider2D : Behaviour
     {
         [field: SerializeField] public bool isTrigger { get; set; }
         [field: SerializeField] public Vector2 offset { get; set; }
-        public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
         /// <summary>The collider's shape in its own (local) space.</summary>
         internal abstract IEnumerable<Vector2> LocalPoints();
         internal abstract bool ContainsLocal(Vector2 p);
@@ -105,8 +90,6 @@ namespace UnityEngine
     {
         List<Vector2[]> paths = new List<Vector2[]> { new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) } };
         public int pathCount { get { return paths.Count; } set { while (paths.Count < value) paths.Add(new Vector2[0]); if (paths.Count > value) paths.RemoveRange(value, paths.Count - value); } }
-        public Vector2[] points { get { return GetPath(0); } set { SetPath(0, value); } }
-        public Vector2[] GetPath(int index) { return (Vector2[])paths[index].Clone(); }
         public void SetPath(int index, Vector2[] points) { paths[index] = (Vector2[])points.Clone(); }
         internal override IEnumerable<Vector2> LocalPoints() { return paths.SelectMany(p => p); }
         internal override bool ContainsLocal(Vector2 p)
@@ -128,24 +111,18 @@ namespace UnityEngine
         public Vector3 extents { get { return size * 0.5f; } }
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
-        public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; set; }
-        public Vector2 point { get; set; }
-        public float distance { get; set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody2D rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
-        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
         static IEnumerable<Collider2D> At(Vector2 point, int layerMask)
         {
             return Object.FindObjectsOfType<Collider2D>().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0 && c.OverlapPoint(point));
@@ -153,13 +130,11 @@ namespace UnityEngine
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             if (direction != Vector2.zero) return new RaycastHit2D[0];
-            return At(origin, layerMask).Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
+            return At(origin, layerMask).Select(c => new RaycastHit2D { collider = c }).ToArray();
         }
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
         }
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers) { return At(point, layerMask).FirstOrDefault(); }
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers) { return At(point, layerMask).ToArray(); }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's Texture, Texture2D, RenderTexture, Sprite, Material and Shader: sizes and
-// pixels are kept in memory (nothing is drawn); a Texture2D encodes its pixels as PNG.
+// Stand-in for the engine's Texture, Texture2D, RenderTexture and Sprite: sizes and pixels are kept
+// in memory (nothing is drawn); a Texture2D encodes its pixels as PNG.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -7,7 +7,6 @@ using System.IO.Compression;
 namespace UnityEngine
 {
     public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public partial class Texture : Object
@@ -16,31 +15,23 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public int anisoLevel { get; set; } = 1;
-        public TextureWrapMode wrapMode { get; set; }
     }
 
     public partial class Texture2D : Texture
     {
         Color32[] pixels;
-        public Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { Resize(width, height); this.format = format; }
-        public TextureFormat format { get; private set; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { Resize(width, height); }
         void Resize(int w, int h) { base.width = w; base.height = h; pixels = new Color32[Math.Max(0, w * h)]; }
-        public static Texture2D whiteTexture { get { var t = new Texture2D(4, 4); for (var i = 0; i < 16; i++) t.pixels[i] = new Color32(255, 255, 255, 255); return t; } }
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? (Color)pixels[y * width + x] : new Color(0, 0, 0, 0); }
-        public Color32[] GetPixels32() { return (Color32[])pixels.Clone(); }
-        public void SetPixels32(Color32[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         /// <summary>Nothing is rendered, so the pixels read from the active render texture are clear.</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
             for (var y = 0; y < (int)source.height; y++)
                 for (var x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, new Color(0, 0, 0, 0));
         }
-        /// <summary>Reads the size from PNG data (what the server and bundles send); keeps the bytes' pixels blank.</summary>
+        /// <summary>Takes the size from PNG data (the only image data the stand-ins send); the pixels stay blank.</summary>
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
@@ -48,8 +39,8 @@ namespace UnityEngine
             return true;
         }
         static int BigEndian(byte[] b, int i) { return b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3]; }
+        /// <summary>Encodes as PNG (lossless) whatever the quality asked.</summary>
         public byte[] EncodeToJPG(int quality) { return EncodeToPNG(); }
-        public byte[] EncodeToJPG() { return EncodeToPNG(); }
         public byte[] EncodeToPNG()
         {
             var raw = new MemoryStream();
@@ -74,7 +65,7 @@ namespace UnityEngine
             for (var i = 0; i < 4; i++) head[4 + i] = (byte)type[i];
             s.Write(head, 0, 8); s.Write(data, 0, data.Length);
             uint crc = 0xffffffff;
-            foreach (var b in new ArraySegment<byte>(head, 4, 4)) crc = Crc(crc, b);
+            for (var i = 4; i < 8; i++) crc = Crc(crc, head[i]);
             foreach (var b in data) crc = Crc(crc, b);
             var tail = new byte[4]; Put(tail, 0, (int)~crc); s.Write(tail, 0, 4);
         }
@@ -83,39 +74,16 @@ namespace UnityEngine
 
     public partial class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public int depth { get; set; }
+        public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) { return new RenderTexture(width, height, depthBuffer); }
         public static void ReleaseTemporary(RenderTexture temp) { }
-        public bool Create() { return true; }
-        public void Release() { }
     }
 
     public partial class Sprite : Object
     {
-        public Sprite() : this(null, new Rect(0, 0, 0, 0), new Vector2(0.5f, 0.5f), 100f) { }
-        Sprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { this.texture = texture; this.rect = rect; this.pivot = pivot; this.pixelsPerUnit = pixelsPerUnit; }
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return new Sprite(texture, rect, pivot, pixelsPerUnit) { name = texture?.name ?? "" }; }
-    }
-
-    public partial class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
-
-    public partial class Material : Object
-    {
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
-        public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" }; }
     }
 }

@@ -10,29 +10,18 @@ namespace UnityEngine.Advertisements
     public class ShowOptions
     {
         public Action<ShowResult> resultCallback { get; set; }
-        public string gamerSid { get; set; }
     }
 
     public static class Advertisement
     {
         public static bool isSupported { get { return true; } }
         public static bool isInitialized { get; private set; }
-        public static bool isShowing { get; private set; }
-        public static bool testMode { get; private set; }
-        public static void Initialize(string gameId, bool testMode) { isInitialized = true; Advertisement.testMode = testMode; }
-        public static bool IsReady() { return isInitialized && !isShowing; }
-        public static bool IsReady(string placementId) { return IsReady(); }
-        public static void Show() { Show(null, null); }
-        public static void Show(string placementId) { Show(placementId, null); }
+        public static void Initialize(string gameId, bool testMode) { isInitialized = true; }
+        public static bool IsReady() { return isInitialized; }
         public static void Show(string placementId, ShowOptions showOptions)
         {
             var result = IsReady() ? ShowResult.Finished : ShowResult.Failed;
-            if (result == ShowResult.Finished) isShowing = true;
-            EngineLoop.EndOfFrame.Enqueue(() =>
-            {
-                if (result == ShowResult.Finished) isShowing = false;
-                showOptions?.resultCallback?.Invoke(result);
-            });
+            EngineLoop.EndOfFrame.Enqueue(() => showOptions?.resultCallback?.Invoke(result));
         }
     }
 }

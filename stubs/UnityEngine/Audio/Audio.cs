@@ -5,32 +5,20 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public sealed partial class AudioClip : Object
-    {
-        public float length { get; set; }
-        public int samples { get; set; }
-        public int frequency { get; set; } = 44100;
-        public int channels { get; set; } = 2;
-    }
+    public sealed partial class AudioClip : Object { }
 
     public sealed partial class AudioSource : Behaviour
     {
         [field: SerializeField] public AudioClip clip { get; set; }
         [field: SerializeField] public float volume { get; set; } = 1f;
-        [field: SerializeField] public float pitch { get; set; } = 1f;
         [field: SerializeField] public bool loop { get; set; }
-        [field: SerializeField] public bool mute { get; set; }
-        [field: SerializeField] public bool playOnAwake { get; set; } = true;
         /// <summary>Every source sends to the one shared mixer unless a script points it elsewhere.</summary>
         public AudioMixerGroup outputAudioMixerGroup { get; set; } = AudioMixer.Master.group;
         public bool isPlaying { get { return false; } }
         public float time { get; set; }
         public void Play() { time = 0; }
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
         public void Stop() { time = 0; }
-        public void Pause() { }
-        public void UnPause() { }
     }
 }
 
@@ -45,7 +33,6 @@ namespace UnityEngine.Audio
         /// <summary>An exposed parameter starts at 0 (decibels for a volume).</summary>
         public bool GetFloat(string name, out float value) { values.TryGetValue(name, out value); return true; }
         public bool SetFloat(string name, float value) { values[name] = value; return true; }
-        public bool ClearFloat(string name) { return values.Remove(name); }
     }
 
     public partial class AudioMixerGroup : Object

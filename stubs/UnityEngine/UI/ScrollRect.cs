@@ -8,7 +8,6 @@ namespace UnityEngine.UI
 {
     public partial class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content;
         public RectTransform viewport;
@@ -16,12 +15,6 @@ namespace UnityEngine.UI
         public Scrollbar verticalScrollbar;
         [field: SerializeField] public bool horizontal { get; set; } = true;
         [field: SerializeField] public bool vertical { get; set; } = true;
-        [field: SerializeField] public bool inertia { get; set; } = true;
-        [field: SerializeField] public float decelerationRate { get; set; } = 0.135f;
-        [field: SerializeField] public float elasticity { get; set; } = 0.1f;
-        [field: SerializeField] public float scrollSensitivity { get; set; } = 1f;
-        [field: SerializeField] public MovementType movementType { get; set; } = MovementType.Elastic;
-        public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
         [SerializeField] Vector2 position;
         public Vector2 normalizedPosition
@@ -38,7 +31,6 @@ namespace UnityEngine.UI
         }
         public float horizontalNormalizedPosition { get { return position.x; } set { normalizedPosition = new Vector2(value, position.y); } }
         public float verticalNormalizedPosition { get { return position.y; } set { normalizedPosition = new Vector2(position.x, value); } }
-        public void StopMovement() { velocity = Vector2.zero; }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
