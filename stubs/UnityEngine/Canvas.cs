@@ -32,5 +32,6 @@ namespace UnityEngine
             localPoint = rect.InverseTransformPoint(ToWorld(screenPoint, cam, rect.position.z));
             return true;
         }
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) { return cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint); }
     }
 }
