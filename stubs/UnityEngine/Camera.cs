@@ -55,8 +55,8 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount { get { return 0; } }
         public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
-        /// <summary>Test hook: the key (or mouse button) counts as pressed down during the current frame.</summary>
-        public static void SimulateKey(KeyCode key) { if (downFrame != Time.frameCount) down.Clear(); downFrame = Time.frameCount; down.Add(key); }
+        /// <summary>Test hook (a tap or the back key): the key (or mouse button) counts as pressed down during the next frame.</summary>
+        public static void SimulateKey(KeyCode key) { if (downFrame != Time.frameCount + 1) down.Clear(); downFrame = Time.frameCount + 1; down.Add(key); }
         public static bool GetKeyDown(KeyCode key) { return downFrame == Time.frameCount && down.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButton(int button) { return GetMouseButtonDown(button); }

@@ -20,6 +20,8 @@ namespace UnityEngine
     public partial class Texture2D : Texture
     {
         Color32[] pixels;
+        /// <summary>A blank texture, as a scene's or bundle's missing art.</summary>
+        Texture2D() : this(0, 0) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) { Resize(width, height); }
         void Resize(int w, int h) { base.width = w; base.height = h; pixels = new Color32[Math.Max(0, w * h)]; }
@@ -74,6 +76,7 @@ namespace UnityEngine
 
     public partial class RenderTexture : Texture
     {
+        RenderTexture() { }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) { return new RenderTexture(width, height, depthBuffer); }
