@@ -15,8 +15,7 @@ namespace UnityEngine.Purchasing
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid,
-        UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown
+        PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, UserCancelled, PaymentDeclined, Unknown
     }
 
     /// <summary>The stand-in store's books. Test-only: nothing in the program calls SetPaid.</summary>
@@ -35,8 +34,7 @@ namespace UnityEngine.Purchasing
             if (!paid.Remove(p.definition.id)) return false;
             var id = "standin." + ++transactions;
             receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + id + "\",\"Payload\":\"" + p.definition.id + "\"}";
-            receipts[receipt] = new GooglePlayReceipt(p.definition.id, id, "", id, DateTime.Now, GooglePlayPurchaseState.Purchased);
-            p.transactionID = id;
+            receipts[receipt] = new GooglePlayReceipt(p.definition.id, id, id, DateTime.Now);
             return true;
         }
         internal static void Later(Action a) { EngineLoop.EndOfFrame.Enqueue(a); }
@@ -44,20 +42,14 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) : this(id, id, type) { }
-        public ProductDefinition(string id, string storeSpecificId, ProductType type) { this.id = id; this.storeSpecificId = storeSpecificId; this.type = type; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
         public string id { get; }
-        public string storeSpecificId { get; }
         public ProductType type { get; }
     }
 
     public class ProductMetadata
     {
         public decimal localizedPrice { get; set; }
-        public string localizedPriceString { get; set; } = "";
-        public string localizedTitle { get; set; } = "";
-        public string localizedDescription { get; set; } = "";
-        public string isoCurrencyCode { get; set; } = "JPY";
     }
 
     public class Product
@@ -68,7 +60,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get { return true; } }
         public string receipt { get; internal set; }
         public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
-        public string transactionID { get; internal set; }
     }
 
     public class ProductCollection
@@ -173,7 +164,6 @@ namespace UnityEngine.Purchasing
 namespace UnityEngine.Purchasing.Security
 {
     public class IAPSecurityException : Exception { public IAPSecurityException(string message) : base(message) { } }
-    public class InvalidReceiptDataException : IAPSecurityException { public InvalidReceiptDataException() : base("Invalid receipt") { } }
 
     public interface IPurchaseReceipt
     {
@@ -182,34 +172,24 @@ namespace UnityEngine.Purchasing.Security
         DateTime purchaseDate { get; }
     }
 
-    public enum GooglePlayPurchaseState { Purchased, Cancelled, Refunded }
-
     public class GooglePlayReceipt : IPurchaseReceipt
     {
-        public GooglePlayReceipt(string productID, string transactionID, string packageName, string purchaseToken, DateTime purchaseTime, GooglePlayPurchaseState purchaseState)
+        public GooglePlayReceipt(string productID, string transactionID, string purchaseToken, DateTime purchaseTime)
         {
-            this.productID = productID; this.transactionID = transactionID; this.packageName = packageName;
-            this.purchaseToken = purchaseToken; purchaseDate = purchaseTime; this.purchaseState = purchaseState;
+            this.productID = productID; this.transactionID = transactionID; this.purchaseToken = purchaseToken; purchaseDate = purchaseTime;
         }
         public string productID { get; }
         public string transactionID { get; }
-        public string packageName { get; }
         public string purchaseToken { get; }
         public DateTime purchaseDate { get; }
-        public GooglePlayPurchaseState purchaseState { get; }
     }
 
     public class AppleInAppPurchaseReceipt : IPurchaseReceipt
     {
         public string productID { get; set; }
         public string transactionID { get; set; }
-        public string originalTransactionIdentifier { get; set; }
         public DateTime purchaseDate { get; set; }
-        public DateTime originalPurchaseDate { get; set; }
         public DateTime subscriptionExpirationDate { get; set; }
-        public DateTime cancellationDate { get; set; }
-        public int quantity { get; set; }
-        public int productType { get; set; }
     }
 
     /// <summary>Accepts only receipts that the stand-in store issued for a test-paid purchase.</summary>
@@ -220,7 +200,7 @@ namespace UnityEngine.Purchasing.Security
         public IPurchaseReceipt[] Validate(string unityIAPReceipt)
         {
             IPurchaseReceipt r;
-            if (unityIAPReceipt == null || !StandInStore.receipts.TryGetValue(unityIAPReceipt, out r)) throw new InvalidReceiptDataException();
+            if (unityIAPReceipt == null || !StandInStore.receipts.TryGetValue(unityIAPReceipt, out r)) throw new IAPSecurityException("Invalid receipt");
             return new[] { r };
         }
     }
