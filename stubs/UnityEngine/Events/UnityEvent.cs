@@ -14,6 +14,8 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() { listeners.Clear(); }
+        /// <summary>Listeners wired in a scene's inspector: there are none, since no scene file is loaded.</summary>
+        public int GetPersistentEventCount() { return 0; }
     }
 
     [Serializable]
