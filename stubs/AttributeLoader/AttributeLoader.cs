@@ -1,0 +1,195 @@
+// Replacement for the attribute loader (namespace LSLibrary.AttributeLoader): fields marked with
+// its attributes are filled by reflection, private ones too, from the children, the object itself,
+// its parents, the scene (by type, path or tag) or Resources; T[], List<T> and
+// Dictionary<string, T> (keyed by object name) fields get every match.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace LSLibrary.AttributeLoader
+{
+    /// <summary>Base of the field attributes: each names the objects that its field is taken from.</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public abstract class LoaderAttribute : Attribute
+    {
+        /// <summary>When set, a field left empty is reported as an error.</summary>
+        internal bool must;
+        internal abstract IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex);
+    }
+
+    /// <summary>One child by path ("A/B", names relative to this object), or, with no path, the first descendant that has the type.</summary>
+    public class ChildComponentAttribute : LoaderAttribute
+    {
+        readonly string path;
+        public ChildComponentAttribute(string path = null, bool must = true) { this.path = path; this.must = must; }
+        public ChildComponentAttribute(bool must) : this(null, must) { }
+        internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
+        {
+            return string.IsNullOrEmpty(path) ? AttributeLoader.Below(owner.transform, true, includeInactive) : AttributeLoader.Path(owner.transform, path, regex, false);
+        }
+    }
+
+    /// <summary>All children (with traverse, all descendants), or those on a path whose first name may lie at any depth with traverse.</summary>
+    public class ChildComponentsAttribute : LoaderAttribute
+    {
+        readonly string path;
+        readonly bool traverse;
+        public ChildComponentsAttribute(bool traverse = false) { this.traverse = traverse; }
+        public ChildComponentsAttribute(string path, bool traverse = false) { this.path = path; this.traverse = traverse; }
+        internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
+        {
+            return string.IsNullOrEmpty(path) ? AttributeLoader.Below(owner.transform, traverse, includeInactive) : AttributeLoader.Path(owner.transform, path, regex, traverse);
+        }
+    }
+
+    /// <summary>Makes the path of ChildComponent(s) a regular expression per name (each matched whole).</summary>
+    [AttributeUsage(AttributeTargets.Field)]
+    public class RegexFindAttribute : Attribute { }
+
+    /// <summary>On the same GameObject.</summary>
+    public class CurrentComponentAttribute : LoaderAttribute
+    {
+        internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex) { yield return owner.gameObject; }
+    }
+
+    public class CurrentComponentsAttribute : CurrentComponentAttribute { }
+
+    /// <summary>The nearest parent (not the object itself) that has the type.</summary>
+    public class ParentComponentAttribute : LoaderAttribute
+    {
+        public ParentComponentAttribute(bool must = true) { this.must = must; }
+        internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
+        {
+            for (var t = owner.transform.parent; t != null; t = t.parent) yield return t.gameObject;
+        }
+    }
+
+    /// <summary>In the scene: the object at a path from a root ("Root/Child"), or with no path any object of the type.</summary>
+    public class TypeComponentAttribute : LoaderAttribute
+    {
+        readonly string path;
+        public TypeComponentAttribute(string path = "") { this.path = path; }
+        internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
+        {
+            var found = string.IsNullOrEmpty(path) ? Object.FindObjectOfType(type) : GameObject.Find(path);
+            if (found != null) yield return found;
+        }
+    }
+
+    /// <summary>In the scene: the objects with the tag.</summary>
+    public class TagComponentAttribute : LoaderAttribute
+    {
+        readonly string tag;
+        public TagComponentAttribute(string tag) { this.tag = tag; }
+        internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
+        {
+            return GameObject.FindGameObjectsWithTag(tag);
+        }
+    }
+
+    /// <summary>Loaded with Resources.Load from the path; a component field takes the component from the loaded prefab.</summary>
+    public class ResourcesObjectAttribute : LoaderAttribute
+    {
+        readonly string path;
+        public ResourcesObjectAttribute(string path) { this.path = path; must = true; }
+        internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
+        {
+            Object found = null;
+            AttributeLoader.LoadResource(path, ref found);
+            if (found != null) yield return found;
+        }
+    }
+
+    /// <summary>A MonoBehaviour whose marked fields are filled in its Awake.</summary>
+    public class AttributeLoaderBaseBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { AttributeLoader.Load(this); }
+    }
+
+    public static partial class AttributeLoader
+    {
+        /// <summary>Fills every marked field of target; includeInactive also takes inactive children in searches by type.</summary>
+        public static void Load(MonoBehaviour target, bool includeInactive = false)
+        {
+            for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var a = f.GetCustomAttribute<LoaderAttribute>(true);
+                    if (a == null) continue;
+                    var element = ElementType(f.FieldType);
+                    var found = a.Find(target, element ?? f.FieldType, includeInactive, f.IsDefined(typeof(RegexFindAttribute), true))
+                        .SelectMany(o => Take(o, element ?? f.FieldType));
+                    if (element != null) { f.SetValue(target, Collection(f.FieldType, element, found.ToList())); continue; }
+                    var value = found.FirstOrDefault();
+                    if (value == null && a.must) Debug.LogError(target.GetType().Name + "." + f.Name + ": no " + f.FieldType.Name + " found for " + a.GetType().Name);
+                    f.SetValue(target, value);
+                }
+        }
+
+        static partial void LoadResourcePart(string path, ref Object found);
+        internal static void LoadResource(string path, ref Object found) { LoadResourcePart(path, ref found); }
+
+        static Type ElementType(Type t)
+        {
+            if (t.IsArray) return t.GetElementType();
+            if (!t.IsGenericType) return null;
+            var d = t.GetGenericTypeDefinition();
+            if (d == typeof(List<>)) return t.GetGenericArguments()[0];
+            if (d == typeof(Dictionary<,>)) return t.GetGenericArguments()[1];
+            return null;
+        }
+
+        static IEnumerable<object> Take(Object o, Type type)
+        {
+            if (o is GameObject go) return type == typeof(GameObject) ? new object[] { go } : go.GetComponents(type);
+            if (o is Component c) return Take(c.gameObject, type);
+            return type.IsInstanceOfType(o) ? new object[] { o } : new object[0];
+        }
+
+        static object Collection(Type type, Type element, List<object> items)
+        {
+            if (type.IsArray)
+            {
+                var array = Array.CreateInstance(element, items.Count);
+                for (var i = 0; i < items.Count; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            var collection = Activator.CreateInstance(type);
+            foreach (var item in items)
+                if (collection is IDictionary d) d[(item as Component)?.gameObject.name ?? ((Object)item).name] = item;
+                else ((IList)collection).Add(item);
+            return collection;
+        }
+
+        /// <summary>The children of t (all descendants when deep), in hierarchy order.</summary>
+        internal static IEnumerable<Object> Below(Transform t, bool deep, bool includeInactive)
+        {
+            foreach (Transform c in t)
+            {
+                if (!includeInactive && !c.gameObject.activeInHierarchy) continue;
+                yield return c.gameObject;
+                if (deep) foreach (var d in Below(c, true, includeInactive)) yield return d;
+            }
+        }
+
+        /// <summary>The objects on a "/" path below root; with deep the first name may match at any depth.</summary>
+        internal static IEnumerable<Object> Path(Transform root, string path, bool regex, bool deep)
+        {
+            IEnumerable<Transform> found = new[] { root };
+            var first = deep;
+            foreach (var name in path.Split('/'))
+            {
+                var anyDepth = first;
+                first = false;
+                found = found.SelectMany(t => Below(t, anyDepth, true).Cast<GameObject>().Select(g => g.transform))
+                    .Where(c => regex ? Regex.IsMatch(c.gameObject.name, "^(?:" + name + ")$") : c.gameObject.name == name).ToList();
+            }
+            return found.Select(t => t.gameObject);
+        }
+    }
+}
