@@ -1,0 +1,139 @@
+// Stand-in for SpriteStudio's player (Script_SpriteStudio_Root, _ControlPrefab, _ManagerDraw and
+// Library_SpriteStudio): it draws nothing, but an animation "plays" for SecondsPerPlay seconds per
+// loop on the frame loop, reports the user data keys set in UserDataKeys as it passes them, and
+// calls FunctionPlayEnd when its loops are done, so code that waits on it goes on.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Library_SpriteStudio;
+using Library_SpriteStudio.Data;
+
+public class Script_SpriteStudio_ManagerDraw : MonoBehaviour
+{
+    public GameObject CameraTarget;
+}
+
+/// <summary>Holds an animation root below it; a blank root is made when there is none.</summary>
+public class Script_SpriteStudio_ControlPrefab : MonoBehaviour
+{
+    public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
+
+    void Awake()
+    {
+        if (GetComponentInChildren<Script_SpriteStudio_Root>(true) != null) return;
+        var root = new GameObject("Root");
+        root.transform.SetParent(transform, false);
+        root.AddComponent<Script_SpriteStudio_Root>();
+    }
+}
+
+public class Script_SpriteStudio_Root : MonoBehaviour
+{
+    public enum PlayStyle { NO_CHANGE, NORMAL, PINGPONG }
+
+    /// <summary>A user data key of the animation data: reported when play passes Time (seconds into a loop).</summary>
+    [Serializable]
+    public class UserDataKey
+    {
+        public int AnimationNo = -1;  // -1: in every animation
+        public float Time;
+        public string PartsName = "";
+        public AttributeUserData Data;
+    }
+
+    public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
+    /// <summary>Length of one loop of any animation (the stand-in has no animation data).</summary>
+    public float SecondsPerPlay = 1f;
+    /// <summary>Loops played when AnimationPlay is given CountLoop -1 (the data's own count).</summary>
+    public int CountLoopDefault = 1;
+    public List<UserDataKey> UserDataKeys = new List<UserDataKey>();
+
+    [NonSerialized] public FunctionCallBackPlayEnd FunctionPlayEnd;
+    [NonSerialized] public FunctionCallBackUserData FunctionUserData;
+
+    int animationNo, loops;
+    float time;
+    bool playing, paused, played;
+
+    /// <summary>Plays animation AnimationNo (-1: the current one) CountLoop times (0: forever, -1: CountLoopDefault).</summary>
+    public bool AnimationPlay(int AnimationNo = -1, int CountLoop = -1, int FrameNoStart = -1, float FrameDecodeStart = 0f,
+        PlayStyle PlayStyle = PlayStyle.NO_CHANGE, string LabelStart = "", int FrameCompensation = int.MinValue,
+        string LabelEnd = "", int FrameEnd = int.MaxValue)
+    {
+        if (AnimationNo >= 0) animationNo = AnimationNo;
+        loops = CountLoop < 0 ? CountLoopDefault : CountLoop;
+        time = 0;
+        playing = played = true;
+        paused = false;
+        return true;
+    }
+
+    public void AnimationStop() { playing = false; }
+    public void AnimationPause(bool FlagSwitch) { paused = FlagSwitch; }
+    public bool AnimationCheckPlay() { return playing; }
+
+    void Start()
+    {
+        // A root that nobody told to play starts its first animation, as the player does on its own.
+        if (!played) AnimationPlay(0);
+    }
+
+    void Update()
+    {
+        if (!playing || paused) return;
+        var from = time;
+        var end = loops > 0 ? loops * SecondsPerPlay : float.PositiveInfinity;
+        time = Math.Min(time + Time.deltaTime, end);
+        if (SecondsPerPlay > 0)
+            for (var loop = (int)(from / SecondsPerPlay); loop * SecondsPerPlay < time; loop++)
+                foreach (var key in UserDataKeys.ToArray())
+                {
+                    var at = loop * SecondsPerPlay + key.Time;
+                    if ((key.AnimationNo < 0 || key.AnimationNo == animationNo) && at >= from && at < time && playing)
+                        FunctionUserData?.Invoke(this, key.PartsName, 0, animationNo, (int)(key.Time * 60), (int)(key.Time * 60), key.Data, false);
+                }
+        if (!playing || time < end) return;
+        playing = false;
+        FunctionPlayEnd?.Invoke(this, gameObject);
+    }
+}
+
+namespace Library_SpriteStudio
+{
+    public delegate bool FunctionCallBackPlayEnd(Script_SpriteStudio_Root InstanceRoot, GameObject ObjectControl);
+    public delegate void FunctionCallBackUserData(Script_SpriteStudio_Root InstanceRoot, string PartsName, int PartsID, int AnimationNo,
+        int FrameNoDecode, int FrameNoKeyData, AttributeUserData Data, bool FlagWayBack);
+
+    namespace Data
+    {
+        /// <summary>The value of a user data key: a number or a text.</summary>
+        [Serializable]
+        public class AttributeUserData
+        {
+            public bool IsNumber { get; private set; }
+            public bool IsText { get; private set; }
+            public int Number { get; private set; }
+            public string Text { get; private set; } = "";
+            public AttributeUserData(int number) { Number = number; IsNumber = true; }
+            public AttributeUserData(string text) { Text = text; IsText = true; }
+        }
+    }
+
+    namespace Utility
+    {
+        public static class Parts
+        {
+            /// <summary>The animation root on the object or below it.</summary>
+            public static Script_SpriteStudio_Root RootGetChild(GameObject InstanceGameObject)
+            {
+                return InstanceGameObject.GetComponentInChildren<Script_SpriteStudio_Root>(true);
+            }
+        }
+    }
+
+    namespace KeyFrame
+    {
+        /// <summary>The root under the name that two src/ files import with a using alias.</summary>
+        public class Script_SpriteStudio_Root : global::Script_SpriteStudio_Root { }
+    }
+}
