@@ -10,7 +10,6 @@ namespace TapjoyUnity
     public static class Tapjoy
     {
         static Action connectSuccess;
-        static bool connecting;
 
         public static bool IsConnected { get; private set; }
 
@@ -19,9 +18,7 @@ namespace TapjoyUnity
             add
             {
                 connectSuccess += value;
-                if (IsConnected || connecting) return;
-                connecting = true;
-                EngineLoop.EndOfFrame.Enqueue(() => { connecting = false; IsConnected = true; connectSuccess?.Invoke(); });
+                if (!IsConnected) EngineLoop.EndOfFrame.Enqueue(() => { if (IsConnected) return; IsConnected = true; connectSuccess?.Invoke(); });
             }
             remove { connectSuccess -= value; }
         }
