@@ -6,7 +6,7 @@ using UnityEngine;
 
 public static class Maio
 {
-    public enum FailReason { Unknown, AdStockOut, NetworkConnection, NetworkClient, NetworkServer, SDK, DownloadCancelled, VideoPlayback }
+    public enum FailReason { AdStockOut, SDK }
 
     public static event Action OnInitialized;
     public static event Action<string> OnStartAd;

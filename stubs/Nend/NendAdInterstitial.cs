@@ -6,9 +6,9 @@ using UnityEngine;
 
 namespace NendUnityPlugin.AD
 {
-    public enum NendAdInterstitialStatusCode { SUCCESS, INVALID_RESPONSE_TYPE, FAILED_AD_REQUEST, FAILED_AD_DOWNLOAD }
-    public enum NendAdInterstitialShowResult { AD_SHOW_SUCCESS, AD_LOAD_INCOMPLETE, AD_REQUEST_INCOMPLETE, AD_DOWNLOAD_INCOMPLETE, AD_FREQUENCY_NOT_REACHABLE, AD_SHOW_ALREADY }
-    public enum NendAdInterstitialClickType { CLOSE, DOWNLOAD, INFORMATION }
+    public enum NendAdInterstitialStatusCode { SUCCESS }
+    public enum NendAdInterstitialShowResult { AD_SHOW_SUCCESS, AD_LOAD_INCOMPLETE, AD_SHOW_ALREADY }
+    public enum NendAdInterstitialClickType { CLOSE }
 
     public class NendAdInterstitialLoadEventArgs : EventArgs
     {
@@ -56,18 +56,15 @@ namespace NendUnityPlugin.AD
             AdShown?.Invoke(this, new NendAdInterstitialShowEventArgs { SpotId = spot, ShowResult = result });
             if (result != NendAdInterstitialShowResult.AD_SHOW_SUCCESS) return;
             shownSpot = spot;
-            EngineLoop.EndOfFrame.Enqueue(() => Close(NendAdInterstitialClickType.CLOSE));
+            EngineLoop.EndOfFrame.Enqueue(() =>
+            {
+                if (shownSpot == null) return;
+                shownSpot = null;
+                AdClicked?.Invoke(this, new NendAdInterstitialClickEventArgs { SpotId = spot, ClickType = NendAdInterstitialClickType.CLOSE });
+            });
         }
 
         /// <summary>Closes a shown ad from the app's side.</summary>
         public void Dismiss() { shownSpot = null; }
-
-        void Close(NendAdInterstitialClickType how)
-        {
-            if (shownSpot == null) return;
-            var spot = shownSpot;
-            shownSpot = null;
-            AdClicked?.Invoke(this, new NendAdInterstitialClickEventArgs { SpotId = spot, ClickType = how });
-        }
     }
 }

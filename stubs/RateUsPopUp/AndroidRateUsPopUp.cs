@@ -3,7 +3,7 @@
 using System;
 using UnityEngine;
 
-public enum AndroidDialogResult { RATED, REMIND, DECLINED, CLOSED }
+public enum AndroidDialogResult { RATED, REMIND, DECLINED }
 
 public class AndroidRateUsPopUp
 {
