@@ -112,7 +112,7 @@ public class MaioVideo : MonoBehaviour, IVideo
     }
 
     Subject<bool> finished;
-    public UniRx.IObservable<bool> FinishedAsObservable()
+    public IObservable<bool> FinishedAsObservable()
     {
         // Created on first request and shared by every later caller.
         return finished ?? (finished = new Subject<bool>());

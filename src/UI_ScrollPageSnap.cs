@@ -123,7 +123,7 @@ public class UI_ScrollPageSnap : MonoBehaviour,IBeginDragHandler,IEndDragHandler
 				}
 		}
 
-		public UniRx.IObservable<UI_ScrollPageSnap> OnEndDragAsObsv ()
+		public IObservable<UI_ScrollPageSnap> OnEndDragAsObsv ()
 		{
 				// The subject is created on first subscription. Until then, drag ends notify
 				// nobody.

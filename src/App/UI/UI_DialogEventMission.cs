@@ -342,12 +342,12 @@ namespace App.UI
 			}
 		}
 
-		public UniRx.IObservable<Unit> ShowNewShopItemAsObservable()
+		public IObservable<Unit> ShowNewShopItemAsObservable()
 		{
 			return showNewShopItem ?? (showNewShopItem = new Subject<Unit>());
 		}
 
-		public UniRx.IObservable<Unit> ReceiveRewardAsObservable()
+		public IObservable<Unit> ReceiveRewardAsObservable()
 		{
 			return receiveReward ?? (receiveReward = new Subject<Unit>());
 		}

@@ -50,7 +50,7 @@ namespace App.UI {
 			if (ok != null) ok.OnNext(Unit.Default);
 		}
 
-		public UniRx.IObservable<Unit> OkAsObservable() {
+		public IObservable<Unit> OkAsObservable() {
 			return ok ?? (ok = new Subject<Unit>());
 		}
 	}

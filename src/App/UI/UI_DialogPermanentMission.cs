@@ -441,13 +441,13 @@ namespace App.UI
         /// dropped.
         /// </summary>
         private Subject<Unit> showNewShopItem = null;
-        public UniRx.IObservable<Unit> ShowNewShopItemAsObservable()
+        public IObservable<Unit> ShowNewShopItemAsObservable()
         {
             return showNewShopItem ?? (showNewShopItem = new Subject<Unit>());
         }
 
         private Subject<Unit> receiveReward = null;
-        public UniRx.IObservable<Unit> ReceiveRewardAsObservable()
+        public IObservable<Unit> ReceiveRewardAsObservable()
         {
             return receiveReward ?? (receiveReward = new Subject<Unit>());
         }
