@@ -11,6 +11,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Threading.Tasks;
 
@@ -198,12 +199,14 @@ public sealed partial class GameServer : IDisposable
         return sb.ToString();
     }
 
+    static readonly JsonSerializerOptions Relaxed = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
     static void Write(StringBuilder sb, object value)
     {
         switch (value)
         {
             case null: sb.Append("null"); break;
-            case string s: sb.Append(JsonSerializer.Serialize(s)); break;
+            case string s: sb.Append(JsonSerializer.Serialize(s, Relaxed)); break;
             case bool b: sb.Append(b ? "true" : "false"); break;
             case double d:
                 var text = d.ToString("R", CultureInfo.InvariantCulture);
@@ -215,7 +218,7 @@ public sealed partial class GameServer : IDisposable
                 {
                     if (!first) sb.Append(',');
                     first = false;
-                    sb.Append(JsonSerializer.Serialize(e.Key.ToString())).Append(':');
+                    sb.Append(JsonSerializer.Serialize(e.Key.ToString(), Relaxed)).Append(':');
                     Write(sb, e.Value);
                 }
                 sb.Append('}'); break;

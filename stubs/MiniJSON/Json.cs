@@ -12,6 +12,9 @@ namespace MiniJSON
         public static object Deserialize(string json)
         {
             if (json == null) return null;
+            // Like MiniJSON, what follows the value is not read: text decrypted into a fixed buffer
+            // (Crypt.Decrypt) ends in zero bytes.
+            json = json.TrimEnd('\0');
             try
             {
                 using (var doc = JsonDocument.Parse(json)) return Convert(doc.RootElement);
