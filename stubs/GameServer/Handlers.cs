@@ -28,7 +28,10 @@ public sealed partial class GameServer
     {
         if (!Public.Contains(endpoint))
         {
-            if (!players.TryGetValue(r.S("id"), out var p) || p.Session == "" || p.Session != r.S("session")) return Code(ErrSession);
+            // No such user (a fresh install before user_regist: Login's follow-up calls still run
+            // after its code 100) answers UserNotFound; a known user with a wrong session, SessionError.
+            if (!players.TryGetValue(r.S("id"), out var p)) return Code(ErrUserNotFound);
+            if (p.Session == "" || p.Session != r.S("session")) return Code(ErrSession);
             r.P = p;
             RegenKeys(p);
             ResetAdKeys(p);
@@ -366,7 +369,7 @@ public sealed partial class GameServer
         ["comeback_bonus_get"] = (s, r, p) =>
         {   // a bonus starts after receivableDate days away; then one day's items per day
             var bonus = s.Find("ComebackBonus", r.I("bonusId"));
-            if (bonus == null || !bonus.Open(2, 3, DateTime.Now)) return Code(ErrArgument);
+            if (bonus == null || !bonus.Open(2, 3, DateTime.Now)) return Ok();
             if (!p.Comeback.ContainsKey(bonus.Id))
             {
                 var last = DateTime.TryParse(r.S("lastLogin"), out var t) ? t : p.PrevLogin ?? DateTime.Now;
