@@ -129,10 +129,12 @@ public sealed partial class GameServer
 
     static string PackJson(Player p) => Table(p.PackBought.Select(kv => (object)new Dictionary<string, object> { ["id"] = kv.Key, ["value"] = kv.Value }));
 
-    string InfosJson() => Table(Rows("Info").Where(r => r.Open(5, 6, DateTime.Now)).Select(r => (object)new Dictionary<string, object>
+    string InfosJson() => Table(Rows("Info").Where(r => r.Open(5, 6, DateTime.Now)).Select(r =>
     {
-        ["id"] = r.Id, ["category"] = r.I(1), ["title"] = r.S(2), ["desc"] = r.S(3), ["isTopic"] = r.I(4),
-        ["openDate"] = r.S(5), ["endDate"] = r.S(6), ["platform"] = r.Count > 7 ? r.I(7) : 0,
+        var info = new Dictionary<string, object> { ["id"] = r.Id, ["category"] = r.I(1), ["title"] = r.S(2), ["desc"] = r.S(3),
+                                                     ["isTopic"] = r.I(4), ["openDate"] = r.S(5), ["endDate"] = r.S(6) };
+        if (r.Count > 7) info["platform"] = r.I(7);
+        return (object)info;
     }));
 
     Dictionary<string, object> Follow(string userId) =>
