@@ -4,14 +4,10 @@ using DG.Tweening;
 
 using Cymemex.Framework.Entity;
 using Cymemex.Framework;
-using Cymemex.Framework.Controller;
 
 using App;
-using App.Event;
 using App.System;
 using App.Entity;
-using App.Network.Request;
-using App.Network.Response;
 using App.UI;
 
 using UnityEngine;

@@ -1,4 +1,4 @@
-using AppMain;
+using static AppMain;
 
 /// <summary>
 /// キャラ属性拡張メソッド

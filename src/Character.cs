@@ -118,7 +118,7 @@ public class Character : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHa
 		// Clicks are ignored while a stroke gesture is in progress, so dragging over the character
 		// does not also fire ClickedEvent.
 		if (this.strokeController.strokeCount == 0) {
-			if (this.state.State == App.UI.AppMain.PlayAreaState.None || this.state.State == App.UI.AppMain.PlayAreaState.BeforePlay) {
+			if (this.state.State == AppMain.PlayAreaState.None || this.state.State == AppMain.PlayAreaState.BeforePlay) {
 				return;
 			}
 			this.ClickedEvent.Invoke();
@@ -284,7 +284,7 @@ public class Character : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHa
 	/// Maps each play-area state to an icon and enables stroking only for stroke states. Any other
 	/// state hides the icon and disables stroking.
 	/// </summary>
-	void HandleState(App.UI.AppMain.PlayAreaState prevState, App.UI.AppMain.PlayAreaState newState) {
+	void HandleState(AppMain.PlayAreaState prevState, AppMain.PlayAreaState newState) {
 		if (Core.I.App.userTemporary.isVisiting) {
 			return;
 		}

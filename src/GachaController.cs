@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using App;
 using App.UI;
 using App.Entity;
-using App.Interface;
 using UniRx;
 using UniRx.Diagnostics;
 using DG.Tweening;

@@ -7,8 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Cymemex.Framework;
 using App.UI;
-using App.System.Server;
-using AssemblyCSharp;
 
 
 public class GalleryController : CoreAccessBehaviour

@@ -8,7 +8,6 @@ using App.Entity;
 using App.System;
 using App.UI;
 using UniRx;
-using App.Enum;
 
 /// <summary>
 /// Home scene controller. Most room parts are read through floorController.Current, so anything

@@ -6,7 +6,6 @@ using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
 using Cymemex.Framework;
-using App.Model;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Cymemex.Util;
 using Cymemex.Framework;
 using CoreApp = SingletonMonoBehaviour<Cymemex.Framework.Core>;
 

@@ -1,8 +1,6 @@
 using DG.Tweening;
-using Cymemex.CBox.Master;
 using Cymemex.CBox.Serialize;
 using Cymemex.Framework;
-using Auth;
 using App.Entity;
 using App;
 using UnityEngine;

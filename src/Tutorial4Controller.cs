@@ -3,13 +3,13 @@ using System.Collections;
 using Cymemex.Framework;
 using App.UI;
 using App.System;
-using App.System.User;
+using static App.System.User;
 using System.Collections.Generic;
 using DG.Tweening;
 using System;
 using UnityEngine.UI;
 using App.Entity;
-using AppMain;
+using static AppMain;
 
 /// <summary>
 /// Drives tutorial steps 14 to 16. Placing a gift on a shelf leads to a summary popup and then the

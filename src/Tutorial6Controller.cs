@@ -3,13 +3,13 @@ using System.Collections;
 using Cymemex.Framework;
 using App.UI;
 using App.System;
-using App.System.User;
+using static App.System.User;
 using App.Entity;
 using System;
 using DG.Tweening;
 using UnityEngine.UI;
 using UniRx;
-using AppMain;
+using static AppMain;
 
 /// <summary>
 /// Drives tutorial steps 20 to 22. It shows the daily task board, grants the cleared task's reward,

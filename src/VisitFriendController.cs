@@ -6,7 +6,6 @@ using App.System;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using ListExtension;
 
 using Debug = UnityEngine.Debug;
 

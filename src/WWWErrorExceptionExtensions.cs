@@ -3,10 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using App.UI;
-using App.UI.Station;
 using Cymemex.Framework;
-using com.miveno.puzzlekids.PuzzleScene;
-using SuperStack;
 
 public static class WWWErrorExceptionExtensions {
 

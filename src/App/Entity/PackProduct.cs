@@ -8,7 +8,7 @@ using App.Util;
 
 namespace App.Entity
 {
-    using System;
+    using System = global::System;
 
 
     [System.Serializable]

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace App.Entity
 {
-    using System;
-    using System.Collections.Generic;
+    using System = global::System;
+    using global::System.Collections.Generic;
     using MiniJSON;
 
     using App.Util;

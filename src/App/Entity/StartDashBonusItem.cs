@@ -8,7 +8,7 @@ using App.Util;
 
 namespace App.Entity
 {
-    using System;
+    using System = global::System;
 
 
     // スタートダッシュボーナス登録日を0日とした、何日目のログインかを表すテーブル

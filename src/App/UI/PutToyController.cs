@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Cymemex.Framework;
-using AppMain = App.MainController;
+using AppMain = global::AppMain;
 
 namespace App.UI
 {

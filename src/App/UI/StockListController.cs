@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using App.System.User;
+using static App.System.User;
 using App.Entity;
-using Cymemex.Extensions;
 using Cymemex.Library;
 
 /// <summary>

@@ -6,7 +6,7 @@ namespace App.UI {
 	using UnityEngine.UI;
 	using Cymemex.Framework;
 	using Cymemex.Library;
-	using AppMain;
+	using static AppMain;
 	using global::System;
 
 	/// <summary>

@@ -8,7 +8,7 @@ namespace App.UI {
     using Cymemex.Framework;
     using App.Entity;
     using Cymemex.Library;
-    using AppMain;
+    using static AppMain;
     using global::System;
 
     /// <summary>

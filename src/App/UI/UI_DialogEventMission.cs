@@ -8,7 +8,7 @@ namespace App.UI
 	using Cymemex.Framework;
 	using Cymemex.Library;
 	using App.Entity;
-	using AppMain;
+	using static AppMain;
 	using LSLibrary.AttributeLoader;
 	using global::System;
 	using Cymemex.Framework.UI;

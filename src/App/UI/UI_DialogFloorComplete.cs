@@ -7,7 +7,7 @@ namespace App.UI {
 	using Cymemex.Framework;
 	using Cymemex.Framework.UI;
 	using LSLibrary.AttributeLoader;
-	using AppMain;
+	using static AppMain;
 	using UniRx;
 	using App.Entity;
 	using App.UI;

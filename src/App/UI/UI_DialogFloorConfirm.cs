@@ -51,7 +51,7 @@ namespace App.UI
                 }).AddTo(this);
 
             // 背景取得
-            App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.assetBundleController.LoadFloorBuySample(json.id, (Sprite sprite) =>
+            SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.assetBundleController.LoadFloorBuySample(json.id, (Sprite sprite) =>
                 {
                     // With no sample sprite the preview is hidden rather than shown empty.
                     if (sprite == null)

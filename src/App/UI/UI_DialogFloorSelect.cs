@@ -47,9 +47,9 @@ namespace App.UI
             // again after the loop.
             itemPrefab.gameObject.SetActive(true);
 
-            foreach (var model in App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.floors)
+            foreach (var model in SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.floors)
             {
-                var isPurchased = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.FloorList.Contains(model.id);
+                var isPurchased = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.FloorList.Contains(model.id);
 
                 // 未購入で期限切れ
                 if (isPurchased == false && model.IsExpired(now))
@@ -62,7 +62,7 @@ namespace App.UI
                 // 購入
                 item.BuyAsObservable().Subscribe(currentItem =>
                     {
-                        var confirmDialog = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.dialogManager.OpenDialog<UI_DialogFloorConfirm>(confirmDialogPrefab);
+                        var confirmDialog = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.dialogManager.OpenDialog<UI_DialogFloorConfirm>(confirmDialogPrefab);
                         confirmDialog.Initialize(currentItem.Json);
 
                         // はい
@@ -71,16 +71,16 @@ namespace App.UI
                                 // The purchase goes to the server only after Yes; the item button
                                 // is refreshed only after the complete dialog's OK and a fresh
                                 // floor list fetch.
-                                App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.api.BuyFloor(currentItem.Json.id, result =>
+                                SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.api.BuyFloor(currentItem.Json.id, result =>
                                 {
                                     if (result)
                                     {
-                                        var completeDialog = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.dialogManager.OpenDialog<UI_DialogFloorComplete>(completeDialogPrefab);
+                                        var completeDialog = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.dialogManager.OpenDialog<UI_DialogFloorComplete>(completeDialogPrefab);
                                         completeDialog.Initialize(currentItem.Json);
 
                                         completeDialog.OkAsObservable().Subscribe(___ =>
                                         {
-                                            App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.api.GetFloor(_result =>
+                                            SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.api.GetFloor(_result =>
                                             {
                                                 currentItem.UpdateButton();
                                             });
@@ -99,7 +99,7 @@ namespace App.UI
                 // このフロアを使用する
                 item.MoveAsObservable().Subscribe(_ =>
                 {
-                    App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.ChangeScene("Home");
+                    SingletonMonoBehaviour<Cymemex.Framework.Core>.I.ChangeScene("Home");
                 }).AddTo(this);
             }
 
@@ -114,20 +114,20 @@ namespace App.UI
             if (json.kind == (int)FloorKind.Coin)
             {
                 // Compared with the cached user balance, which may differ from the server's.
-                if (App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.Coin < json.price)
+                if (SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.Coin < json.price)
                 {
                     message += "\nコインが足りません";
                 }
             }
             else if (json.kind == (int)FloorKind.Dia)
             {
-                if (App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.Dia < json.price)
+                if (SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.Dia < json.price)
                 {
                     message += "\nダイヤが足りません";
                 }
             }
 
-            App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.dialogManager.OpenOkDialog(message, null);
+            SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.dialogManager.OpenOkDialog(message, null);
         }
     }
 }

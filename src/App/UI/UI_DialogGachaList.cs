@@ -1,7 +1,7 @@
 namespace App.UI
 {
-	using System;
-    using System.Collections.Generic;
+	using global::System;
+    using global::System.Collections.Generic;
     using UnityEngine;
     using UnityEngine.UI;
     using Cymemex.Framework;

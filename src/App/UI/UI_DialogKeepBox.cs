@@ -6,11 +6,11 @@ using Cymemex.Library;
 using UnityEngine.EventSystems;
 
 
-using App.System.User;
+using static App.System.User;
 
 using App.Entity;
 
-using AppMain;
+using static AppMain;
 
 namespace App.UI
 {
@@ -64,14 +64,14 @@ namespace App.UI
                 }
             }
 
-            List<KeepBoxItem> keepList = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.KeepBoxList;
+            List<KeepBoxItem> keepList = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.KeepBoxList;
 
             if(keepList.Count > 0){
                 itemOriginal.gameObject.SetActive(true);
                 for (int i = 0; i < keepList.Count; i++) {
                     KeepBoxItem keepItem = keepList[i];
                     // Throws if a kept presentId is missing from the master presents.
-                    Present keepPresent = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.presents[keepItem.presentId];
+                    Present keepPresent = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.presents[keepItem.presentId];
 
                     UI_KeepBoxItem item = itemOriginal.gameObject.Instantiate().GetComponent<UI_KeepBoxItem>();
                     item.transform.SetParent (itemOriginal.transform.parent, false);
@@ -80,7 +80,7 @@ namespace App.UI
                     item.keepItem = keepItem;
                     item.presentId = keepItem.presentId;
 
-                    App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.assetBundleController.LoadPresentThumb(keepPresent.id, (Sprite s) => {
+                    SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.assetBundleController.LoadPresentThumb(keepPresent.id, (Sprite s) => {
                         item.Thumb.sprite = s;
                     });
                     item.Time = keepItem.keepDate;
@@ -104,26 +104,26 @@ namespace App.UI
 
 
             int prdIdx = AppUtil.FindPresentListIndex(item.presentId);
-            Present keepPresent = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.presents[item.presentId];
+            Present keepPresent = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.presents[item.presentId];
             // プレゼントいっぱいにもって入れば強制的に売る
-            if(prdIdx>=0 && App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.PresentList[prdIdx].num >= AppMain.PresentItemMax ){
-                App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.api.AddCoin(keepPresent.sellPrice);
+            if(prdIdx>=0 && SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.PresentList[prdIdx].num >= AppMain.PresentItemMax ){
+                SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.api.AddCoin(keepPresent.sellPrice);
 
                 if(tmpIdx >=0){ 
-                    App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.KeepBoxList.RemoveAt(tmpIdx);
+                    SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.KeepBoxList.RemoveAt(tmpIdx);
                 }
                 // Saved right after removal so the sold item does not come back on reload.
-                App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.Save();
+                SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.Save();
 
                 UI_DialogPresentToCoin d = this.OpenDialog<UI_DialogPresentToCoin>(DialogPresentToCoin);
-                d.Name =  App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.presents[item.presentId].name;
+                d.Name =  SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.presents[item.presentId].name;
                 d.Coin = keepPresent.sellPrice;
 
                 // Rebuilt because the sold entry is gone from KeepBoxList.
                 updateList();
 			}else{
 				UI_DialogUseKey d = this.OpenDialog<UI_DialogUseKey>(DialogUseKeyOpenPresent);
-				d.Key = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.Key;
+				d.Key = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.Key;
 				d.OnYes = ()=>{
                     if(this.OnOpen != null){
                         // Passes the keep box index, not the present id; the receiver removes and
@@ -143,8 +143,8 @@ namespace App.UI
         }
 
         public int FindKeepBoxIndex(KeepBoxItem keepItem){
-            for (int i = 0; i < App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.KeepBoxList.Count; i++) {
-                if(App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.KeepBoxList[i] == keepItem){
+            for (int i = 0; i < SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.KeepBoxList.Count; i++) {
+                if(SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.user.KeepBoxList[i] == keepItem){
                     return i;
                 }
             }

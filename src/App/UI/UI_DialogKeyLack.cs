@@ -11,8 +11,8 @@ namespace App.UI
 		[SerializeField] private Button buttonAd;
 		[SerializeField] private Text textFreeAdKey;
 
-		public System.Action OnNo { get; set; }
-		public System.Action OnOk { get; set; }
+		public global::System.Action OnNo { get; set; }
+		public global::System.Action OnOk { get; set; }
 
 		private int _freeAdKey;
 		public int FreeAdKey

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Cymemex.Library;
-using AppMain;
+using static AppMain;
 
 using App.Entity;
 
@@ -93,7 +93,7 @@ namespace App.UI
             loginBonusItemId = id;
             // The display is only built after the server accepts the bonus; on failure the dialog
             // stays empty.
-            App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.api.FinishLoginBonus(loginBonusItemId, _ =>
+            SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.api.FinishLoginBonus(loginBonusItemId, _ =>
             {
                 if (!_)
                 {
@@ -106,13 +106,13 @@ namespace App.UI
         
         private void _Initialize (int id) {
             // Uses the field, not the parameter; both hold the same id from Initialize.
-            LoginBonusItem loginBonusItem = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.loginBonusItems[loginBonusItemId];
+            LoginBonusItem loginBonusItem = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.loginBonusItems[loginBonusItemId];
             loginBonusId = loginBonusItem.loginBonusId;
 
             loginBonusItemList = new Dictionary<int, LoginBonusItem>();
-            for (var index = 0; index < App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.loginBonusItems.Count; index++)
+            for (var index = 0; index < SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.loginBonusItems.Count; index++)
             {
-                LoginBonusItem item = App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.loginBonusItems.GetByIndex(index);
+                LoginBonusItem item = SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.loginBonusItems.GetByIndex(index);
 
                 if (item.loginBonusId != loginBonusId)
                 {
@@ -122,7 +122,7 @@ namespace App.UI
                 loginBonusItemList[item.no] = item;
             }
 
-            DateTime endDate = DateTime.Parse(App.SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.loginBonuses[loginBonusId].endDate);
+            DateTime endDate = DateTime.Parse(SingletonMonoBehaviour<Cymemex.Framework.Core>.I.App.master.loginBonuses[loginBonusId].endDate);
             // textTerm holds a format string, and this replaces it, so formatting a second time
             // finds no placeholder.
             textTerm.text = string.Format( textTerm.text , endDate.ToString("MM/dd") );

@@ -36,7 +36,7 @@ namespace App.UI
 		[SerializeField] private GameObject vipButton;
 		[SerializeField] private GameObject twitterCancelCooperation;
 
-		public System.Action OnOk { get; set; }
+		public global::System.Action OnOk { get; set; }
 		public HomeController homeController { get; set; }
 
 		public bool Bgm
@@ -133,9 +133,9 @@ namespace App.UI
 			return false;
 		}
 
-		private void PermissionProcess(System.Action Run)
+		private void PermissionProcess(global::System.Action Run)
 		{
-			System.Action<UI_DialogYesNo, int> FiftySecond = (dlg, y) => {
+			global::System.Action<UI_DialogYesNo, int> FiftySecond = (dlg, y) => {
 				Observable.Return(1).DelayFrame(1, FrameCountType.Update).Subscribe(_ => {
 					Text t = dlg.GetComponentInChildren<Text>();
 					Vector3 pos = t.gameObject.transform.localPosition;

@@ -1,7 +1,7 @@
 using App.Entity;
 using App.System;
 using App.System.Event;
-using App.System.User;
+using static App.System.User;
 using ObdeNex.AttributeLoader;
 using Cymemex.Framework;
 using System;

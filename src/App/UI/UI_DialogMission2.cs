@@ -1,8 +1,8 @@
 using App.Entity;
 using App.System;
 using App.System.Event;
-using App.System.User;
-using App.System.UserTemporary;
+using static App.System.User;
+using static App.System.UserTemporary;
 using ObdeNex.AttributeLoader;
 using Cymemex.Framework;
 using System;

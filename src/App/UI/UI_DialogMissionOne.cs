@@ -1,7 +1,7 @@
 using System;
 using App.Entity;
-using App.System.User;
-using AppMain;
+using static App.System.User;
+using static AppMain;
 using LSLibrary.AttributeLoader;
 using Cymemex.Framework;
 using UniRx;

@@ -1,4 +1,4 @@
-using AppMain;
+using static AppMain;
 using UnityEngine;
 using UnityEngine.UI;
 using System;

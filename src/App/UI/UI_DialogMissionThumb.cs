@@ -1,6 +1,6 @@
 using System;
 using App.Entity;
-using AppMain;
+using static AppMain;
 using LSLibrary.AttributeLoader;
 using Cymemex.Framework;
 using UniRx;

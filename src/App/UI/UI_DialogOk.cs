@@ -10,7 +10,7 @@ namespace App.UI
         public bool AutoClose = false;
 
 
-		public System.Action OnOk { get; set; }
+		public Action OnOk { get; set; }
 
 		public string text { get; set; }
 

@@ -14,13 +14,13 @@ namespace App.UI
 		[SerializeField] UI_PackShopItem itemOriginal;
 		[SerializeField] UI_DialogPackShopConfirm DialogPackShopConfirm;
 
-		public System.Action OnOk { get; set; }
+		public Action OnOk { get; set; }
 
 		private void Start()
 		{
 			DateTime dateTimeNow   = DateTime.Now;
-			DateTime dateTimeStart = new System.DateTime (2016, 12, 13);
-			DateTime dateTimeEnd   = new System.DateTime (2017, 1, 5);
+			DateTime dateTimeStart = new DateTime (2016, 12, 13);
+			DateTime dateTimeEnd   = new DateTime (2017, 1, 5);
 
 			// Both bounds are exclusive, so the special title only shows strictly between the
 			// start and end dates.

@@ -1,4 +1,4 @@
-using App.System.User;
+using static App.System.User;
 using LSLibrary.AttributeLoader;
 using Cymemex.Framework;
 using System;

@@ -8,7 +8,6 @@ using LSLibrary.AttributeLoader;
 using LSLibrary.TextKit;
 using Cymemex.Framework;
 using App.Entity;
-using App.Define;
 
 namespace App.UI
 {

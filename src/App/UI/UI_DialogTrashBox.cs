@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Cymemex.Framework;
-using App.System.User;
+using static App.System.User;
 using App.Entity;
 using CharaAttr = AppMain.CharaAttr;
 

@@ -1,6 +1,6 @@
 namespace App.UI
 {
-	using System.Collections.Generic;
+	using global::System.Collections.Generic;
 	using UnityEngine;
 	using UnityEngine.UI;
 

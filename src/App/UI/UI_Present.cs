@@ -1,6 +1,5 @@
 namespace App.UI
 {
-	using App.UI.PuzzlePresent;
 	using DG.Tweening;
 	using Cymemex.Framework;
 	using UnityEngine;

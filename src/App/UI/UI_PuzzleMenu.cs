@@ -1,7 +1,7 @@
 using System;
 using App.Entity;
 using Cymemex.Framework;
-using App.System.User;
+using static App.System.User;
 using App.System.Utility;
 using LSLibrary.AttributeLoader;
 using UnityEngine;

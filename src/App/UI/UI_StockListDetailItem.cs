@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using App.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

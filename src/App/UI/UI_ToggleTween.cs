@@ -57,7 +57,7 @@ namespace App.UI
 			transform.localScale = Vector3.one;
 		}
 
-		public void Push(System.Action animeComplete)
+		public void Push(Action animeComplete)
 		{
 			StartCoroutine(PushProc(animeComplete));
 		}
@@ -66,7 +66,7 @@ namespace App.UI
 		/// Simulated tap: down, 0.2 s, up, 0.1 s, then the callback. The handlers receive null
 		/// event data and never read it.
 		/// </summary>
-		private IEnumerator PushProc(System.Action animeComplete)
+		private IEnumerator PushProc(Action animeComplete)
 		{
 			OnPointerDown(null);
 			yield return new WaitForSeconds(0.2f);

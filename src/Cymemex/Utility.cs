@@ -1,0 +1,2 @@
+// Declared so that `using Cymemex.Utility;` resolves; nothing in src/ is in it.
+namespace Cymemex.Utility { }
