@@ -14,7 +14,8 @@ namespace Cymemex.Framework
     {
         /// <summary>Set by AppMain in its Awake.</summary>
         public AppMain App { get; set; }
-        public File file { get; private set; }
+        /// <summary>Made at once: AppMain reads the saved user in its Awake, which may run first.</summary>
+        public File file { get; private set; } = new File();
         public BgmManager Bgm { get; private set; }
         public SeManager Se { get; private set; }
         public TransitionBase Transition { get; private set; }
@@ -26,6 +27,9 @@ namespace Cymemex.Framework
         /// <summary>False while a scene change runs; ChangeScene is ignored then.</summary>
         public bool CanChangeScene { get { return changing == null; } }
 
+        /// <summary>The app object under this one, wired in the scene; made when missing.</summary>
+        [SerializeField] private AppMain app;
+
         Coroutine changing;
 
         void Awake()
@@ -33,13 +37,13 @@ namespace Cymemex.Framework
             if (!checkInstance()) return;
             DontDestroyOnLoad(gameObject);
             CurrentSceneName = SceneManager.GetActiveScene().name;
-            file = new File();
             Transition = Part<TransitionBase>("Transition");
             assetBundleManager = Part<AssetBundleManagerEx>("AssetBundle");
             Bgm = Part<BgmManager>("Bgm", typeof(AudioSource));
             Se = Part<SeManager>("Se", typeof(AudioSource));
             // AppMain registers itself as App in its Awake, which runs here if it is not awake yet.
-            Part<AppMain>("AppMain").gameObject.SetActive(true);
+            if (app == null) app = Part<AppMain>("AppMain");
+            app.gameObject.SetActive(true);
         }
 
         /// <summary>The system of type T under this object, or a new child with it.</summary>
