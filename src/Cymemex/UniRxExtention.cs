@@ -1,0 +1,3 @@
+// Declared so that the VIP dialogs' `using Cymemex.UniRxExtention;` resolves; they use nothing from it
+// (their UnityEvent.AsObservable comes from UniRx).
+namespace Cymemex.UniRxExtention { }
