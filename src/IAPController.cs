@@ -10,6 +10,7 @@ using App.UI;
 using UnityEngine.Purchasing.Security;
 using UniRx;
 using System;
+using Product = UnityEngine.Purchasing.Product;
 
 /// <summary>
 /// Unity component that registers store products, validates purchases with the game server and

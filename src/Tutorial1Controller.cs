@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Script_SpriteStudio_Root = Library_SpriteStudio.KeyFrame.Script_SpriteStudio_Root;
 using UnityEngine;
 using UnityEngine.UI;
 using Cymemex.CBox;

@@ -58,7 +58,7 @@ namespace App.System
         public Table<GiftUrl> giftUrl { get; set; }
         public Table<EventMission> eventMission { get; set; }
         public Table<PermanentMission> permanentMission { get; set; }
-        public Table<EventInfo> eventInfo { get; set; }
+        public Table<Entity.EventInfo> eventInfo { get; set; }
         public Table<Vip> vip { get; set; }
         public Table<VipDescription> vipDescription { get; set; }
         public Table<Puzzle> puzzle { get; set; }

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using Cymemex;
-using LSLibrary.User;
 using System.Security.Cryptography;
 using App.Entity;
 

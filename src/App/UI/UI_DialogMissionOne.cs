@@ -71,7 +71,7 @@ namespace App.UI
         private int missionIndex;
 
         private MissionItem userMission;
-        private DailyMission masterMission;
+        private Entity.DailyMission masterMission;
 
         private ReactiveProperty<MissionType> missionType;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Cymemex.Library;
 using LSLibrary.AttributeLoader;
-using LSLibrary.TextKit;
 using Cymemex.Framework;
 using App.Entity;
 
