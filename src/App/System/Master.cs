@@ -6,6 +6,7 @@ using Cymemex.Framework;
 using Cymemex.Utility;
 using System.Linq.Expressions;
 using App.Entity;
+using EventInfo = App.Entity.EventInfo;
 
 namespace App.System
 {
@@ -58,7 +59,7 @@ namespace App.System
         public Table<GiftUrl> giftUrl { get; set; }
         public Table<EventMission> eventMission { get; set; }
         public Table<PermanentMission> permanentMission { get; set; }
-        public Table<Entity.EventInfo> eventInfo { get; set; }
+        public Table<EventInfo> eventInfo { get; set; }
         public Table<Vip> vip { get; set; }
         public Table<VipDescription> vipDescription { get; set; }
         public Table<Puzzle> puzzle { get; set; }
