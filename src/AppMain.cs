@@ -15,6 +15,7 @@ using System.Text;
 using UniRx;
 using UniRx.Diagnostics;
 using MiniJSON;
+using MiniJson = MiniJSON.Json;
 using App.SpriteStudioUtil;
 
 

@@ -18,7 +18,7 @@ using CharaAttr = AppMain.CharaAttr;
 /// <summary>
 /// アプリケーションユーティリティ
 /// </summary>
-public class AppUtil
+public static class AppUtil
 {
 	/// <summary>
 	/// プレゼント演算マスターデータ取得
@@ -334,7 +334,7 @@ public class AppUtil
 	/// </summary>
 	/// <returns>キャラアトリビュート</returns>
 	/// <param name="toy">Toyエンティティ</param>
-	public static CharaAttr GetCharaAttr(Toy toy)
+	public static CharaAttr GetCharaAttr(this Toy toy)
 	{
 		CharaAttr attr = CharaAttr.None;
 		// A toy counts for a character when it has a non-zero present id for that character.
@@ -406,7 +406,7 @@ public class AppUtil
 	/// </summary>
 	/// <returns>時間（分）</returns>
 	/// <param name="toy">TOY</param>
-	public static int GetPlayAreaStrokeTimeTotal(Toy toy)
+	public static int GetPlayAreaStrokeTimeTotal(this Toy toy)
 	{
 		int[] timeArr = new int[3];
 		if (toy.strokeTime1Kuma > 0)

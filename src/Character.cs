@@ -83,7 +83,7 @@ public class Character : MonoBehaviour, UnityEngine.EventSystems.IPointerClickHa
 		{
 			// Control is forced off outside the home and placement states, so callers cannot
 			// re-enable it from other screens by assigning true.
-			if(Core.I.App.appState != AppMain.AppState.Home &&
+			if(Core.I.App.appState != AppMain.AppState.Normal &&
 			   Core.I.App.appState != AppMain.AppState.PutPresentFromStock &&
 			   Core.I.App.appState != AppMain.AppState.PutPresentFromShop &&
 			   Core.I.App.appState != AppMain.AppState.PutPresentFromPresent &&

@@ -119,7 +119,7 @@ public class CleaningController : CoreAccessBehaviour
 
     void Start()
     {
-        Core.App.PlayBgm(AppMain.Bgm.Clean);
+        Core.I.App.PlayBgm(AppMain.Bgm.Clean);
         gameStartObj.gameObject.SetActive(false); // スタートのキャラをオフ
         uiResult.gameObject.SetActive(false);
 
@@ -392,9 +392,9 @@ public class CleaningController : CoreAccessBehaviour
         uiResult.SetValue(gainCoinNum, gainDiaNum);
         uiRoot.SetActive(false);
 
-        Api.AddMissionCount(App.AppMain.MissionType.CleaningDone);
-        Api.AddMissionCount(App.AppMain.MissionType.CleaningGetCoin, gainCoinNum);
-        Api.AddMissionCount(App.AppMain.MissionType.CleaningGetDia, gainDiaNum);
+        Api.AddMissionCount(AppMain.MissionType.CleaningDone);
+        Api.AddMissionCount(AppMain.MissionType.CleaningGetCoin, gainCoinNum);
+        Api.AddMissionCount(AppMain.MissionType.CleaningGetDia, gainDiaNum);
 
         bool isSaved = false;
 
@@ -451,7 +451,7 @@ public class CleaningController : CoreAccessBehaviour
     void Update()
     {
         // 広告なしならずっと押しっぱ
-        if(Core.App.iAPController.hasVip.Value && press && buttonGetCoin.interactable && buttonGetCoin.enabled) {
+        if(Core.I.App.iAPController.hasVip.Value && press && buttonGetCoin.interactable && buttonGetCoin.enabled) {
             autoTapWaitTotal += Time.deltaTime;
             if(autoTapWaitTotal < autoTapWaitTime) {
                 return;
@@ -518,9 +518,9 @@ public class CleaningController : CoreAccessBehaviour
         Debug.Log("CleaningController OnButtonFinishCleaningClick");
         // With no flyers collected, the game goes straight back to Home.
         if(chirashiGetNum == 0) {
-            Core.ChangeScene("Home");
+            Core.I.ChangeScene("Home");
         } else {
-            var pickup = Core.App.dialogManager.OpenDialog(dialogPickupChirashiPrefab);
+            var pickup = Core.I.App.dialogManager.OpenDialog(dialogPickupChirashiPrefab);
             pickup.Initialize(chirashiGetNum);
             pickup.OnYes = () => {
                 pickup.Close();
@@ -528,7 +528,7 @@ public class CleaningController : CoreAccessBehaviour
             };
             pickup.OnNo = () => {
                 pickup.Close();
-                Core.ChangeScene("Home");
+                Core.I.ChangeScene("Home");
             };
         }
     }
@@ -583,11 +583,11 @@ public class CleaningController : CoreAccessBehaviour
         Debug.Log("CleaningController ad finish");
         disposable.Dispose();
 
-        var shown = Core.App.dialogManager.OpenDialog(dialogShownChirashiPrefab);
+        var shown = Core.I.App.dialogManager.OpenDialog(dialogShownChirashiPrefab);
         shown.Initialize(exchanged);
         shown.OnYes = () => {
             shown.Close();
-            Core.ChangeScene("Home");
+            Core.I.ChangeScene("Home");
         };
     }
 
@@ -661,7 +661,7 @@ public class CleaningController : CoreAccessBehaviour
             }
         }
 
-        var dlg = Core.App.dialogManager.OpenDialog(DialogCleaningAd);
+        var dlg = Core.I.App.dialogManager.OpenDialog(DialogCleaningAd);
 
         dlg.SetNum(rewardName, rewardCategory, rewardNum);   // これでBuyCommonPopUpに要素を送っているそこから渡ってます
 
@@ -670,13 +670,13 @@ public class CleaningController : CoreAccessBehaviour
             // OnYes is cleared so a second press cannot grant the reward twice.
             dlg.OnYes = null;
 
-            if(Core.App.iAPController.hasVip.Value) {
+            if(Core.I.App.iAPController.hasVip.Value) {
                 Debug.Log("Vipシステムを持っている");
                 GetReward(rewardId, rewardName, rewardCategory, rewardNum);
             }else {
                 // 例のようにこのデリゲートの中でもらったご褒美を呼び出す
                 // DoneとかFaildの括りで呼ぶと失敗でも進むようになると思う
-                Core.App.videoAdManager.Show(() => {
+                Core.I.App.videoAdManager.Show(() => {
                     // Both the first and the second callback grant the reward.
                     GetReward(rewardId, rewardName, rewardCategory, rewardNum);
                 }, () =>
@@ -725,7 +725,7 @@ public class CleaningController : CoreAccessBehaviour
         User.Save();
 
         // ポップアップを表示し、ご褒美を獲得したことをプレイヤーに教える
-        var dlg = Core.App.dialogManager.OpenDialog(DialogCleaningAdComplete);
+        var dlg = Core.I.App.dialogManager.OpenDialog(DialogCleaningAdComplete);
 
         dlg.SetNum(rewardName, rewardCategory, rewardNum);
 

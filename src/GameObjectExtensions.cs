@@ -9,6 +9,14 @@ public static class GameObjectExtensions
         return Object.Instantiate(self);
     }
 
+    /// <summary>A new empty object of that name under this one.</summary>
+    public static GameObject AddNewGameObject(this GameObject self, string name)
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(self.transform, false);
+        return child;
+    }
+
     /// <summary>A copy of the prefab placed under this object, keeping its local layout.</summary>
     public static T InstantiateAsChild<T>(this GameObject self, T prefab) where T : Object
     {

@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using Cymemex.CBox;
 using App.UI;
 using App.System;
-using Script_SpriteStudio_Root = Library_SpriteStudio.KeyFrame.Script_SpriteStudio_Root;
 
 /// <summary>
 /// Title scene controller: gates start on privacy consent, logs in or registers, then routes to

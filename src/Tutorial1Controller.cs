@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Cymemex.CBox;
+using Cymemex.Framework;
 using Cymemex.CBox.Serialize;
 using App;
 using App.Entity;

@@ -177,8 +177,8 @@ public class Tutorial7Controller : TutorialBaseController
 					preparation = true;
 				}
 			} else if(productData.IsCategoryPresent()) {
-				var presentData = Master.presents[productData.itemId];
-				if(User.Level < presentOpenLevelList[presentData.id]) {
+				var present = Master.presents[productData.itemId];
+				if(User.Level < presentOpenLevelList[present.id]) {
 					preparation = true;
 				}
 			}

@@ -166,8 +166,8 @@ namespace App.UI
 
 			rarityToggle.isOn = globalToggleOn;
 
-			var currentCulture = new System.Globalization.CultureInfo("ja-JP");
-            var compare = new CultureInfoCompare(currentCulture, System.Globalization.CompareOptions.IgnoreKanaType);
+			var currentCulture = new global::System.Globalization.CultureInfo("ja-JP");
+            var compare = new CultureInfoCompare(currentCulture, global::System.Globalization.CompareOptions.IgnoreKanaType);
             // Sorted by name in the ja-JP culture, ignoring kana type and any 『 or 』 at either
             // end, so "『Spring』" sorts as "Spring".
             var items = SingletonMonoBehaviour<Core>.I.App.master.gallerys.ToList().OrderBy(g => g.name.Trim('『').Trim('』'), compare).ToList();

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Cymemex.Framework;
-using AppMain = global::AppMain;
+using MainController = AppMain;
 
 namespace App.UI
 {

@@ -448,7 +448,7 @@ namespace App.UI {
 					character.transform.position = pos;
 					// Stroking is enabled only when the character is in a state other than normal,
 					// before-play or stroke-wait.
-					if (character.state.State != AppMain.PlayAreaState.Normal && character.state.State != AppMain.PlayAreaState.BeforePlay && character.state.State != AppMain.PlayAreaState.StrokeWait)
+					if (character.state.State != AppMain.PlayAreaState.None && character.state.State != AppMain.PlayAreaState.BeforePlay && character.state.State != AppMain.PlayAreaState.StrokeWait)
                     {
 						character.StrokeController.enabled = true;
 					}

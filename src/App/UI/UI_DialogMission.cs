@@ -302,7 +302,7 @@ namespace App.UI
             if (Core.I.App.user.dailyMission.index < Core.I.App.user.dailyMission.mission.Length)
             {
                 MissionItem missionItem = Core.I.App.user.dailyMission.mission[Core.I.App.user.dailyMission.index];
-                DailyMission dailyMission = Core.I.App.master.dailyMissions[missionItem.missionId];
+                Entity.DailyMission dailyMission = Core.I.App.master.dailyMissions[missionItem.missionId];
                 Core.I.App.api.AddMissionCount((AppMain.MissionType)dailyMission.type, dailyMission.num);
                 UpdateMission();
             }
@@ -390,7 +390,7 @@ namespace App.UI
             if (Core.I.App.user.dailyMission.index < Core.I.App.user.dailyMission.mission.Length)
             {
                 MissionItem missionItem = Core.I.App.user.dailyMission.mission[Core.I.App.user.dailyMission.index];
-                DailyMission dailyMission = Core.I.App.master.dailyMissions[missionItem.missionId];
+                Entity.DailyMission dailyMission = Core.I.App.master.dailyMissions[missionItem.missionId];
 
                 Event = false;
                 // Counts the current mission as remaining. For example, with 5 missions at index 2
@@ -477,7 +477,7 @@ namespace App.UI
         {
             Debug.Log("ミッション報酬受取");
             MissionItem missionItem = Core.I.App.user.dailyMission.mission[Core.I.App.user.dailyMission.index];
-            DailyMission mission = Core.I.App.master.dailyMissions[missionItem.missionId];
+            Entity.DailyMission mission = Core.I.App.master.dailyMissions[missionItem.missionId];
             Core.I.App.api.ClearMission(isSuccess =>
             {
                 // If the server call fails, nothing is opened, saved or redrawn.

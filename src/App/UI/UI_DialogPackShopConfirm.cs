@@ -93,7 +93,7 @@ namespace App.UI
             image.color = new Color(1, 1, 1, 0);
             ObservableWWW.GetWWW(HostSettings.Current.PackUrl + json.confirmImage).CatchIgnore((WWWErrorException ex) =>
             {
-                var sb = new System.Text.StringBuilder();
+                var sb = new global::System.Text.StringBuilder();
                 sb.AppendLine(ex.RawErrorMessage);
                 if (ex.HasResponse)
                 {

@@ -79,7 +79,7 @@ namespace App.UI {
 		/// </summary>
 		public void OnButtonTermClick(){
 			UI_DialogWebView w;
-			w = this.OpenDialog<UI_DialogWebView>(DialogWebView, null);
+			w = this.OpenDialog<UI_DialogWebView>(DialogWebView);
 			// The terms page is built from the API base URL, so it follows the server environment.
 			w.url = SingletonMonoBehaviour<Core>.I.App.api.BaseUrl + "page/term.html";
 		}
