@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UniRx;
+using System;
 
 /// <summary>
 /// 多重初期化を防ぐために必ずこのクラスを使うこと

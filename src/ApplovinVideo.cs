@@ -1,5 +1,6 @@
 using UnityEngine;
 using UniRx;
+using System;
 
 public class ApplovinVideo : MonoBehaviour, IVideo {
 	static UniRx.Diagnostics.Logger logger = new UniRx.Diagnostics.Logger("ApplovinVideo");

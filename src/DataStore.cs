@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using App.UI;
 using UniRx;
+using System;
 using UniRx.Diagnostics;
 
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using UniRx;
+using System;
 using UniRx.Diagnostics;
 
 namespace Ad

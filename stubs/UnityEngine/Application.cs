@@ -31,7 +31,7 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static string identifier { get; set; } = "jp.example.atsumete";
+        public static string identifier { get; set; } = "com.example.game";
         public static string version { get; set; } = "1.0";
         /// <summary>Settable so a run can play an offline device.</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;

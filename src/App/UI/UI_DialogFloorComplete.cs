@@ -9,6 +9,7 @@ namespace App.UI {
 	using LSLibrary.AttributeLoader;
 	using static AppMain;
 	using UniRx;
+	using System;
 	using App.Entity;
 	using App.UI;
 

@@ -1,6 +1,7 @@
 using App.Entity;
 using ObdeNex.AttributeLoader;
 using UniRx;
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 

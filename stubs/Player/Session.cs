@@ -1,0 +1,88 @@
+// The engine's player (stand-in): builds the boot scene, steps the frame loop and carries out
+// the typed commands that play the part of the player's taps. Program runs it in real time,
+// the tests on virtual time.
+using System;
+using System.Collections;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
+
+public sealed class Session
+{
+    public const float FrameSeconds = 1f / 60f;
+    readonly Action<float> runFrames;
+
+    /// <summary>Points web requests at the server, keeps saves in dataPath and loads the boot scene.</summary>
+    public Session(string serverBase, string dataPath, Action<float> runFrames = null)
+    {
+        WWW.ServerBase = serverBase;
+        Application.persistentDataPath = dataPath;
+        EngineLoop.Reset();
+        this.runFrames = runFrames ?? Frames;
+        SceneBuilder.Build("Boot");
+        // What the boot scene holds in its DataStore's serialized fields.
+        var dataStore = Object.FindObjectOfType(ProjectTypes.Find("DataStore"));
+        Set(dataStore, "packageId", Application.identifier);
+        Set(dataStore, "versions", new[] { Application.version });
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    /// <summary>Runs frames for the given seconds of virtual time.</summary>
+    public static void Frames(float seconds)
+    {
+        for (var t = 0f; t < seconds; t += FrameSeconds) EngineLoop.Step(FrameSeconds);
+    }
+
+    /// <summary>Carries out one command; false once the session should end.</summary>
+    public bool Run(string line)
+    {
+        var words = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return true;
+        switch (words[0])
+        {
+            case "quit": return false;
+            case "scene": Console.WriteLine("scene: " + SceneManager.GetActiveScene().name); return true;
+            case "wait": runFrames(float.Parse(words[1], CultureInfo.InvariantCulture)); return true;
+            case "call":
+                try { Call(words[1], words.Skip(2).ToArray()); }
+                catch (Exception e) { Console.WriteLine("call failed: " + (e.InnerException ?? e).Message); }
+                EngineLoop.Step(FrameSeconds);
+                return true;
+            default: Console.WriteLine("unknown command: " + words[0]); return true;
+        }
+    }
+
+    /// <summary>Invokes a public method on the live object of a type, or on its static Current or I.</summary>
+    static void Call(string target, string[] args)
+    {
+        var dot = target.LastIndexOf('.');
+        var type = ProjectTypes.Find(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target.Substring(0, dot));
+        var name = target.Substring(dot + 1);
+        object instance = null;
+        if (typeof(Object).IsAssignableFrom(type))
+            instance = Object.FindObjectsOfType(type).FirstOrDefault();
+        instance = instance ?? type.GetProperty("Current", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null)
+            ?? type.GetProperty("I", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null)
+            ?? type.GetField("Current", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null);
+        var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
+            .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length)
+            ?? throw new ArgumentException("no public method " + target + " with " + args.Length + " arguments");
+        if (!method.IsStatic && instance == null) throw new ArgumentException("no live " + type.Name);
+        var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+        var result = method.Invoke(method.IsStatic ? null : instance, values);
+        if (result is IEnumerator routine && instance is MonoBehaviour mb) mb.StartCoroutine(routine);
+    }
+
+    static object Convert(string text, Type type)
+    {
+        if (type.IsEnum) return Enum.Parse(type, text, true);
+        return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+}
