@@ -5,7 +5,7 @@ namespace App.UI
     using Cymemex.Library;
     using global::System.Linq;
     using UniRx;
-    using System;
+    using global::System;
     using UniRx.Diagnostics;
     using UnityEngine;
     using UnityEngine.UI;

@@ -13,7 +13,7 @@ namespace App.UI
 	using global::System;
 	using Cymemex.Framework.UI;
 	using UniRx;
-	using System;
+	using global::System;
 
 
 	/// <summary>

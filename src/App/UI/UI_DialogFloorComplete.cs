@@ -9,7 +9,7 @@ namespace App.UI {
 	using LSLibrary.AttributeLoader;
 	using static AppMain;
 	using UniRx;
-	using System;
+	using global::System;
 	using App.Entity;
 	using App.UI;
 

@@ -1,6 +1,6 @@
 namespace App.UI
 {
-    using System;
+    using global::System;
     using UnityEngine;
     using LSLibrary.AttributeLoader;
     using UnityEngine.UI;

@@ -5,7 +5,7 @@ namespace App.UI
 	using ObdeNex.AttributeLoader;
 	using UnityEngine.UI;
 	using UniRx;
-	using System;
+	using global::System;
 	using App.System;
 	using App.Entity;
 
