@@ -22,7 +22,7 @@ public class GameServerTests
     static List<T> Load<T>(string text) where T : EntityBase, new() =>
         ((IList)MiniJSON.Json.Deserialize(text)).Cast<IList>().Select(row => { var e = new T(); e.initWithList(row); return e; }).ToList();
 
-    static string Bundled(string table) => File.ReadAllText(Path.Combine(JsonDir(), table + ".json"));
+    static string Bundled(string table) => System.IO.File.ReadAllText(Path.Combine(JsonDir(), table + ".json"));
 
     [Fact]
     public void BundledMasterTablesLoadThroughTheirEntities()

@@ -34,7 +34,7 @@ public sealed partial class GameServer
         foreach (var file in Directory.GetFiles(JsonDirectory, "*.json"))
         {
             var name = Path.GetFileNameWithoutExtension(file);
-            var text = File.ReadAllText(file, Encoding.UTF8);
+            var text = System.IO.File.ReadAllText(file, Encoding.UTF8);
             masterText[name] = text;
             if (Parse(text) is List<object> rows)
                 masterRows[name] = rows.OfType<List<object>>().Select(r => new Row(r)).ToList();

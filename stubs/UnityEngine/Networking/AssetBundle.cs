@@ -1,7 +1,8 @@
 // Stand-in for the engine's asset bundles. A bundle is the JSON text that the game-server stand-in
 // sends: the manifest bundle is {"AssetBundleManifest": {"bundle name": "hash", ...}}; any other
 // bundle may list its assets, {"assets": ["name", ...]}, or be blank (any other body), in which
-// case it holds a blank asset (see Blank.Asset) under every name asked for.
+// case it holds a blank asset (see Blank.Asset) under every name asked for; a blank manifest
+// taken from a blank bundle lists every bundle name asked for (with a hash made from the name).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -41,7 +42,7 @@ namespace UnityEngine
         public string[] GetAllAssetNames()
         {
             if (manifest != null) return new[] { "assetbundlemanifest" };
-            return assets?.ToArray() ?? new string[0];
+            return assets?.ToArray() ?? new[] { name };
         }
 
         public Object LoadAsset(string name, Type type)
@@ -82,9 +83,14 @@ namespace UnityEngine
     public class AssetBundleManifest : Object
     {
         readonly Dictionary<string, Hash128> hashes;
+        AssetBundleManifest() { }
         internal AssetBundleManifest(Dictionary<string, Hash128> hashes) { this.hashes = hashes; name = "AssetBundleManifest"; }
-        public Hash128 GetAssetBundleHash(string assetBundleName) { return hashes.TryGetValue(assetBundleName, out var h) ? h : default(Hash128); }
-        public string[] GetAllAssetBundles() { return hashes.Keys.ToArray(); }
+        public Hash128 GetAssetBundleHash(string assetBundleName)
+        {
+            if (hashes == null) return Hash128.Parse(assetBundleName);
+            return hashes.TryGetValue(assetBundleName, out var h) ? h : default(Hash128);
+        }
+        public string[] GetAllAssetBundles() { return hashes?.Keys.ToArray() ?? new string[0]; }
         public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
     }
 

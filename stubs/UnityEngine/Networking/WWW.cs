@@ -104,6 +104,8 @@ namespace UnityEngine
         {
             get { return bundle ?? (bundle = isDone && error == null ? AssetBundle.FromBytes(body, url) : null); }
         }
+        /// <summary>A new blank texture, sized from the answer when it is PNG data.</summary>
+        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(body); return t; } }
         public override bool keepWaiting { get { return !isDone; } }
         public void Dispose() { pending.Remove(this); }
 
