@@ -138,3 +138,9 @@ namespace UnityEngine
         public static bool CleanCache() { return true; }
     }
 }
+
+namespace UnityEngine.Networking
+{
+    // The engine's newer web request API lives here; src/ only imports the namespace and calls none of it.
+    static class Namespace { }
+}
