@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -6,6 +7,34 @@ using Xunit;
 [Collection("Engine")]
 public class EngineTests
 {
+    [Fact]
+    public void MessageWindowTypesOnTimeSkipsOnTapAndWaitsForASecondTap()
+    {
+        EngineLoop.Reset();
+        var prefab = (GameObject)Resources.Load("Prefabs/UI_MessageWindow");
+        var window = Object.Instantiate(prefab).GetComponent<UI_MessageWindow>();
+        var text = window.MessageText.GetComponent<UnityEngine.UI.Text>();
+        window.MessageText.speed = 0.5f;
+        var finished = false;
+        IEnumerator Show() { yield return window.StartCoroutine(window.MessageProc("Hello")); finished = true; }
+        window.StartCoroutine(Show());
+
+        for (var i = 0; i < 12; i++) EngineLoop.Step(0.1f);
+        Assert.InRange(text.text.Length, 1, 3);
+        Assert.False(window.MessageCursor.gameObject.activeSelf);
+
+        window.OnPointerClick(null);
+        for (var i = 0; i < 6; i++) EngineLoop.Step(0.1f);
+        Assert.Equal("Hello", text.text);
+        Assert.True(window.MessageCursor.gameObject.activeSelf);
+        Assert.Equal(0.5f, window.MessageText.speed);
+        Assert.False(finished);
+
+        window.OnPointerClick(null);
+        EngineLoop.Step(0.1f);
+        Assert.True(finished);
+    }
+
     [Fact]
     public void DontDestroyOnLoadObjectOutlivesASceneChange()
     {

@@ -13,6 +13,7 @@ namespace UnityEngine
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object waitingOn;
         float resumeAt;
+        List<Coroutine> waiters;
         internal IEnumerator Root { get; }
         internal string MethodName { get; }
         internal bool Done { get; private set; }
@@ -63,11 +64,14 @@ namespace UnityEngine
                 var y = top.Current;
                 if (y is IEnumerator nested) { stack.Push(nested); continue; }
                 waitingOn = y;
+                if (y is Coroutine co && !co.Done) (co.waiters ?? (co.waiters = new List<Coroutine>())).Add(this);
                 if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
                 if (y is WaitForSecondsRealtime r) resumeAt = Time.realtimeSinceStartup + r.waitTime;
                 return;
             }
             Stop();
+            // As in the engine, a routine that waits on this one goes on in the same frame.
+            if (waiters != null) foreach (var parent in waiters) parent.Step();
         }
 
         internal bool WaitsForEndOfFrame { get { return waitingOn is WaitForEndOfFrame; } }

@@ -83,7 +83,7 @@ namespace UnityEngine
                      && t != typeof(ScriptableObject) && t != typeof(ValueType); t = t.BaseType) chain.Insert(0, t);
                 var fields = chain.SelectMany(t => t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)))
-                                && !f.Name.Contains("<") && FieldTypeOk(f.FieldType))
+                                && FieldTypeOk(f.FieldType))
                     .ToArray();
                 return fieldCache[type] = fields;
             }
