@@ -71,6 +71,7 @@ namespace UnityEngine
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (r != null && GetComponent(r) == null) AddComponent(r);
             var c = (Component)Activator.CreateInstance(type, true);
+            if (type.Assembly != typeof(GameObject).Assembly) Blank.InitPlain(c);
             Attach(c);
             EngineLoop.Added(c);
             return c;

@@ -112,37 +112,50 @@ namespace UnityEngine
 
         /// <summary>Fills each null serialized reference of an engine-object type, as a scene or prefab would have:
         /// a component gets a new child GameObject carrying it (a field named "...Prefab" gets a prefab), a
-        /// GameObject a new child, an asset a blank one; null lists, arrays, strings and plain serializable
-        /// objects get empty ones. The created components are filled to depth - 1.</summary>
+        /// GameObject a new child, an asset a blank one. The created components are filled to depth - 1.</summary>
         public static void Fill(Component owner, int depth)
         {
             if (depth <= 0 || owner == null) return;
             foreach (var f in Cloner.SerializedFields(owner.GetType()))
             {
                 var type = f.FieldType;
-                if (f.GetValue(owner) != null || !JsonUtility.FieldTypeOk(type)) continue;
-                object value = null;
-                if (type == typeof(string)) value = "";
-                else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
-                else if (type.IsGenericType) value = Activator.CreateInstance(type);
-                else if (!typeof(Object).IsAssignableFrom(type)) value = type.IsValueType ? null : JsonUtility.New(type);
-                else if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
-                         && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Transform)))
+                if (f.GetValue(owner) != null || !typeof(Object).IsAssignableFrom(type) || type.IsAbstract) continue;
+                Object value;
+                if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
+                    && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && type != typeof(Transform)))
                     value = Asset(type, f.Name);
                 else if (type == typeof(GameObject)) value = Child(owner, f.Name).gameObject;
-                else if (typeof(Transform).IsAssignableFrom(type))
-                {
-                    value = Child(owner, f.Name, type == typeof(RectTransform));
-                }
+                else if (typeof(Transform).IsAssignableFrom(type)) value = Child(owner, f.Name, type == typeof(RectTransform));
                 else if (typeof(Component).IsAssignableFrom(type))
                 {
-                    if (type.IsAbstract) continue;
                     var c = Child(owner, f.Name).gameObject.AddComponent(type);
-                    value = c;
                     Fill(c, depth - 1);
+                    value = c;
                 }
                 else value = Asset(type, f.Name);
                 if (value != null) f.SetValue(owner, value);
+            }
+        }
+
+        /// <summary>What the engine's serializer does to a new script: null serialized strings, lists, arrays
+        /// and plain serializable objects become empty ones (references to engine objects stay null).</summary>
+        internal static void InitPlain(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            var fields = target is Component ? Cloner.SerializedFields(target.GetType()).Where(f => JsonUtility.FieldTypeOk(f.FieldType)) : JsonUtility.Fields(target.GetType());
+            foreach (var f in fields)
+            {
+                var type = f.FieldType;
+                if (type.IsValueType || typeof(Object).IsAssignableFrom(type)) continue;
+                var value = f.GetValue(target);
+                if (value == null)
+                {
+                    if (type == typeof(string)) value = "";
+                    else if (type.IsArray) value = Array.CreateInstance(type.GetElementType(), 0);
+                    else value = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(type) : JsonUtility.New(type);
+                    f.SetValue(target, value);
+                }
+                if (!(value is string) && !(value is System.Collections.IList)) InitPlain(value, depth + 1);
             }
         }
 
@@ -159,16 +172,20 @@ namespace UnityEngine
     public static class ProjectTypes
     {
         static readonly Dictionary<string, Type> found = new Dictionary<string, Type>();
+        static Type[] all;
 
         public static Type Find(string name)
         {
             if (found.TryGetValue(name, out var t)) return t;
-            try { System.Reflection.Assembly.Load("Assembly-CSharp"); } catch (Exception) { }
-            var all = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+            if (all == null)
             {
-                try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
-            });
-            t = all.Where(x => x.FullName == name || x.Name == name && !x.IsNested && !x.IsGenericTypeDefinition)
+                try { System.Reflection.Assembly.Load("Assembly-CSharp"); } catch (Exception) { }
+                all = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+                {
+                    try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
+                }).Where(x => !x.IsNested && !x.IsGenericTypeDefinition).ToArray();
+            }
+            t = all.Where(x => x.FullName == name || x.Name == name)
                    .OrderBy(x => x.FullName == name ? 0 : x.Assembly.GetName().Name == "Assembly-CSharp" ? 1 : 2).FirstOrDefault();
             return found[name] = t;
         }
