@@ -1,5 +1,6 @@
 // Stand-in for the engine's PlayerPrefs: typed key/value pairs kept in a file in
-// Application.persistentDataPath (written on Save), reread when that folder changes.
+// Application.persistentDataPath (written on Save and when the program ends), reread when that folder changes.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -25,6 +26,7 @@ namespace UnityEngine
             {
                 var path = FilePath;
                 if (store != null && loadedFrom == path) return store;
+                if (loadedFrom == null) AppDomain.CurrentDomain.ProcessExit += (o, e) => { try { if (store != null) Save(); } catch (IOException) { } };
                 loadedFrom = path;
                 store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path)) : new Store();
                 return store;

@@ -45,6 +45,8 @@ namespace UnityEngine.SceneManagement
             active = new Scene { name = sceneName };
             Time.LevelLoaded();
             Builder(sceneName);
+            foreach (var c in GameObject.all.ToArray().SelectMany(g => g.components.ToArray()))
+                if (c is Behaviour b && b.isActiveAndEnabled) EngineLoop.Send(b, "OnLevelWasLoaded", active.buildIndex);
             sceneLoaded?.Invoke(active, mode);
         }
     }
