@@ -104,6 +104,8 @@ namespace UnityEngine
         {
             get { return bundle ?? (bundle = isDone && error == null ? AssetBundle.FromBytes(body, url) : null); }
         }
+        /// <summary>A new blank texture, sized from the answer when it is PNG data.</summary>
+        public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(body); return t; } }
         public override bool keepWaiting { get { return !isDone; } }
         public void Dispose() { pending.Remove(this); }
 
@@ -135,4 +137,10 @@ namespace UnityEngine
         public static bool ready { get { return true; } }
         public static bool CleanCache() { return true; }
     }
+}
+
+namespace UnityEngine.Networking
+{
+    // The engine's newer web request API lives here; src/ only imports the namespace and calls none of it.
+    static class Namespace { }
 }
