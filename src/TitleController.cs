@@ -1,8 +1,6 @@
 using DG.Tweening;
-using Cymemex.CBox.Master;
 using Cymemex.CBox.Serialize;
 using Cymemex.Framework;
-using Auth;
 using App.Entity;
 using App;
 using UnityEngine;
@@ -10,7 +8,6 @@ using UnityEngine.UI;
 using Cymemex.CBox;
 using App.UI;
 using App.System;
-using Script_SpriteStudio_Root = Library_SpriteStudio.KeyFrame.Script_SpriteStudio_Root;
 
 /// <summary>
 /// Title scene controller: gates start on privacy consent, logs in or registers, then routes to

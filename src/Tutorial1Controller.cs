@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Script_SpriteStudio_Root = Library_SpriteStudio.KeyFrame.Script_SpriteStudio_Root;
 using UnityEngine;
 using UnityEngine.UI;
-using Cymemex.CBox;
+using Cymemex.Framework;
 using Cymemex.CBox.Serialize;
 using App;
 using App.Entity;

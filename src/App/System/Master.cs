@@ -6,6 +6,7 @@ using Cymemex.Framework;
 using Cymemex.Utility;
 using System.Linq.Expressions;
 using App.Entity;
+using EventInfo = App.Entity.EventInfo;
 
 namespace App.System
 {

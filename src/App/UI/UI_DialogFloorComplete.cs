@@ -7,8 +7,9 @@ namespace App.UI {
 	using Cymemex.Framework;
 	using Cymemex.Framework.UI;
 	using LSLibrary.AttributeLoader;
-	using AppMain;
+	using static AppMain;
 	using UniRx;
+	using global::System;
 	using App.Entity;
 	using App.UI;
 

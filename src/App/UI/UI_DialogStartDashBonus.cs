@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Cymemex.Library;
 using LSLibrary.AttributeLoader;
-using LSLibrary.TextKit;
 using Cymemex.Framework;
 using App.Entity;
-using App.Define;
 
 namespace App.UI
 {
