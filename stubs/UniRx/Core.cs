@@ -53,7 +53,7 @@ namespace UniRx
 
     public interface ISubject<T> : IObserver<T>, IObservable<T> { }
 
-    public class Subject<T> : ISubject<T>
+    public class Subject<T> : ISubject<T>, IDisposable
     {
         protected readonly List<IObserver<T>> observers = new List<IObserver<T>>();
         protected Exception error;
@@ -86,6 +86,8 @@ namespace UniRx
             observers.Add(observer);
             return Disposable.Create(() => observers.Remove(observer));
         }
+        /// <summary>Drops every observer; later values go nowhere.</summary>
+        public void Dispose() { stopped = true; observers.Clear(); }
         protected void Terminate(IObserver<T> observer) { if (error != null) observer.OnError(error); else observer.OnCompleted(); }
     }
 
