@@ -99,8 +99,7 @@ namespace LSLibrary.AttributeLoader
         public ResourcesObjectAttribute(string path) { this.path = path; must = true; }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
-            Object found = null;
-            AttributeLoader.LoadResource(path, ref found);
+            var found = Resources.Load(path, type);
             if (found != null) yield return found;
         }
     }
@@ -111,7 +110,7 @@ namespace LSLibrary.AttributeLoader
         protected virtual void Awake() { AttributeLoader.Load(this); }
     }
 
-    public static partial class AttributeLoader
+    public static class AttributeLoader
     {
         /// <summary>Fills every marked field of target; includeInactive also takes inactive children in searches by type.</summary>
         public static void Load(MonoBehaviour target, bool includeInactive = false)
@@ -130,9 +129,6 @@ namespace LSLibrary.AttributeLoader
                     f.SetValue(target, value);
                 }
         }
-
-        static partial void LoadResourcePart(string path, ref Object found);
-        internal static void LoadResource(string path, ref Object found) { LoadResourcePart(path, ref found); }
 
         static Type ElementType(Type t)
         {
