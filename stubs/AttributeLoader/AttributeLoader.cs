@@ -112,8 +112,8 @@ namespace LSLibrary.AttributeLoader
 
     public static class AttributeLoader
     {
-        /// <summary>Fills every marked field of target; includeInactive also takes inactive children in searches by type.</summary>
-        public static void Load(MonoBehaviour target, bool includeInactive = false)
+        /// <summary>Fills every marked field of target; includeInactive false leaves inactive children out of searches by type (paths always find them).</summary>
+        public static void Load(MonoBehaviour target, bool includeInactive = true)
         {
             for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

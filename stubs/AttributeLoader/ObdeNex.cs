@@ -28,6 +28,6 @@ namespace ObdeNex.AttributeLoader
 
     public static class AttributeLoader
     {
-        public static void Load(MonoBehaviour target, bool includeInactive = false) { LSLibrary.AttributeLoader.AttributeLoader.Load(target, includeInactive); }
+        public static void Load(MonoBehaviour target, bool includeInactive = true) { LSLibrary.AttributeLoader.AttributeLoader.Load(target, includeInactive); }
     }
 }
