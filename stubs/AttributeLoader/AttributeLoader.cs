@@ -99,8 +99,7 @@ namespace LSLibrary.AttributeLoader
         public ResourcesObjectAttribute(string path) { this.path = path; must = true; }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
-            Object found = null;
-            AttributeLoader.LoadResource(path, ref found);
+            var found = Resources.Load(path, type);
             if (found != null) yield return found;
         }
     }
@@ -111,10 +110,10 @@ namespace LSLibrary.AttributeLoader
         protected virtual void Awake() { AttributeLoader.Load(this); }
     }
 
-    public static partial class AttributeLoader
+    public static class AttributeLoader
     {
-        /// <summary>Fills every marked field of target; includeInactive also takes inactive children in searches by type.</summary>
-        public static void Load(MonoBehaviour target, bool includeInactive = false)
+        /// <summary>Fills every marked field of target; includeInactive false leaves inactive children out of searches by type (paths always find them).</summary>
+        public static void Load(MonoBehaviour target, bool includeInactive = true)
         {
             for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -130,9 +129,6 @@ namespace LSLibrary.AttributeLoader
                     f.SetValue(target, value);
                 }
         }
-
-        static partial void LoadResourcePart(string path, ref Object found);
-        internal static void LoadResource(string path, ref Object found) { LoadResourcePart(path, ref found); }
 
         static Type ElementType(Type t)
         {
