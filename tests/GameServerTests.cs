@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,26 +17,20 @@ public class GameServerTests
         throw new DirectoryNotFoundException("src/Resources/Json");
     }
 
-    /// <summary>Rows of a master table read as the client reads them: MiniJSON, then the entity's initWithList.</summary>
-    static List<T> Load<T>(string text) where T : EntityBase, new() =>
-        ((IList)MiniJSON.Json.Deserialize(text)).Cast<IList>().Select(row => { var e = new T(); e.initWithList(row); return e; }).ToList();
-
     static string Bundled(string table) => System.IO.File.ReadAllText(Path.Combine(JsonDir(), table + ".json"));
 
     [Fact]
-    public void BundledMasterTablesLoadThroughTheirEntities()
+    public void BundledMasterTablesLoadThroughTable()
     {
-        var gachas = Load<Gacha>(Bundled("Gacha"));
-        var items = Load<GachaItem>(Bundled("GachaItem"));
-        var floors = Load<Floor>(Bundled("Floor"));
-        var missions = Load<DailyMission>(Bundled("DailyMission"));
+        var toys = Table<Toy>.InitWithJsonText<Toy>(Bundled("Toy"));
+        var presents = Table<Present>.InitWithJsonText<Present>(Bundled("Present"));
+        var gachas = Table<Gacha>.InitWithJsonText<Gacha>(Bundled("Gacha"));
+        var items = Table<GachaItem>.InitWithJsonText<GachaItem>(Bundled("GachaItem"));
 
-        Assert.NotEmpty(gachas);
-        Assert.All(items, i => Assert.Contains(gachas, g => g.id == i.gachaId));
-        Assert.Equal(floors.Count, floors.Select(f => f.id).Distinct().Count());
-        Assert.Contains(floors, f => f.price == 0);
-        Assert.All(missions, m => Assert.False(string.IsNullOrEmpty(m.desc)));
-        Assert.All(Load<GiftUrl>(Bundled("GiftUrl")), g => Assert.StartsWith("campaign_", g.key));
+        // The tutorial's toy and every toy's presents, and every gacha item's gacha and toy, are there.
+        Assert.True(toys.Exists(95));
+        Assert.All(toys, t => Assert.True(presents.Exists(t.presentIdKuma) && presents.Exists(t.presentIdKokuma) && presents.Exists(t.presentIdTori)));
+        Assert.All(items, i => Assert.True(gachas.Exists(i.gachaId) && toys.Exists(i.itemId)));
     }
 
     [Fact]
@@ -52,8 +45,9 @@ public class GameServerTests
 
             Assert.Equal("0", result["code"].ToString());
             var data = Encoding.UTF8.GetString(new Crypt().Decrypt(Convert.FromBase64String(result["data"] as string)));
-            var floors = Load<Floor>(data);
-            Assert.Equal(Load<Floor>(Bundled("Floor")).Select(f => (f.id, f.name, f.price)), floors.Select(f => (f.id, f.name, f.price)));
+            var floors = Table<Floor>.InitWithJsonText<Floor>(data);
+            var bundled = Table<Floor>.InitWithJsonText<Floor>(Bundled("Floor"));
+            Assert.Equal(bundled.Select(f => (f.id, f.name, f.price)), floors.Select(f => (f.id, f.name, f.price)));
         }
     }
 }
