@@ -5,6 +5,7 @@ namespace App.UI
 	using ObdeNex.AttributeLoader;
 	using UnityEngine.UI;
 	using UniRx;
+	using global::System;
 	using App.System;
 	using App.Entity;
 
