@@ -70,7 +70,10 @@ namespace Cymemex.Framework
                 new CryptoStream(decrypt_stream, decryptor, CryptoStreamMode.Read);
 
             //複合化
-            decrypt_crypt_stream.Read(decryptedData, 0, decryptedData.Length);
+            // One Read may return only part of the data; read to the end and keep what was read.
+            int total = 0, read;
+            while ((read = decrypt_crypt_stream.Read(decryptedData, total, decryptedData.Length - total)) > 0) total += read;
+            System.Array.Resize(ref decryptedData, total);
 
             return decryptedData;
         }
