@@ -6,6 +6,7 @@ using App.System;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
+using ListExtension;
 
 using Debug = UnityEngine.Debug;
 

@@ -4,6 +4,8 @@ using UnityEngine.UI;
 using UniRx;
 using App.UI;
 using Cymemex.Framework;
+using com.miveno.puzzlekids.PuzzleScene;
+using SuperStack;
 
 public static class WWWErrorExceptionExtensions {
 

@@ -59,7 +59,7 @@ namespace App.System
         /// <summary>
         /// Holds the state of another user's room while isVisiting is set.
         /// </summary>
-        [Serializable]
+        [SerializeField]
         public class VisitingUserData
         {
             [SerializeField] public int                 code;
@@ -91,7 +91,7 @@ namespace App.System
             [SerializeField] public string nickname;
         }
 
-        [Serializable]
+        [SerializeField]
         public class FollowData
         {
            [SerializeField] public int code;
