@@ -60,7 +60,7 @@ namespace Cymemex.Framework
         {
             if (!CanChangeScene)
             {
-                Debug.LogWarning("Core.ChangeScene " + sceneName + " ignored: " + "a scene change is running");
+                Debug.LogWarning("Core.ChangeScene " + sceneName + " ignored: a scene change is running");
                 return;
             }
             changing = StartCoroutine(Change(sceneName, true));
@@ -73,7 +73,6 @@ namespace Cymemex.Framework
         public void ResetScene(string sceneName, bool immediate)
         {
             if (changing != null) StopCoroutine(changing);
-            changing = null;
             changing = StartCoroutine(Change(sceneName, !immediate));
         }
 
