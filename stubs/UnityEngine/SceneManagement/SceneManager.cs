@@ -1,6 +1,7 @@
 // Stand-in for the engine's SceneManagement: scenes are not written; loading a scene destroys
 // what is not kept with DontDestroyOnLoad and builds the scene's root from its controller.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.SceneManagement
@@ -37,17 +38,36 @@ namespace UnityEngine.SceneManagement
         /// <summary>Builds a scene's objects (SceneBuilder.Build unless replaced).</summary>
         public static Action<string> Builder = SceneBuilder.Build;
 
+        /// <summary>The root objects of the scenes loaded additively, by scene name.</summary>
+        static readonly Dictionary<string, List<GameObject>> additive = new Dictionary<string, List<GameObject>>();
+
         static void Load(string sceneName, LoadSceneMode mode)
         {
+            var scene = new Scene { name = sceneName };
             if (mode == LoadSceneMode.Single)
+            {
                 foreach (var go in GameObject.all.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
                     EngineLoop.DestroyNow(go);
-            active = new Scene { name = sceneName };
-            Time.LevelLoaded();
+                additive.Clear();
+                active = scene;
+                Time.LevelLoaded();
+            }
+            var before = new HashSet<GameObject>(GameObject.all);
             Builder(sceneName);
+            if (mode == LoadSceneMode.Additive)
+                additive[sceneName] = GameObject.all.Where(g => g.transform.parent == null && !before.Contains(g)).ToList();
             foreach (var c in GameObject.all.ToArray().SelectMany(g => g.components.ToArray()))
-                if (c is Behaviour b && b.isActiveAndEnabled) EngineLoop.Send(b, "OnLevelWasLoaded", active.buildIndex);
-            sceneLoaded?.Invoke(active, mode);
+                if (c is Behaviour b && b.isActiveAndEnabled) EngineLoop.Send(b, "OnLevelWasLoaded", scene.buildIndex);
+            sceneLoaded?.Invoke(scene, mode);
+        }
+
+        /// <summary>Destroys the root objects of a scene loaded additively (those not kept with DontDestroyOnLoad).</summary>
+        public static bool UnloadScene(string sceneName)
+        {
+            if (!additive.TryGetValue(sceneName, out var roots)) return false;
+            additive.Remove(sceneName);
+            foreach (var go in roots) if (go != null && !go.dontDestroyOnLoad) EngineLoop.DestroyNow(go);
+            return true;
         }
     }
 }
