@@ -29,7 +29,6 @@ namespace UnityEngine
         }
 
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static string identifier { get; set; } = "com.example.game";
         public static string version { get; set; } = "1.0";

@@ -5,9 +5,8 @@ namespace UnityEngine
     {
         public TextAsset() { }
         public TextAsset(string text) { this.text = text; }
-        internal byte[] data;
         public string text { get; internal set; } = "";
-        public byte[] bytes { get { return data ?? System.Text.Encoding.UTF8.GetBytes(text); } }
+        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
         public override string ToString() { return text; }
     }
 

@@ -286,16 +286,14 @@ namespace UnityEngine
 
 namespace UnityEngine
 {
-    /// <summary>Stand-in for the engine's Random: a seedable generator (InitState) with Range and value.</summary>
+    /// <summary>Stand-in for the engine's Random.</summary>
     public static class Random
     {
-        static System.Random rng = new System.Random();
-        public static void InitState(int seed) { rng = new System.Random(seed); }
+        static readonly System.Random rng = new System.Random();
         /// <summary>An int from min (inclusive) to max (exclusive); min when max is not above it.</summary>
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
         /// <summary>A float from min to max, both inclusive.</summary>
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-        public static float value { get { return (float)rng.NextDouble(); } }
     }
 
     /// <summary>Stand-in for the engine's SystemInfo: the device the player plays (settable).</summary>
@@ -303,6 +301,5 @@ namespace UnityEngine
     {
         public static string deviceModel { get; set; } = "Stand-in Device";
         public static string operatingSystem { get; set; } = "Android OS 10 / API-29";
-        public static string deviceUniqueIdentifier { get; set; } = System.Guid.NewGuid().ToString("N");
     }
 }

@@ -40,26 +40,12 @@ namespace UnityEngine
             var file = textExtensions.Select(e => Path.Combine(Root, path + e)).FirstOrDefault(File.Exists);
             Object asset;
             if (file != null && systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
-            {
-                var data = File.ReadAllBytes(file);
-                asset = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path), data = file.EndsWith(".bytes") ? data : null };
-            }
+                asset = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
             else if (file != null || systemTypeInstance == typeof(TextAsset)) return null;
             else asset = Blank.Asset(systemTypeInstance == typeof(Object) ? typeof(GameObject) : systemTypeInstance, Path.GetFileName(path));
             if (asset != null) loaded[key] = asset;
             return asset;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            var dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir).Where(f => textExtensions.Contains(Path.GetExtension(f)))
-                .Select(f => Load(Path.Combine(path, Path.GetFileNameWithoutExtension(f)), typeof(T))).OfType<T>().ToArray();
-        }
-
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 
     /// <summary>

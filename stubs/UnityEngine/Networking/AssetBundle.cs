@@ -45,7 +45,7 @@ namespace UnityEngine
             return assets?.ToArray() ?? new[] { name };
         }
 
-        public Object LoadAsset(string name, Type type)
+        Object LoadAsset(string name, Type type)
         {
             if (destroyed) return null;
             if (manifest != null) return type.IsAssignableFrom(typeof(AssetBundleManifest)) ? manifest : null;
@@ -53,16 +53,14 @@ namespace UnityEngine
             if (loaded.TryGetValue((Key(name), type), out var o) && o) return o;
             return loaded[(Key(name), type)] = Blank.Asset(type, Path.GetFileNameWithoutExtension(name));
         }
-        public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
         public T[] LoadAssetWithSubAssets<T>(string name) where T : Object
         {
-            var a = LoadAsset<T>(name);
+            var a = LoadAsset(name, typeof(T)) as T;
             return a == null ? new T[0] : new[] { a };
         }
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return LoadAssetAsync(name, typeof(T)); }
-        public AssetBundleRequest LoadAssetAsync(string name, Type type)
+        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
         {
-            var r = new AssetBundleRequest { asset = LoadAsset(name, type) };
+            var r = new AssetBundleRequest { asset = LoadAsset(name, typeof(T)) };
             r.Complete();
             return r;
         }
@@ -77,7 +75,6 @@ namespace UnityEngine
     public class AssetBundleRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
-        public Object[] allAssets { get { return asset == null ? new Object[0] : new[] { asset }; } }
     }
 
     public class AssetBundleManifest : Object
@@ -91,7 +88,6 @@ namespace UnityEngine
             return hashes.TryGetValue(assetBundleName, out var h) ? h : default(Hash128);
         }
         public string[] GetAllAssetBundles() { return hashes?.Keys.ToArray() ?? new string[0]; }
-        public string[] GetAllDependencies(string assetBundleName) { return new string[0]; }
     }
 
     public struct Hash128 : IEquatable<Hash128>

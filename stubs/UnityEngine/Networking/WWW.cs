@@ -28,8 +28,6 @@ namespace UnityEngine
         AssetBundle bundle;
 
         public WWW(string url) : this(url, (byte[])null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form?.data, form?.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -92,13 +90,11 @@ namespace UnityEngine
         public string url { get; }
         public bool isDone { get; private set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public float uploadProgress { get { return isDone ? 1f : 0f; } }
         /// <summary>Null on success; a message on failure or a non-2xx answer.</summary>
         public string error { get; private set; }
         /// <summary>The answer's body as text; null when no answer came.</summary>
         public string text { get { return body == null ? null : Encoding.UTF8.GetString(body); } }
         public byte[] bytes { get { return body; } }
-        public int bytesDownloaded { get { return body?.Length ?? 0; } }
         public Dictionary<string, string> responseHeaders { get; private set; } = new Dictionary<string, string>();
         public AssetBundle assetBundle
         {
@@ -110,8 +106,6 @@ namespace UnityEngine
         public void Dispose() { pending.Remove(this); }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-        public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
-        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
         public static WWW LoadFromCacheOrDownload(string url, Hash128 hash) { return new WWW(url); }
     }
 
