@@ -130,7 +130,7 @@ namespace UnityEngine
 
     public sealed partial class GameObject
     {
-        internal void SetActiveQuiet(bool value) { active = value; }
+        internal void SetActiveQuiet(bool value) { isActive = value; }
     }
 
     public partial class Behaviour

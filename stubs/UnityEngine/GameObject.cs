@@ -13,7 +13,7 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         /// <summary>A prefab asset: kept out of the scene, gets no messages, found by no Find.</summary>
         internal bool asset;
-        bool active = true;
+        bool isActive = true;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -31,10 +31,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool activeSelf { get { return active; } }
+        public bool activeSelf { get { return isActive; } }
+        [Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
         public bool activeInHierarchy
         {
-            get { return active && !destroyed && !asset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return isActive && !destroyed && !asset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
         public bool isStatic { get; set; }
         public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
@@ -43,9 +44,9 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (active == value) return;
+            if (isActive == value) return;
             var before = AllBehaviours().Where(b => b.isActiveAndEnabled).ToList();
-            active = value;
+            isActive = value;
             if (value) EngineLoop.Activate(this);
             else foreach (var b in before) EngineLoop.Disable(b);
         }

@@ -35,11 +35,13 @@ namespace UnityEngine
     public partial class Collider : Component
     {
         [field: SerializeField] public bool isTrigger { get; set; }
+        [field: SerializeField] public bool enabled { get; set; } = true;
     }
 
     public partial class CapsuleCollider : Collider
     {
         [field: SerializeField] public float radius { get; set; } = 0.5f;
+        [field: SerializeField] public Vector3 center { get; set; }
     }
 
     public partial class Rigidbody : Component
@@ -55,6 +57,7 @@ namespace UnityEngine
     public abstract partial class Collider2D : Behaviour
     {
         [field: SerializeField] public bool isTrigger { get; set; }
+        [field: SerializeField] public bool enabled { get; set; } = true;
         [field: SerializeField] public Vector2 offset { get; set; }
         /// <summary>The collider's shape in its own (local) space.</summary>
         internal abstract IEnumerable<Vector2> LocalPoints();

@@ -1,6 +1,7 @@
 // Stand-in for the engine's SceneManagement: scenes are not written; loading a scene destroys
 // what is not kept with DontDestroyOnLoad and builds the scene's root from its controller.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.SceneManagement
@@ -42,12 +43,24 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
                 foreach (var go in GameObject.all.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
                     EngineLoop.DestroyNow(go);
-            active = new Scene { name = sceneName };
-            Time.LevelLoaded();
+            var scene = new Scene { name = sceneName };
+            if (mode == LoadSceneMode.Single) { active = scene; Time.LevelLoaded(); }
+            var before = new HashSet<GameObject>(GameObject.all);
             Builder(sceneName);
+            roots[sceneName] = GameObject.all.Where(g => !before.Contains(g) && g.transform.parent == null).ToList();
             foreach (var c in GameObject.all.ToArray().SelectMany(g => g.components.ToArray()))
                 if (c is Behaviour b && b.isActiveAndEnabled) EngineLoop.Send(b, "OnLevelWasLoaded", active.buildIndex);
-            sceneLoaded?.Invoke(active, mode);
+            sceneLoaded?.Invoke(scene, mode);
+        }
+
+        static readonly Dictionary<string, List<GameObject>> roots = new Dictionary<string, List<GameObject>>();
+
+        /// <summary>Destroys the root objects that loading the scene built.</summary>
+        public static bool UnloadScene(string sceneName)
+        {
+            if (!roots.TryGetValue(sceneName, out var list)) return false;
+            foreach (var go in list) if (go != null) EngineLoop.DestroyNow(go);
+            return roots.Remove(sceneName);
         }
     }
 }
