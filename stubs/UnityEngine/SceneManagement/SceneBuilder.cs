@@ -11,6 +11,8 @@ namespace UnityEngine.SceneManagement
         public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
         {
             ["Boot"] = new[] { "DataStore", "BootToSplash" },
+            // The splash plays while Invoke loads the asset bundle manifest and then opens Title.
+            ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
             ["Puzzle"] = new[] { "UI_PuzzleGallary" },
