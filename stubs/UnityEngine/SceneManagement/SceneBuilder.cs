@@ -18,7 +18,7 @@ namespace UnityEngine.SceneManagement
             ["Puzzle"] = new[] { "UI_PuzzleGallary" },
         };
 
-        /// <summary>Scene objects that the code shows to hold a component: scene -> (controller field, component,
+        /// <summary>Scene objects that the code shows to hold a component: scene -> (field of a root component, component,
         /// active at load). SplashController's "core" object holds Core and is switched on in its Start.</summary>
         public static readonly Dictionary<string, (string field, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
@@ -51,8 +51,9 @@ namespace UnityEngine.SceneManagement
         static void AddPart(Component controller, string field, string component, bool active)
         {
             var f = controller.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (f == null) return;
             var type = ProjectTypes.Find(component);
-            if (f == null || type == null) { Debug.LogWarning("Scene part " + field + "/" + component + " not found"); return; }
+            if (type == null) { Debug.LogWarning("Scene part " + field + ": no component " + component); return; }
             var go = new GameObject(field);
             go.SetActive(false);
             var c = go.AddComponent(type);
