@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -57,6 +58,19 @@ namespace UnityEngine
         /// <summary>How deep Fill goes into the components it creates.</summary>
         public static int Depth = 3;
 
+        /// <summary>Base types whose serialized references are prefabs, not scene objects: the project's
+        /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
+        public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
+
+        static bool IsPrefabReference(FieldInfo f)
+        {
+            var type = f.FieldType;
+            if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
+            if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return true;
+            for (var t = type; t != null; t = t.BaseType) if (PrefabBases.Contains(t.Name)) return true;
+            return false;
+        }
+
         /// <summary>A blank asset: for GameObject or a component type, a prefab named after the asset whose root
         /// carries that component (or, for a GameObject, the project's component named like the asset, if any).</summary>
         public static Object Asset(Type type, string name)
@@ -97,7 +111,8 @@ namespace UnityEngine
         }
 
         /// <summary>Fills each null serialized reference of an engine-object type, as a scene or prefab would have:
-        /// a component gets a new child GameObject carrying it (a field named "...Prefab" gets a prefab), a
+        /// a component gets a new child GameObject carrying it (a field named "...Prefab" or of a PrefabBases type
+        /// gets a prefab), a
         /// GameObject a new child, an asset a blank one. The created components are filled to depth - 1.</summary>
         public static void Fill(Component owner, int depth)
         {
@@ -107,9 +122,7 @@ namespace UnityEngine
                 var type = f.FieldType;
                 if (f.GetValue(owner) != null || !typeof(Object).IsAssignableFrom(type) || type.IsAbstract) continue;
                 Object value;
-                if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0
-                    && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && type != typeof(Transform)))
-                    value = Asset(type, f.Name);
+                if (IsPrefabReference(f)) value = Asset(type, f.Name);
                 else if (type == typeof(GameObject)) value = Child(owner, f.Name).gameObject;
                 else if (typeof(Transform).IsAssignableFrom(type)) value = Child(owner, f.Name, type == typeof(RectTransform));
                 else if (typeof(Component).IsAssignableFrom(type))
