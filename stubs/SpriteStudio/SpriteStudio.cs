@@ -130,10 +130,4 @@ namespace Library_SpriteStudio
             }
         }
     }
-
-    namespace KeyFrame
-    {
-        /// <summary>The root under the name that two src/ files import with a using alias.</summary>
-        public class Script_SpriteStudio_Root : global::Script_SpriteStudio_Root { }
-    }
 }
