@@ -3,6 +3,7 @@ using System;
 
 namespace UnityEngine
 {
+    /// <summary>Marks a field serialized; the engine does not restrict where it is written (src/ puts it on classes too).</summary>
     public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     public abstract class PropertyAttribute : Attribute { }
