@@ -19,6 +19,8 @@ namespace LSLibrary.AttributeLoader
     {
         /// <summary>When set, a field left empty is reported as an error.</summary>
         internal bool must;
+        /// <summary>The child path of ChildComponent(s), which a blank owner makes when missing (see Blank).</summary>
+        internal string childPath;
         internal abstract IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex);
     }
 
@@ -26,7 +28,7 @@ namespace LSLibrary.AttributeLoader
     public class ChildComponentAttribute : LoaderAttribute
     {
         readonly string path;
-        public ChildComponentAttribute(string path = null, bool must = true) { this.path = path; this.must = must; }
+        public ChildComponentAttribute(string path = null, bool must = true) { this.path = childPath = path; this.must = must; }
         public ChildComponentAttribute(bool must) : this(null, must) { }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
@@ -40,7 +42,7 @@ namespace LSLibrary.AttributeLoader
         readonly string path;
         readonly bool traverse;
         public ChildComponentsAttribute(bool traverse = false) { this.traverse = traverse; }
-        public ChildComponentsAttribute(string path, bool traverse = false) { this.path = path; this.traverse = traverse; }
+        public ChildComponentsAttribute(string path, bool traverse = false) { this.path = childPath = path; this.traverse = traverse; }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
             return string.IsNullOrEmpty(path) ? AttributeLoader.Below(owner.transform, traverse, includeInactive) : AttributeLoader.Path(owner.transform, path, regex, traverse);
@@ -121,10 +123,15 @@ namespace LSLibrary.AttributeLoader
                     var a = f.GetCustomAttribute<LoaderAttribute>(true);
                     if (a == null) continue;
                     var element = ElementType(f.FieldType);
-                    var found = a.Find(target, element ?? f.FieldType, includeInactive, f.IsDefined(typeof(RegexFindAttribute), true))
-                        .SelectMany(o => Take(o, element ?? f.FieldType));
+                    var regex = f.IsDefined(typeof(RegexFindAttribute), true);
+                    var found = a.Find(target, element ?? f.FieldType, includeInactive, regex).SelectMany(o => Take(o, element ?? f.FieldType));
                     if (element != null) { f.SetValue(target, Collection(f.FieldType, element, found.ToList())); continue; }
                     var value = found.FirstOrDefault();
+                    if (value == null && target.gameObject.blank && !regex && !string.IsNullOrEmpty(a.childPath))
+                    {
+                        var child = target.transform.Find(a.childPath);
+                        value = f.FieldType == typeof(GameObject) ? child.gameObject : (object)child.GetComponent(f.FieldType);
+                    }
                     if (value == null && a.must) Debug.LogError(target.GetType().Name + "." + f.Name + ": no " + f.FieldType.Name + " found for " + a.GetType().Name);
                     f.SetValue(target, value);
                 }

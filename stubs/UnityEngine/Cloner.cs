@@ -75,7 +75,7 @@ namespace UnityEngine
             }
             CopyTransform(st, ct);
             map[st] = ct;
-            copy.tag = source.tag; copy.layer = source.layer;
+            copy.tag = source.tag; copy.layer = source.layer; copy.blank = source.blank;
             foreach (var c in source.components.Skip(1))
             {
                 var cc = (Component)Activator.CreateInstance(c.GetType(), true);

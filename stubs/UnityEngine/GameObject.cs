@@ -13,6 +13,8 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         /// <summary>A prefab asset: kept out of the scene, gets no messages, found by no Find.</summary>
         internal bool asset;
+        /// <summary>Made by Blank or SceneBuilder: stands for an unwritten scene or prefab object (see Blank).</summary>
+        internal bool blank;
         bool self = true;
 
         public GameObject() : this("New Game Object") { }
@@ -81,7 +83,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type)
         {
-            return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+            return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)) ?? Blank.Add(this, type);
         }
         public Component GetComponent(string type)
         {
@@ -92,8 +94,8 @@ namespace UnityEngine
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)(GetComponentsInChildren(typeof(T), includeInactive).FirstOrDefault() ?? (blank ? GetComponent(typeof(T)) : null)); }
+        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault() ?? (blank ? GetComponent(type) : null); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); result.AddRange(GetComponentsInChildren<T>(includeInactive)); }

@@ -52,6 +52,9 @@ namespace UnityEngine
     /// <summary>
     /// Blank objects for what the scenes, prefabs and art held: a blank asset of a type, a prefab
     /// (a GameObject kept out of the scene), and the filling of a component's null serialized references.
+    /// A blank GameObject stands for a prefab or scene object that is not written, so it holds what it is
+    /// asked for: GetComponent adds a missing concrete component, Transform.Find makes missing children,
+    /// and the attribute loader's single child paths are found that way.
     /// </summary>
     public static class Blank
     {
@@ -62,11 +65,10 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
-        static bool IsPrefabReference(FieldInfo f)
+        static bool IsPrefabReference(string name, Type type)
         {
-            var type = f.FieldType;
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
-            if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return true;
+            if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return true;
             for (var t = type; t != null; t = t.BaseType) if (PrefabBases.Contains(t.Name)) return true;
             return false;
         }
@@ -95,7 +97,7 @@ namespace UnityEngine
         /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene.</summary>
         public static GameObject Prefab(string name, Type component)
         {
-            var go = new GameObject(name);
+            var go = new GameObject(name) { blank = true };
             go.SetActiveQuiet(false);
             if (component != null) Fill(go.AddComponent(component), Depth);
             MarkAsset(go);
@@ -120,20 +122,57 @@ namespace UnityEngine
             foreach (var f in Cloner.SerializedFields(owner.GetType()))
             {
                 var type = f.FieldType;
-                if (f.GetValue(owner) != null || !typeof(Object).IsAssignableFrom(type) || type.IsAbstract) continue;
-                Object value;
-                if (IsPrefabReference(f)) value = Asset(type, f.Name);
-                else if (type == typeof(GameObject)) value = Child(owner, f.Name).gameObject;
-                else if (typeof(Transform).IsAssignableFrom(type)) value = Child(owner, f.Name, type == typeof(RectTransform));
-                else if (typeof(Component).IsAssignableFrom(type))
+                var old = f.GetValue(owner);
+                var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+                if (element != null && typeof(Object).IsAssignableFrom(element) && ((System.Collections.IList)old)?.Count is null or 0 && Make(owner, f.Name, element, depth) is Object one)
                 {
-                    var c = Child(owner, f.Name).gameObject.AddComponent(type);
-                    Fill(c, depth - 1);
-                    value = c;
+                    var list = type.IsArray ? Array.CreateInstance(element, 1) : (System.Collections.IList)Activator.CreateInstance(type);
+                    if (type.IsArray) list[0] = one; else list.Add(one);
+                    f.SetValue(owner, list);
                 }
-                else value = Asset(type, f.Name);
-                if (value != null) f.SetValue(owner, value);
+                else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
             }
+        }
+
+        /// <summary>The blank object for a serialized reference of the type, named after the field.</summary>
+        static Object Make(Component owner, string name, Type type, int depth)
+        {
+            if (type.IsAbstract) return null;
+            if (IsPrefabReference(name, type)) return Asset(type, name);
+            if (type == typeof(GameObject)) return Child(owner, name).gameObject;
+            if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name, type == typeof(RectTransform));
+            if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
+            var c = Child(owner, name).gameObject.AddComponent(type);
+            Fill(c, depth - 1);
+            return c;
+        }
+
+        /// <summary>GetComponent on a blank object that lacks a concrete component type: the component, added
+        /// and filled before its Awake, as the prefab would have held it (a plain Transform asked for a
+        /// RectTransform becomes one); otherwise null.</summary>
+        internal static Component Add(GameObject go, Type type)
+        {
+            if (!go.blank || go.destroyed) return null;
+            if (type == typeof(RectTransform))
+            {
+                var old = go.transform; var rt = new RectTransform { gameObject = go, name = go.name };
+                rt.localPosition = old.localPosition; rt.localRotation = old.localRotation; rt.localScale = old.localScale;
+                go.components[0] = rt;
+                var index = old.GetSiblingIndex();
+                rt.SetParentQuiet(old.parent); rt.SetSiblingIndex(index); old.SetParentQuiet(null);
+                foreach (Transform child in old) child.SetParentQuiet(rt);
+                return rt;
+            }
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface
+                || type.ContainsGenericParameters || typeof(Transform).IsAssignableFrom(type)) return null;
+            var before = go.AllBehaviours().ToList();
+            var active = go.activeSelf;
+            go.SetActiveQuiet(false);
+            var c = go.AddComponent(type);
+            Fill(c, Depth);
+            go.SetActiveQuiet(active);
+            foreach (var b in go.AllBehaviours().Except(before).ToList()) EngineLoop.Added(b);
+            return c;
         }
 
         /// <summary>What the engine's serializer does to a new script: null serialized strings, lists, arrays
@@ -158,9 +197,10 @@ namespace UnityEngine
             }
         }
 
-        static Transform Child(Component owner, string name, bool rect = false)
+        internal static Transform Child(Component owner, string name, bool rect = false)
         {
             var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+            go.blank = true;
             go.transform.SetParentQuiet(owner.transform);
             if (owner.gameObject.asset) MarkAsset(go);
             return go.transform;

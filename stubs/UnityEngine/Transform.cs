@@ -90,8 +90,9 @@ namespace UnityEngine
             var t = this;
             foreach (var part in n.Split('/'))
             {
-                t = t.children.FirstOrDefault(c => c.gameObject.name == part);
-                if (t == null) return null;
+                var c = t.children.FirstOrDefault(x => x.gameObject.name == part);
+                if (c == null && !t.gameObject.blank) return null;
+                t = c ?? Blank.Child(t, part, t is RectTransform);
             }
             return t;
         }

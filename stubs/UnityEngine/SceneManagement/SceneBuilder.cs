@@ -38,7 +38,7 @@ namespace UnityEngine.SceneManagement
                     Debug.LogWarning("Scene " + scene + ": no component " + name);
                     continue;
                 }
-                var root = new GameObject(type.Name);
+                var root = new GameObject(type.Name) { blank = true };
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 if (Parts.TryGetValue(scene, out var parts))
@@ -54,7 +54,7 @@ namespace UnityEngine.SceneManagement
             if (f == null) return;
             var type = ProjectTypes.Find(component);
             if (type == null) { Debug.LogWarning("Scene part " + field + ": no component " + component); return; }
-            var go = new GameObject(field);
+            var go = new GameObject(field) { blank = true };
             go.SetActive(false);
             var c = go.AddComponent(type);
             Blank.Fill(c, Blank.Depth);
