@@ -148,8 +148,8 @@ namespace UnityEngine
         }
 
         /// <summary>GetComponent on a blank object that lacks a concrete component type: the component, added
-        /// and filled before its Awake, as the prefab would have held it (a plain Transform asked for a
-        /// RectTransform becomes one); otherwise null.</summary>
+        /// and filled before its Awake and started at once, as the prefab would have held it (a plain
+        /// Transform asked for a RectTransform becomes one); otherwise null.</summary>
         internal static Component Add(GameObject go, Type type)
         {
             if (!go.blank || go.destroyed) return null;
@@ -172,6 +172,7 @@ namespace UnityEngine
             Fill(c, Depth);
             go.SetActiveQuiet(active);
             foreach (var b in go.AllBehaviours().Except(before).ToList()) EngineLoop.Added(b);
+            if (c is Behaviour started) EngineLoop.StartNow(started);
             return c;
         }
 
