@@ -19,11 +19,13 @@ namespace UnityEngine.SceneManagement
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (field of a root component, component,
-        /// active at load). SplashController's "core" object holds Core and is switched on in its Start.</summary>
+        /// active at load); a name that is no field is a root object found by name. SplashController's "core" object
+        /// holds Core and is switched on in its Start; DialogManager.getUICamera finds the dialogs' camera as "UICamera".</summary>
         public static readonly Dictionary<string, (string field, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false) },
+                ["Title"] = new[] { ("UICamera", "UnityEngine.Camera", true) },
             };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it.</summary>
@@ -51,14 +53,13 @@ namespace UnityEngine.SceneManagement
         static void AddPart(Component controller, string field, string component, bool active)
         {
             var f = controller.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            if (f == null) return;
             var type = ProjectTypes.Find(component);
             if (type == null) { Debug.LogWarning("Scene part " + field + ": no component " + component); return; }
             var go = new GameObject(field) { blank = true };
             go.SetActive(false);
             var c = go.AddComponent(type);
             Blank.Fill(c, Blank.Depth);
-            f.SetValue(controller, f.FieldType == typeof(GameObject) ? (object)go : c);
+            f?.SetValue(controller, f.FieldType == typeof(GameObject) ? (object)go : c);
             if (active) go.SetActive(true);
         }
     }
