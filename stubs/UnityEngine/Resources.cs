@@ -62,6 +62,13 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
+        /// <summary>What the code shows a referenced prefab to hold: "Type.field" -> component. AppMain.ShowLoading
+        /// sets the worldCamera of the Canvas on its uiConnectingPrefab's copies.</summary>
+        public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
+        {
+            ["AppMain.uiConnectingPrefab"] = "Canvas",
+        };
+
         static bool IsPrefabReference(FieldInfo f)
         {
             var type = f.FieldType;
@@ -122,7 +129,13 @@ namespace UnityEngine
                 var type = f.FieldType;
                 if (f.GetValue(owner) != null || !typeof(Object).IsAssignableFrom(type) || type.IsAbstract) continue;
                 Object value;
-                if (IsPrefabReference(f)) value = Asset(type, f.Name);
+                if (IsPrefabReference(f))
+                {
+                    value = Asset(type, f.Name);
+                    var go = value as GameObject ?? (value as Component)?.gameObject;
+                    if (go != null && PrefabParts.TryGetValue(owner.GetType().Name + "." + f.Name, out var part) && ProjectTypes.Find(part) is Type t)
+                        go.AddComponent(t);
+                }
                 else if (type == typeof(GameObject)) value = Child(owner, f.Name).gameObject;
                 else if (typeof(Transform).IsAssignableFrom(type)) value = Child(owner, f.Name, type == typeof(RectTransform));
                 else if (typeof(Component).IsAssignableFrom(type))

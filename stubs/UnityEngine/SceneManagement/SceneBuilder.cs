@@ -2,6 +2,7 @@
 // the scene's controller, found by name, whose null serialized references are filled with blank objects.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -18,18 +19,26 @@ namespace UnityEngine.SceneManagement
             ["Puzzle"] = new[] { "UI_PuzzleGallary" },
         };
 
-        /// <summary>Scene objects that the code shows to hold a component: scene -> (field of a root component, component,
-        /// active at load). SplashController's "core" object holds Core and is switched on in its Start.</summary>
-        public static readonly Dictionary<string, (string field, string component, bool active)[]> Parts =
+        /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
+        /// A path without "/" is a field of a root component that holds the object: SplashController's "core"
+        /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
+        /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
+        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds).</summary>
+        public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
-                ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false) },
+                ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
+                ["Home"] = new[] { ("/UICamera", "Camera", true) },
             };
 
-        /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it.</summary>
+        /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
+        /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
         {
             var names = Roots.TryGetValue(scene, out var r) ? r : new[] { scene + "Controller" };
+            Parts.TryGetValue(scene, out var parts);
+            parts = parts ?? new (string, string, bool)[0];
+            var controllers = new List<Component>();
             foreach (var name in names)
             {
                 var type = ProjectTypes.Find(name);
@@ -41,16 +50,34 @@ namespace UnityEngine.SceneManagement
                 var root = new GameObject(type.Name);
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
-                if (Parts.TryGetValue(scene, out var parts))
-                    foreach (var (field, component, active) in parts) AddPart(controller, field, component, active);
+                controllers.Add(controller);
+                foreach (var (path, component, active) in parts)
+                    if (!path.Contains("/")) AddPart(controller, path, component, active);
                 Blank.Fill(controller, Blank.Depth);
                 root.SetActive(true);
             }
+            foreach (var (path, component, active) in parts)
+            {
+                if (!path.Contains("/")) continue;
+                var slash = path.LastIndexOf('/');
+                var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
+                var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
+                var go = new GameObject(path.Substring(slash + 1));
+                go.SetActive(active);
+                if (parent != null) go.transform.SetParent(parent, false);
+                if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
+            }
+            if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+        }
+
+        static System.Reflection.FieldInfo Field(Component c, string name)
+        {
+            return name.Length == 0 ? null : c.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
         }
 
         static void AddPart(Component controller, string field, string component, bool active)
         {
-            var f = controller.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            var f = Field(controller, field);
             if (f == null) return;
             var type = ProjectTypes.Find(component);
             if (type == null) { Debug.LogWarning("Scene part " + field + ": no component " + component); return; }
