@@ -38,6 +38,8 @@ namespace UnityEngine.SceneManagement
         /// <summary>Builds a scene's objects (SceneBuilder.Build unless replaced).</summary>
         public static Action<string> Builder = SceneBuilder.Build;
 
+        internal static void Reset() { active = new Scene { name = "Boot" }; additive.Clear(); }
+
         /// <summary>The root objects of the scenes loaded additively, by scene name.</summary>
         static readonly Dictionary<string, List<GameObject>> additive = new Dictionary<string, List<GameObject>>();
 
