@@ -13,8 +13,10 @@ public class MasterTableTests
     static Table<Gift> LoadBundled()
     {
         EngineLoop.Reset();
+        var bundled = Resources.Root;
         Resources.Root = Path.Combine(System.AppContext.BaseDirectory, "Data", "Resources");
-        return Table<Gift>.InitWithJsonList<Gift>(Resources.Load("Json/Gift") as TextAsset);
+        try { return Table<Gift>.InitWithJsonList<Gift>(Resources.Load("Json/Gift") as TextAsset); }
+        finally { Resources.Root = bundled; }
     }
 
     [Fact]
