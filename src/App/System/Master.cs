@@ -647,6 +647,7 @@ namespace App.System
             Cymemex.Framework.Core.I.file.SaveText("PermanentMission", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("EventMission", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("EventInfo", string.Empty);
+            Cymemex.Framework.Core.I.file.SaveText("Minigame", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("Vip", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("VipDescription", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("Puzzle", string.Empty);

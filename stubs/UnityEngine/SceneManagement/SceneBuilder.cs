@@ -2,6 +2,7 @@
 // the scene's controller, found by name, whose null serialized references are filled with blank objects.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -10,7 +11,10 @@ namespace UnityEngine.SceneManagement
         /// <summary>The scenes whose root components are not named "{scene}Controller".</summary>
         public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
         {
-            ["Boot"] = new[] { "DataStore", "BootToSplash" },
+            // The boot scene's data store and video ad objects are kept for the whole run: the game finds
+            // them later with FindObjectOfType ("A+B": one object holding both components).
+            ["Boot"] = new[] { "DataStore+DontDestroyOnLoadObject", "BootToSplash", "MaioVideo+DontDestroyOnLoadObject",
+                "ApplovinVideo+DontDestroyOnLoadObject", "AtsurilaAdbrix" },
             // The splash plays while Invoke loads the asset bundle manifest and then opens Title.
             ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
@@ -30,8 +34,9 @@ namespace UnityEngine.SceneManagement
         public static void Build(string scene)
         {
             var names = Roots.TryGetValue(scene, out var r) ? r : new[] { scene + "Controller" };
-            foreach (var name in names)
+            foreach (var entry in names)
             {
+                var name = entry.Split('+')[0];
                 var type = ProjectTypes.Find(name);
                 if (type == null || !typeof(Component).IsAssignableFrom(type))
                 {
@@ -41,6 +46,7 @@ namespace UnityEngine.SceneManagement
                 var root = new GameObject(type.Name);
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
+                foreach (var more in entry.Split('+').Skip(1)) Blank.Fill(root.AddComponent(ProjectTypes.Find(more)), Blank.Depth);
                 if (Parts.TryGetValue(scene, out var parts))
                     foreach (var (field, component, active) in parts) AddPart(controller, field, component, active);
                 Blank.Fill(controller, Blank.Depth);
