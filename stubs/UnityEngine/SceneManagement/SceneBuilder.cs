@@ -11,7 +11,10 @@ namespace UnityEngine.SceneManagement
         /// <summary>The scenes whose root components are not named "{scene}Controller".</summary>
         public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
         {
-            ["Boot"] = new[] { "DataStore", "BootToSplash" },
+            // The boot scene's data store and video ad objects are kept for the whole run: the game finds
+            // them later with FindObjectOfType ("A+B": one object holding both components).
+            ["Boot"] = new[] { "DataStore+DontDestroyOnLoadObject", "BootToSplash", "MaioVideo+DontDestroyOnLoadObject",
+                "ApplovinVideo+DontDestroyOnLoadObject", "AtsurilaAdbrix" },
             // The splash plays while Invoke loads the asset bundle manifest and then opens Title.
             ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
@@ -39,8 +42,9 @@ namespace UnityEngine.SceneManagement
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
             var controllers = new List<Component>();
-            foreach (var name in names)
+            foreach (var entry in names)
             {
+                var name = entry.Split('+')[0];
                 var type = ProjectTypes.Find(name);
                 if (type == null || !typeof(Component).IsAssignableFrom(type))
                 {
@@ -51,6 +55,7 @@ namespace UnityEngine.SceneManagement
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 controllers.Add(controller);
+                foreach (var more in entry.Split('+').Skip(1)) Blank.Fill(root.AddComponent(ProjectTypes.Find(more)), Blank.Depth);
                 foreach (var (path, component, active) in parts)
                     if (!path.Contains("/")) AddPart(controller, path, component, active);
                 Blank.Fill(controller, Blank.Depth);
