@@ -13,7 +13,6 @@ namespace App.UI
 	using global::System;
 	using Cymemex.Framework.UI;
 	using UniRx;
-	using global::System;
 
 
 	/// <summary>
