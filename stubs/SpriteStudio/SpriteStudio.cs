@@ -47,6 +47,8 @@ public class Script_SpriteStudio_Root : MonoBehaviour
     /// <summary>Loops played when AnimationPlay is given CountLoop -1 (the data's own count).</summary>
     public int CountLoopDefault = 1;
     public List<UserDataKey> UserDataKeys = new List<UserDataKey>();
+    /// <summary>When set, the root does not start its first animation by itself.</summary>
+    public bool FlagAnimationStopInitial;
 
     [NonSerialized] public FunctionCallBackPlayEnd FunctionPlayEnd;
     [NonSerialized] public FunctionCallBackUserData FunctionUserData;
@@ -72,10 +74,19 @@ public class Script_SpriteStudio_Root : MonoBehaviour
     public void AnimationPause(bool FlagSwitch) { paused = FlagSwitch; }
     public bool AnimationCheckPlay() { return playing; }
 
+    readonly Dictionary<int, Texture> textures = new Dictionary<int, Texture>();
+    /// <summary>Swaps the texture of one entry of the material table (kept only, nothing is drawn).</summary>
+    public bool TextureChangeTableMaterial(int IndexTexture, Texture DataTexture)
+    {
+        if (IndexTexture < 0 || DataTexture == null) return false;
+        textures[IndexTexture] = DataTexture;
+        return true;
+    }
+
     void Start()
     {
-        // A root that nobody told to play starts its first animation, as the player does on its own.
-        if (!played) AnimationPlay(0);
+        // A root that nobody told to play (or to stay stopped) starts its first animation by itself.
+        if (!played && !FlagAnimationStopInitial) AnimationPlay(0);
     }
 
     void Update()
