@@ -130,7 +130,7 @@ namespace UnityEngine
 
     public sealed partial class GameObject
     {
-        internal void SetActiveQuiet(bool value) { isActive = value; }
+        internal void SetActiveQuiet(bool value) { self = value; }
     }
 
     public partial class Behaviour

@@ -38,29 +38,36 @@ namespace UnityEngine.SceneManagement
         /// <summary>Builds a scene's objects (SceneBuilder.Build unless replaced).</summary>
         public static Action<string> Builder = SceneBuilder.Build;
 
+        /// <summary>The root objects of the scenes loaded additively, by scene name.</summary>
+        static readonly Dictionary<string, List<GameObject>> additive = new Dictionary<string, List<GameObject>>();
+
         static void Load(string sceneName, LoadSceneMode mode)
         {
+            var scene = new Scene { name = sceneName };
             if (mode == LoadSceneMode.Single)
+            {
                 foreach (var go in GameObject.all.Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
                     EngineLoop.DestroyNow(go);
-            var scene = new Scene { name = sceneName };
-            if (mode == LoadSceneMode.Single) { active = scene; Time.LevelLoaded(); }
+                additive.Clear();
+                active = scene;
+                Time.LevelLoaded();
+            }
             var before = new HashSet<GameObject>(GameObject.all);
             Builder(sceneName);
-            roots[sceneName] = GameObject.all.Where(g => !before.Contains(g) && g.transform.parent == null).ToList();
+            if (mode == LoadSceneMode.Additive)
+                additive[sceneName] = GameObject.all.Where(g => g.transform.parent == null && !before.Contains(g)).ToList();
             foreach (var c in GameObject.all.ToArray().SelectMany(g => g.components.ToArray()))
-                if (c is Behaviour b && b.isActiveAndEnabled) EngineLoop.Send(b, "OnLevelWasLoaded", active.buildIndex);
+                if (c is Behaviour b && b.isActiveAndEnabled) EngineLoop.Send(b, "OnLevelWasLoaded", scene.buildIndex);
             sceneLoaded?.Invoke(scene, mode);
         }
 
-        static readonly Dictionary<string, List<GameObject>> roots = new Dictionary<string, List<GameObject>>();
-
-        /// <summary>Destroys the root objects that loading the scene built.</summary>
+        /// <summary>Destroys the root objects of a scene loaded additively (those not kept with DontDestroyOnLoad).</summary>
         public static bool UnloadScene(string sceneName)
         {
-            if (!roots.TryGetValue(sceneName, out var list)) return false;
-            foreach (var go in list) if (go != null) EngineLoop.DestroyNow(go);
-            return roots.Remove(sceneName);
+            if (!additive.TryGetValue(sceneName, out var roots)) return false;
+            additive.Remove(sceneName);
+            foreach (var go in roots) if (go != null && !go.dontDestroyOnLoad) EngineLoop.DestroyNow(go);
+            return true;
         }
     }
 }
