@@ -11,6 +11,8 @@ namespace UnityEngine
         internal GameObject go;
         public GameObject gameObject { get { return go; } internal set { go = value; } }
         public Transform transform { get { return go?.transform; } }
+        /// <summary>A component's name is its GameObject's, as in the engine.</summary>
+        public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; else base.name = value; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
         public bool CompareTag(string t) { return go.tag == t; }
 
