@@ -4,8 +4,6 @@ using UnityEngine.UI;
 using UniRx;
 using App.UI;
 using Cymemex.Framework;
-using com.miveno.puzzlekids.PuzzleScene;
-using SuperStack;
 
 public static class WWWErrorExceptionExtensions {
 

@@ -11,6 +11,9 @@ public class CoreTests
 {
     static void Frames(int n) { for (var i = 0; i < n; i++) EngineLoop.Step(0.1f); }
 
+    /// <summary>Steps frames until done (at most 60 s).</summary>
+    static void Until(Func<bool> done) { for (var i = 0; i < 600 && !done(); i++) EngineLoop.Step(0.1f); }
+
     static GameServer server = GameServer.Start(0);
 
     static void Start()
@@ -27,16 +30,18 @@ public class CoreTests
     public void ChangeSceneStartsTheNewControllerAndKeepsCore()
     {
         Start();
-        Frames(100);
+        // The splash's tween ends by sending Core on to the title.
+        Until(() => Core.I.CurrentSceneName == "Title" && Core.I.CanChangeScene);
         var core = Core.I;
         Assert.Equal("Title", core.CurrentSceneName);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<TitleController>());
         var app = core.App;
         Assert.NotNull(app);
         app.textMaintenance = "back soon";
 
         core.ChangeScene("Maintenance");
         Assert.False(core.CanChangeScene);
-        Frames(30);
+        Until(() => core.CanChangeScene);
 
         Assert.Equal("Maintenance", core.CurrentSceneName);
         Assert.True(core.CanChangeScene);

@@ -65,6 +65,13 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
+        /// <summary>What the code shows a referenced prefab to hold: "Type.field" -> component. AppMain.ShowLoading
+        /// sets the worldCamera of the Canvas on its uiConnectingPrefab's copies.</summary>
+        public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
+        {
+            ["AppMain.uiConnectingPrefab"] = "Canvas",
+        };
+
         static bool IsPrefabReference(string name, Type type)
         {
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
@@ -138,7 +145,14 @@ namespace UnityEngine
         static Object Make(Component owner, string name, Type type, int depth)
         {
             if (type.IsAbstract) return null;
-            if (IsPrefabReference(name, type)) return Asset(type, name);
+            if (IsPrefabReference(name, type))
+            {
+                var value = Asset(type, name);
+                var go = value as GameObject ?? (value as Component)?.gameObject;
+                if (go != null && PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) && ProjectTypes.Find(part) is Type t)
+                    go.AddComponent(t);
+                return value;
+            }
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name, type == typeof(RectTransform));
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);

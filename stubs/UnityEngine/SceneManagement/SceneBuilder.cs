@@ -2,6 +2,7 @@
 // the scene's controller, found by name, whose null serialized references are filled with blank objects.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -10,7 +11,10 @@ namespace UnityEngine.SceneManagement
         /// <summary>The scenes whose root components are not named "{scene}Controller".</summary>
         public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
         {
-            ["Boot"] = new[] { "DataStore", "BootToSplash" },
+            // The boot scene's data store and video ad objects are kept for the whole run: the game finds
+            // them later with FindObjectOfType ("A+B": one object holding both components).
+            ["Boot"] = new[] { "DataStore+DontDestroyOnLoadObject", "BootToSplash", "MaioVideo+DontDestroyOnLoadObject",
+                "ApplovinVideo+DontDestroyOnLoadObject", "AtsurilaAdbrix" },
             // The splash plays while Invoke loads the asset bundle manifest and then opens Title.
             ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
@@ -18,22 +22,29 @@ namespace UnityEngine.SceneManagement
             ["Puzzle"] = new[] { "UI_PuzzleGallary" },
         };
 
-        /// <summary>Scene objects that the code shows to hold a component: scene -> (field of a root component, component,
-        /// active at load); a name that is no field is a root object found by name. SplashController's "core" object
-        /// holds Core and is switched on in its Start; DialogManager.getUICamera finds the dialogs' camera as "UICamera".</summary>
-        public static readonly Dictionary<string, (string field, string component, bool active)[]> Parts =
+        /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
+        /// A path without "/" is a field of a root component that holds the object: SplashController's "core"
+        /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
+        /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
+        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds).</summary>
+        public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
-                ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false) },
-                ["Title"] = new[] { ("UICamera", "UnityEngine.Camera", true) },
+                ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
+                ["Home"] = new[] { ("/UICamera", "Camera", true) },
             };
 
-        /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it.</summary>
+        /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
+        /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
         {
             var names = Roots.TryGetValue(scene, out var r) ? r : new[] { scene + "Controller" };
-            foreach (var name in names)
+            Parts.TryGetValue(scene, out var parts);
+            parts = parts ?? new (string, string, bool)[0];
+            var controllers = new List<Component>();
+            foreach (var entry in names)
             {
+                var name = entry.Split('+')[0];
                 var type = ProjectTypes.Find(name);
                 if (type == null || !typeof(Component).IsAssignableFrom(type))
                 {
@@ -43,23 +54,43 @@ namespace UnityEngine.SceneManagement
                 var root = new GameObject(type.Name) { blank = true };
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
-                if (Parts.TryGetValue(scene, out var parts))
-                    foreach (var (field, component, active) in parts) AddPart(controller, field, component, active);
+                controllers.Add(controller);
+                foreach (var more in entry.Split('+').Skip(1)) Blank.Fill(root.AddComponent(ProjectTypes.Find(more)), Blank.Depth);
+                foreach (var (path, component, active) in parts)
+                    if (!path.Contains("/")) AddPart(controller, path, component, active);
                 Blank.Fill(controller, Blank.Depth);
                 root.SetActive(true);
             }
+            foreach (var (path, component, active) in parts)
+            {
+                if (!path.Contains("/")) continue;
+                var slash = path.LastIndexOf('/');
+                var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
+                var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
+                var go = new GameObject(path.Substring(slash + 1)) { blank = true };
+                go.SetActive(active);
+                if (parent != null) go.transform.SetParent(parent, false);
+                if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
+            }
+            if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
+        }
+
+        static System.Reflection.FieldInfo Field(Component c, string name)
+        {
+            return name.Length == 0 ? null : c.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
         }
 
         static void AddPart(Component controller, string field, string component, bool active)
         {
-            var f = controller.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            var f = Field(controller, field);
+            if (f == null) return;
             var type = ProjectTypes.Find(component);
             if (type == null) { Debug.LogWarning("Scene part " + field + ": no component " + component); return; }
             var go = new GameObject(field) { blank = true };
             go.SetActive(false);
             var c = go.AddComponent(type);
             Blank.Fill(c, Blank.Depth);
-            f?.SetValue(controller, f.FieldType == typeof(GameObject) ? (object)go : c);
+            f.SetValue(controller, f.FieldType == typeof(GameObject) ? (object)go : c);
             if (active) go.SetActive(true);
         }
     }
