@@ -104,6 +104,7 @@ public sealed partial class GameServer : IDisposable
             }
             else if (path == "/data") body = Encoding.UTF8.GetBytes(Json(Config()));
             else if (name.EndsWith("_asset_bundles_size.json")) body = Encoding.UTF8.GetBytes("{}");
+            else if (name == "assetbundles") body = Encoding.UTF8.GetBytes(Json(Manifest()));
             else { type = "application/octet-stream"; body = Array.Empty<byte>(); } // blank bundles and images
         }
         catch (Exception e)

@@ -41,6 +41,14 @@ public sealed partial class GameServer
         }
     }
 
+    /// <summary>The asset bundle manifest: the bundles AssetBundleController asks for, one per floor and toy theme.</summary>
+    Dictionary<string, object> Manifest()
+    {
+        var names = new[] { "common", "floors/menu", "gacha", "gallery", "interior", "minigame", "puzzle", "sound" }
+            .Concat(Rows("Floor").Select(r => "floors/" + r.Id)).Concat(Rows("Toy").Select(r => "theme/" + r.I(1))).Distinct();
+        return new Dictionary<string, object> { ["AssetBundleManifest"] = names.ToDictionary(n => n, n => (object)"00000000000000000000000000000001") };
+    }
+
     List<Row> Rows(string table) => masterRows.TryGetValue(table, out var rows) ? rows : new List<Row>();
 
     Row Find(string table, int id) => Rows(table).FirstOrDefault(r => r.Id == id);
