@@ -101,12 +101,17 @@ namespace UnityEngine
             catch (MissingMethodException) { return null; }
         }
 
-        /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene.</summary>
+        static int prefabNesting;
+
+        /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene. A prefab made
+        /// while filling another is filled one level less deep, so prefabs that refer to each other end.</summary>
         public static GameObject Prefab(string name, Type component)
         {
             var go = new GameObject(name) { blank = true };
             go.SetActiveQuiet(false);
-            if (component != null) Fill(go.AddComponent(component), Depth);
+            prefabNesting++;
+            try { if (component != null) Fill(go.AddComponent(component), Depth - prefabNesting + 1); }
+            finally { prefabNesting--; }
             MarkAsset(go);
             go.SetActiveQuiet(true);
             return go;
@@ -156,6 +161,8 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name, type == typeof(RectTransform));
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
+            // A reference to the scene's controller is that controller (an item refers to the scene that lists it).
+            if (SceneManagement.SceneBuilder.Controllers.FirstOrDefault(k => k != null && type.IsInstanceOfType(k)) is Component live) return live;
             var c = Child(owner, name).gameObject.AddComponent(type);
             Fill(c, depth - 1);
             return c;
