@@ -34,6 +34,13 @@ namespace UnityEngine.SceneManagement
                 ["Home"] = new[] { ("/UICamera", "Camera", true) },
             };
 
+        /// <summary>Array fields of a root component that the scene fills with objects of its other fields, in order:
+        /// scene -> (array field, fields). FriendController.OnTabPress shows Tabs[cate], cate being the tab's order.</summary>
+        public static readonly Dictionary<string, (string array, string[] fields)[]> Lists = new Dictionary<string, (string, string[])[]>
+        {
+            ["Friend"] = new[] { ("Tabs", new[] { "RecommendedTab", "FollowsTab", "FollowersTab", "ProfileTab", "HistoryTab" }) },
+        };
+
         /// <summary>The root components of the scene built last.</summary>
         public static List<Component> Controllers { get; private set; } = new List<Component>();
 
@@ -62,6 +69,13 @@ namespace UnityEngine.SceneManagement
                 foreach (var (path, component, active) in parts)
                     if (!path.Contains("/")) AddPart(controller, path, component, active);
                 Blank.Fill(controller, Blank.Depth);
+                foreach (var (array, fields) in Lists.TryGetValue(scene, out var lists) ? lists : new (string, string[])[0])
+                    if (Field(controller, array) is System.Reflection.FieldInfo f && f.FieldType.IsArray)
+                    {
+                        var items = Array.CreateInstance(f.FieldType.GetElementType(), fields.Length);
+                        for (int i = 0; i < fields.Length; i++) items.SetValue(Field(controller, fields[i])?.GetValue(controller), i);
+                        f.SetValue(controller, items);
+                    }
                 root.SetActive(true);
             }
             foreach (var (path, component, active) in parts)

@@ -36,7 +36,8 @@ namespace UnityEngine.UI
             return interactable;
         }
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
-        protected virtual void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
+        /// <summary>The graphic defaults to the object's own; a blank object's is an Image (the default control's).</summary>
+        protected virtual void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>() ?? GetComponent<Image>(); }
     }
 
     public partial class Button : Selectable, IPointerClickHandler
