@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Core = Cymemex.Framework.Core;
+
+// The friend jobs as the player taps them, against the game-server stand-in: a first session registers
+// the user that the second one finds, follows, likes and visits.
+[Collection("Engine")]
+public class FriendJobsTests
+{
+    static App.System.UserTemporary Temp => Core.I.App.userTemporary;
+
+    [Fact]
+    public void FollowingAndLikingARecommendedUserShowsInTheFollowList()
+    {
+        Game.Home();
+        var other = Core.I.App.user.id;
+        var session = Game.Home();
+        Game.Run(session, "call HomeController.MoveFriendScreen", "wait 3");
+        Assert.Equal("Friend", SceneManager.GetActiveScene().name);
+        var friends = Object.FindObjectOfType<FriendController>();
+        Assert.Equal(other, friends.Data.recommended[0].userId);
+        Assert.Empty(friends.followProfiles);
+
+        // The recommended user's room: follow and like there, then back to the friend list's follow tab.
+        Game.Run(session, "call UI_DialogFriendListItem.OnButtonVisit", "wait 3", "call VisitFriendController.OnHomeFollowPress", "wait 1",
+            "call VisitFriendController.OnHomeLikePress", "wait 1", "call VisitFriendController.OnFriendButtonPress", "wait 3",
+            "call FriendController.OnTabPress 1", "wait 1");
+        friends = Object.FindObjectOfType<FriendController>();
+        Assert.Equal(new[] { other }, friends.followProfiles.Select(p => p.userId));
+        Assert.Contains(friends.likeData.liked, l => l.userId == other);
+        Assert.DoesNotContain(friends.Data.recommended, p => p.userId == other);
+    }
+
+    [Fact]
+    public void VisitingAFollowerFromTheHistoryShowsTheirRoomAndReturnsHome()
+    {
+        Game.Home();
+        var (other, otherSession) = (Core.I.App.user.id, Core.I.App.user.session);
+        var session = Game.Home();
+        // The first user follows the second (the server call its own follow button sends).
+        using (var http = new HttpClient())
+            http.PostAsync(Game.Server.BaseAddress + "app/follower_add.php", new FormUrlEncodedContent(new Dictionary<string, string>
+                { ["id"] = other, ["session"] = otherSession, ["followId"] = Core.I.App.user.id })).Result.EnsureSuccessStatusCode();
+
+        Game.Run(session, "call HomeController.MoveFriendScreen", "wait 3", "call FriendController.OnTabPress 4", "wait 2",
+            "call UI_DialogFriendHistoryItem.OnVisitButton", "wait 3");
+        Assert.Equal("VisitingFriend", SceneManager.GetActiveScene().name);
+        Assert.True(Temp.isVisiting);
+        Assert.Equal((other, "くま"), (Temp.visitingData.userId, Temp.visitingData.nickname));
+        Assert.NotNull(Object.FindObjectOfType<VisitFriendController>().Room);
+
+        Game.Run(session, "call VisitFriendController.OnHomeButtonPress", "wait 3");
+        Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        Assert.False(Temp.isVisiting);
+    }
+}
