@@ -119,7 +119,7 @@ namespace App.System {
 		/// 部屋ランキングスコア
 		/// </summary>
 		[UnityEngine.SerializeField]
-		private RoomScoreList _roomScoreList;
+		private RoomScoreList _roomScoreList = new RoomScoreList();
 		[global::System.Serializable]
 		public class RoomScoreList{
 			public global::System.DateTime updatedAt;	// 最終取得時間

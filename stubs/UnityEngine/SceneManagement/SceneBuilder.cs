@@ -26,12 +26,14 @@ namespace UnityEngine.SceneManagement
         /// A path without "/" is a field of a root component that holds the object: SplashController's "core"
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
-        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds).</summary>
+        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds). "Name*N" makes N such objects.</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true) },
+                // RoomRankingController.SetRoomScores fills the 100 ranking rows it finds under itemHolder.
+                ["RoomRanking"] = new[] { ("itemHolder/Item*100", "UI_DialogRoomRankingItem", true) },
             };
 
         /// <summary>Array fields of a root component that the scene fills with objects of its other fields, in order:
@@ -84,10 +86,14 @@ namespace UnityEngine.SceneManagement
                 var slash = path.LastIndexOf('/');
                 var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
                 var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
-                var go = new GameObject(path.Substring(slash + 1)) { blank = true };
-                go.SetActive(active);
-                if (parent != null) go.transform.SetParent(parent, false);
-                if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
+                var name = path.Substring(slash + 1).Split('*');
+                for (var i = 0; i < (name.Length > 1 ? int.Parse(name[1]) : 1); i++)
+                {
+                    var go = new GameObject(name[0]) { blank = true };
+                    go.SetActive(active);
+                    if (parent != null) go.transform.SetParent(parent, false);
+                    if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
+                }
             }
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
