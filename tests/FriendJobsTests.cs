@@ -57,4 +57,31 @@ public class FriendJobsTests
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
         Assert.False(Temp.isVisiting);
     }
+
+    [Fact]
+    public void TheRoomRankingShowsTheRegisteredScores()
+    {
+        Game.Home();
+        RegisterScore(30);
+        var session = Game.Home();
+        RegisterScore(24);
+        Game.Run(session, "call HomeController.MoveFriendScreen", "wait 3", "call UI_DialogFriendListItem.OnButtonVisit", "wait 3",
+            "call VisitFriendController.OnFriendButtonRanking", "wait 3");
+        Assert.Equal("RoomRanking", SceneManager.GetActiveScene().name);
+        var ranking = Object.FindObjectOfType<RoomRankingController>();
+        // Total, weekly: the player's own score, and the rows in order with the other user's above it.
+        Assert.Equal("24点", Shown(ranking, "textPlayerScore"));
+        var rows = Object.FindObjectsOfType<App.UI.UI_DialogRoomRankingItem>().Select(r => Shown(r, "Score")).ToList();
+        Assert.True(rows.IndexOf("30点") >= 0 && rows.IndexOf("30点") < rows.IndexOf("24点"));
+        Assert.Equal(rows.IndexOf("24点") + 1 + "位", Shown(ranking, "textPlayerRank"));
+    }
+
+    /// <summary>What the room scoring sends for the user's current room.</summary>
+    static void RegisterScore(int total)
+    {
+        Core.I.App.api.SaveRoomScore(new App.UI.RoomScoringController.Room { totalScore = total }, ok => { });
+        Session.Frames(1);
+    }
+
+    static string Shown(Component c, string child) => c.transform.Find(child).GetComponent<UnityEngine.UI.Text>().text;
 }
