@@ -20,10 +20,4 @@ namespace Ad
 
         public void Hide() { gameObject.SetActive(false); }
     }
-
-    /// <summary>An AdMob banner (a strip or a rectangle, as its ad unit says).</summary>
-    public class AdmobBanner : Banner { }
-
-    /// <summary>A nend banner (a strip or a rectangle, as its spot says).</summary>
-    public class NendBanner : Banner { }
 }

@@ -6,13 +6,6 @@ using UnityEngine.Purchasing.Security;
 
 namespace Cymemex.Plugin
 {
-    /// <summary>A product to register with the store.</summary>
-    public class InAppPurchaseItem
-    {
-        public string productId;
-        public ProductType productType;
-    }
-
     /// <summary>
     /// The app's side of the engine's purchasing service: registers the products, starts a
     /// purchase one at a time, hands each bought product to OnPurchased and keeps it pending
