@@ -32,6 +32,7 @@ public class FriendJobsTests
         friends = Object.FindObjectOfType<FriendController>();
         Assert.Equal(new[] { other }, friends.followProfiles.Select(p => p.userId));
         Assert.Contains(friends.likeData.liked, l => l.userId == other);
+        Assert.True(Object.FindObjectOfType<App.UI.UI_DialogFriendListItem>().transform.Find("Liked").gameObject.activeSelf);
         Assert.DoesNotContain(friends.Data.recommended, p => p.userId == other);
     }
 
@@ -74,12 +75,15 @@ public class FriendJobsTests
         var rows = Object.FindObjectsOfType<App.UI.UI_DialogRoomRankingItem>().Select(r => Shown(r, "Score")).ToList();
         Assert.True(rows.IndexOf("30点") >= 0 && rows.IndexOf("30点") < rows.IndexOf("24点"));
         Assert.Equal(rows.IndexOf("24点") + 1 + "位", Shown(ranking, "textPlayerRank"));
+        // The appeal tab shows the appeal part of the same registration.
+        Game.Run(session, "call RoomRankingController.OnButtonRatingFilter 1");
+        Assert.Equal("8点", Shown(ranking, "textPlayerScore"));
     }
 
     /// <summary>What the room scoring sends for the user's current room.</summary>
     static void RegisterScore(int total)
     {
-        Core.I.App.api.SaveRoomScore(new App.UI.RoomScoringController.Room { totalScore = total }, ok => { });
+        Core.I.App.api.SaveRoomScore(new App.UI.RoomScoringController.Room { totalAppeal = 8, totalScore = total }, ok => { });
         Session.Frames(1);
     }
 
