@@ -82,13 +82,13 @@ namespace UnityEngine
 
         /// <summary>A blank asset: for GameObject or a component type, a prefab named after the asset whose root
         /// carries that component (or, for a GameObject, the project's component named like the asset, if any).</summary>
-        public static Object Asset(Type type, string name)
+        public static Object Asset(Type type, string name, int depth = -1)
         {
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var component = type == typeof(GameObject) ? ProjectTypes.Find(name) : type;
                 if (component != null && (!typeof(Component).IsAssignableFrom(component) || component.IsAbstract)) component = null;
-                var prefab = Prefab(name, component);
+                var prefab = Prefab(name, component, depth);
                 return type == typeof(GameObject) ? prefab : component == null ? null : (Object)prefab.GetComponent(component);
             }
             if (type.IsAbstract) return null;
@@ -102,11 +102,11 @@ namespace UnityEngine
         }
 
         /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene.</summary>
-        public static GameObject Prefab(string name, Type component)
+        public static GameObject Prefab(string name, Type component, int depth = -1)
         {
             var go = new GameObject(name) { blank = true };
             go.SetActiveQuiet(false);
-            if (component != null) Fill(go.AddComponent(component), Depth);
+            if (component != null) Fill(go.AddComponent(component), depth < 0 ? Depth : depth);
             MarkAsset(go);
             go.SetActiveQuiet(true);
             return go;
@@ -147,7 +147,7 @@ namespace UnityEngine
             if (type.IsAbstract) return null;
             if (IsPrefabReference(name, type))
             {
-                var value = Asset(type, name);
+                var value = Asset(type, name, depth - 1);
                 var go = value as GameObject ?? (value as Component)?.gameObject;
                 if (go != null && PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) && ProjectTypes.Find(part) is Type t)
                     go.AddComponent(t);
