@@ -88,4 +88,24 @@ public class FriendJobsTests
     }
 
     static string Shown(Component c, string child) => c.transform.Find(child).GetComponent<UnityEngine.UI.Text>().text;
+
+    /// <summary>A friend row tells how long ago the user last logged in, in whole-unit buckets.</summary>
+    [Theory]
+    [InlineData(2, "ログイン中")]
+    [InlineData(30, "1時間以内")]
+    [InlineData(2 * 60, "3時間以内")]
+    [InlineData(5 * 60, "6時間以内")]
+    [InlineData(7 * 60, "12時間以内")]
+    [InlineData(13 * 60, "1日以内")]
+    [InlineData(2 * 24 * 60, "3日以内")]
+    [InlineData(5 * 24 * 60, "3日以上")]
+    public void AFriendRowShowsTheLastLoginBucket(int minutesAgo, string shown)
+    {
+        EngineLoop.Reset();
+        var row = Blank.Prefab("Item", typeof(App.UI.UI_DialogFriendListItem)).GetComponent<App.UI.UI_DialogFriendListItem>();
+        var lastLogin = System.DateTime.Now.AddMinutes(-minutesAgo).ToString("yyyy/MM/dd HH:mm:ss");
+        row.Initialize(new App.System.UserTemporary.Profile { userId = "1", nickname = "", message = "", lastLogin = lastLogin, likes = "0", privateProfile = "0" },
+            FriendController.TabCategory.Recommended, false);
+        Assert.Equal("最終ログイン：" + shown, Shown(row, "LastLogin"));
+    }
 }
