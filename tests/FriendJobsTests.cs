@@ -34,6 +34,11 @@ public class FriendJobsTests
         Assert.Contains(friends.likeData.liked, l => l.userId == other);
         Assert.True(Object.FindObjectOfType<App.UI.UI_DialogFriendListItem>().transform.Find("Liked").gameObject.activeSelf);
         Assert.DoesNotContain(friends.Data.recommended, p => p.userId == other);
+
+        // Unfollowing from the follow tab holds after the list is loaded again.
+        Game.Run(session, "call UI_DialogFriendListItem.OnButtonFollow", "wait 1", "call App.UI.UI_DialogRemoveFriend.OnButtonRemoveClick", "wait 1",
+            "call FriendController.OnButtonHome", "wait 3", "call HomeController.MoveFriendScreen", "wait 3");
+        Assert.Empty(Object.FindObjectOfType<FriendController>().followProfiles);
     }
 
     [Fact]

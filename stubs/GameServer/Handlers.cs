@@ -480,8 +480,9 @@ public sealed partial class GameServer
         ["recommended_profile_get"] = (s, r, p) => Ok(("recommended", s.Recommended(r.Has("userId") ? r.S("userId") : p.Id))),
         ["follower_add"] = (s, r, p) =>
         {
+            // The client unfollows with the same call (the follow tab's remove dialog), so a second one toggles.
             var to = r.S("followId");
-            if (!s.players.ContainsKey(to) || to == p.Id || s.follows.Any(f => f.from == p.Id && f.to == to)) return Ok();
+            if (s.follows.RemoveAll(f => f.from == p.Id && f.to == to) > 0 || !s.players.ContainsKey(to) || to == p.Id) return Ok();
             if (s.follows.Count(f => f.from == p.Id) >= FollowLimit || s.follows.Count(f => f.to == to) >= FollowLimit) return Code(ErrArgument);
             s.follows.Add((p.Id, to, DateTime.Now));
             return Ok();
