@@ -68,18 +68,18 @@ public class FriendJobsTests
     public void TheRoomRankingShowsTheRegisteredScores()
     {
         Game.Home();
-        RegisterScore(30);
+        RegisterScore(731);
         var session = Game.Home();
-        RegisterScore(24);
+        RegisterScore(729);
         Game.Run(session, "call HomeController.MoveFriendScreen", "wait 3", "call UI_DialogFriendListItem.OnButtonVisit", "wait 3",
             "call VisitFriendController.OnFriendButtonRanking", "wait 3");
         Assert.Equal("RoomRanking", SceneManager.GetActiveScene().name);
         var ranking = Object.FindObjectOfType<RoomRankingController>();
         // Total, weekly: the player's own score, and the rows in order with the other user's above it.
-        Assert.Equal("24点", Shown(ranking, "textPlayerScore"));
+        Assert.Equal("729点", Shown(ranking, "textPlayerScore"));
         var rows = Object.FindObjectsOfType<App.UI.UI_DialogRoomRankingItem>().Select(r => Shown(r, "Score")).ToList();
-        Assert.True(rows.IndexOf("30点") >= 0 && rows.IndexOf("30点") < rows.IndexOf("24点"));
-        Assert.Equal(rows.IndexOf("24点") + 1 + "位", Shown(ranking, "textPlayerRank"));
+        Assert.True(rows.IndexOf("731点") >= 0 && rows.IndexOf("731点") < rows.IndexOf("729点"));
+        Assert.Equal(rows.IndexOf("729点") + 1 + "位", Shown(ranking, "textPlayerRank"));
         // The appeal tab shows the appeal part of the same registration.
         Game.Run(session, "call RoomRankingController.OnButtonRatingFilter 1");
         Assert.Equal("8点", Shown(ranking, "textPlayerScore"));
