@@ -28,7 +28,7 @@ public class FriendJobsTests
         // The recommended user's room: follow and like there, then back to the friend list's follow tab.
         Game.Run(session, "call UI_DialogFriendListItem.OnButtonVisit", "wait 3", "call VisitFriendController.OnHomeFollowPress", "wait 1",
             "call VisitFriendController.OnHomeLikePress", "wait 1", "call VisitFriendController.OnFriendButtonPress", "wait 3",
-            "call FriendController.OnTabPress 1", "wait 1");
+            "call FriendController.OnTabPress 1", "wait 1", "call FriendController.OnResetRecommended", "wait 1");
         friends = Object.FindObjectOfType<FriendController>();
         Assert.Equal(new[] { other }, friends.followProfiles.Select(p => p.userId));
         Assert.Contains(friends.likeData.liked, l => l.userId == other);
