@@ -139,7 +139,8 @@ public sealed partial class GameServer
             var now = DateTime.Now;
             p.PrevLogin = p.LastLogin == default ? now : p.LastLogin;
             p.LastLogin = now;
-            if (r.S("setlogin") == "true" && p.LoginDay != now.Date)
+            // An account's first login counts too: the client spent its 5-minute setlogin on the login refused before user_regist.
+            if ((r.S("setlogin") == "true" || p.LoginCount == 0) && p.LoginDay != now.Date)
             {
                 p.LoginDay = now.Date;
                 p.LoginCount++;

@@ -65,11 +65,19 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
-        /// <summary>What the code shows a referenced prefab to hold: "Type.field" -> component. AppMain.ShowLoading
+        /// <summary>What the code shows a referenced prefab to hold: "Type.field" (or a child, "Type.field/A/B") -> component. AppMain.ShowLoading
         /// sets the worldCamera of the Canvas on its uiConnectingPrefab's copies.</summary>
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
+            // UI_DialogStartDashBonus takes its days by these names from its children (ChildComponents).
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (1)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (2)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (3)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (4)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (5)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (6)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (7)"] = "UI_DialogStartDashBonusDay",
         };
 
         static bool IsPrefabReference(string name, Type type)
@@ -149,8 +157,14 @@ namespace UnityEngine
             {
                 var value = Asset(type, name);
                 var go = value as GameObject ?? (value as Component)?.gameObject;
-                if (go != null && PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) && ProjectTypes.Find(part) is Type t)
-                    go.AddComponent(t);
+                var key = owner.GetType().Name + "." + name;
+                if (go != null) foreach (var part in PrefabParts.Where(p => p.Key == key || p.Key.StartsWith(key + "/")))
+                    if (ProjectTypes.Find(part.Value) is Type t)
+                    {   // "Type.field/A/B": the prefab's child at that path holds the component
+                        var holder = part.Key == key ? go : go.transform.Find(part.Key.Substring(key.Length + 1)).gameObject;
+                        var held = holder.AddComponent(t);
+                        if (holder != go) { Fill(held, depth - 1); MarkAsset(holder); }
+                    }
                 return value;
             }
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
