@@ -80,6 +80,13 @@ namespace UnityEngine
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (7)"] = "UI_DialogStartDashBonusDay",
         };
 
+        /// <summary>Serialized references whose object the code shows to lie below a panel of the owner: "Type.field" ->
+        /// the panel's path. UI_DialogNickName shows and hides textErrMsg's parent (not the dialog itself).</summary>
+        public static readonly Dictionary<string, string> FieldParents = new Dictionary<string, string>
+        {
+            ["UI_DialogNickName.textErrMsg"] = "ErrorPanel",
+        };
+
         static bool IsPrefabReference(string name, Type type)
         {
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
@@ -228,9 +235,10 @@ namespace UnityEngine
 
         internal static Transform Child(Component owner, string name, bool rect = false)
         {
+            var parent = FieldParents.TryGetValue(owner.GetType().Name + "." + name, out var at) ? owner.transform.Find(at) ?? owner.transform : owner.transform;
             var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
             go.blank = true;
-            go.transform.SetParentQuiet(owner.transform);
+            go.transform.SetParentQuiet(parent);
             if (owner.gameObject.asset) MarkAsset(go);
             return go.transform;
         }

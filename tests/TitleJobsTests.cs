@@ -1,0 +1,32 @@
+using App.UI;
+using Cymemex.Framework;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Title and login, the settings dialogs, the Home bonuses and the debug screens, as the player taps them.</summary>
+[Collection("Engine")]
+public class TitleJobsTests
+{
+    static T Live<T>() where T : Object => Object.FindObjectOfType<T>();
+
+    [Fact]
+    public void FirstRunAgreesRegistersSkipsTheTutorialAndStartsHome()
+    {
+        Game.Home();
+        Assert.NotNull(Live<HomeController>());
+        Assert.NotEqual("", Core.I.App.user.id);
+        Assert.True(Core.I.App.user.Tutorial);
+    }
+
+    [Fact]
+    public void MenuSettingsMuteBgmAndTheNicknameReachesTheServer()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Header.OnButtonMenuClick ButtonMenu", "call UI_DialogMenu.OnButtonSettingClick",
+            "call UI_DialogSetting.set_Bgm False", "call UI_DialogSetting.OnButtonBgmClick DialogSetting(Clone)/toggleBgm", "call UI_DialogSetting.OnClose", "wait 1",
+            "call UI_DialogMenu.OnButtonNickNameClick", "call UI_DialogNickName.set_Nickname Momo", "call UI_DialogNickName.OnButtonYesClick", "wait 2");
+        Assert.False(Core.I.App.pref.Bgm);
+        Assert.Equal("Momo", Core.I.App.user.Nickname);
+    }
+}
