@@ -29,4 +29,19 @@ public class TitleJobsTests
         Assert.False(Core.I.App.pref.Bgm);
         Assert.Equal("Momo", Core.I.App.user.Nickname);
     }
+
+    [Fact]
+    public void HomeShowsTodaysLoginBonusThenTheStartDashBonus()
+    {
+        var s = Game.Home();
+        var app = Core.I.App;
+        Game.Run(s, "call UI_DialogInfoDetail.OnButtonOkClick", "wait 1", "call UI_DialogInfo.OnButtonOkClick", "wait 1");
+        Assert.NotNull(Live<UI_DialogLoginBonus>());
+        Assert.Equal(0, app.userTemporary.loginBonusItemId);
+        Assert.Contains(app.master.gifts, g => g.msg == "ログインボーナス");
+        Game.Run(s, "call UI_DialogLoginBonus.OnButtonOkClick", "wait 1");
+        Assert.NotNull(Live<UI_DialogStartDashBonus>());
+        Assert.Equal(0, app.userTemporary.startDashBonusId);
+        Assert.Equal(2, app.master.gifts.Count);
+    }
 }
