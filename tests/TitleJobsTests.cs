@@ -44,4 +44,19 @@ public class TitleJobsTests
         Assert.Equal(0, app.userTemporary.startDashBonusId);
         Assert.Equal(2, app.master.gifts.Count);
     }
+
+    [Fact]
+    public void TitleDebugButtonsRunTheDevelopSoundAndImageScreens()
+    {
+        var s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonDevelopClick", "wait 3", "call DevelopController.OnButtonInitTestDataClick",
+            "call UI_DialogYesNo.OnYesClick", "call UI_DialogOk.OnOkClick", "wait 10");
+        Assert.Equal("Title", SceneManager.GetActiveScene().name); // reloaded through Invoke with the test save
+        Assert.Equal(50000, Core.I.App.user.Coin);
+        Game.Run(s, "call TitleController.OnButtonSoundTestClick", "wait 3", "call DebugSoundTestController.OnPlayBgmButtonClick",
+            "call DebugSoundTestController.OnBackButtonClick", "wait 3", "call DevelopController.OnButtonBack", "wait 10",
+            "call TitleController.OnButtonImageTestClick", "wait 3", "call DebugImageTestController.OnButtonTypeClick 1", "call DebugImageTestController.OnButtonClick 1");
+        var name = (UnityEngine.UI.Text)typeof(DebugImageTestController).GetField("textName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Live<DebugImageTestController>());
+        Assert.Equal("12. くまのボールとコリラックマ", name.text); // the second present
+    }
 }

@@ -81,10 +81,12 @@ namespace UnityEngine
         };
 
         /// <summary>Serialized references whose object the code shows to lie below a panel of the owner: "Type.field" ->
-        /// the panel's path. UI_DialogNickName shows and hides textErrMsg's parent (not the dialog itself).</summary>
+        /// the panel's path. UI_DialogNickName shows and hides textErrMsg's parent, DebugImageTestController hides
+        /// stateIcon's (not themselves).</summary>
         public static readonly Dictionary<string, string> FieldParents = new Dictionary<string, string>
         {
             ["UI_DialogNickName.textErrMsg"] = "ErrorPanel",
+            ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
         static bool IsPrefabReference(string name, Type type)
