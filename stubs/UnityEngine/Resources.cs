@@ -179,6 +179,8 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name, type == typeof(RectTransform));
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
+            // A reference to the scene's controller is that controller (an item refers to the scene that lists it).
+            if (SceneManagement.SceneBuilder.Controllers.FirstOrDefault(k => k != null && type.IsInstanceOfType(k)) is Component live) return live;
             var c = Child(owner, name).gameObject.AddComponent(type);
             Fill(c, depth - 1);
             return c;

@@ -35,6 +35,9 @@ namespace UnityEngine.SceneManagement
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
             };
 
+        /// <summary>The root components of the scene built last.</summary>
+        public static List<Component> Controllers { get; private set; } = new List<Component>();
+
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
         /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
@@ -42,7 +45,7 @@ namespace UnityEngine.SceneManagement
             var names = Roots.TryGetValue(scene, out var r) ? r : new[] { scene + "Controller" };
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
-            var controllers = new List<Component>();
+            var controllers = Controllers = new List<Component>();
             foreach (var entry in names)
             {
                 var name = entry.Split('+')[0];
