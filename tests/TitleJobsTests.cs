@@ -1,4 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using App.UI;
+using UniRx;
+using Object = UnityEngine.Object;
 using Cymemex.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -58,5 +64,23 @@ public class TitleJobsTests
             "call TitleController.OnButtonImageTestClick", "wait 3", "call DebugImageTestController.OnButtonTypeClick 1", "call DebugImageTestController.OnButtonClick 1");
         var name = (UnityEngine.UI.Text)typeof(DebugImageTestController).GetField("textName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Live<DebugImageTestController>());
         Assert.Equal("12. くまのボールとコリラックマ", name.text); // the second present
+    }
+
+    [Fact]
+    public void DataStoreMergesOneConfigPerVersionFirstVersionWinning()
+    {
+        Game.Server.SetConfigForTest("merge-a", new Dictionary<string, object> { ["vip"] = false, ["follow_limit"] = 10 });
+        Game.Server.SetConfigForTest("merge-b", new Dictionary<string, object> { ["vip"] = true, ["follow_limit"] = 20, ["follower_limit"] = 30 });
+        var s = new Session(Game.Server.BaseAddress, Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N")));
+        var store = Live<DataStore>();
+        typeof(DataStore).GetField("versions", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(store, new[] { "merge-a", "merge-b" });
+        var done = false;
+        store.FinishedAsObservable().Subscribe(_ => done = true);
+        for (var i = 0; i < 600 && !done; i++) Game.Run(s, "wait 0.1");
+        Assert.True(done);
+        Assert.False(store.vip);                           // both versions answer: the first wins
+        Assert.Equal(10, store.followLimit);
+        Assert.Equal(30, store.followerLimit);             // only the second answers
+        Assert.Equal(60 * 72, store.vipExipiredDialogWaitTime); // neither answers: the default stays
     }
 }

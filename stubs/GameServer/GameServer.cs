@@ -102,7 +102,7 @@ public sealed partial class GameServer : IDisposable
                 body = Encoding.UTF8.GetBytes("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>" + name +
                                               "</title></head><body><h1>" + name + "</h1></body></html>");
             }
-            else if (path == "/data") body = Encoding.UTF8.GetBytes(Json(Config()));
+            else if (path == "/data") lock (gate) body = Encoding.UTF8.GetBytes(Json(configs.TryGetValue(form.Get("ver"), out var c) ? c : Config()));
             else if (name.EndsWith("_asset_bundles_size.json")) body = Encoding.UTF8.GetBytes("{}");
             else if (name == "assetbundles") body = Encoding.UTF8.GetBytes(Json(Manifest()));
             else { type = "application/octet-stream"; body = Array.Empty<byte>(); } // blank bundles and images

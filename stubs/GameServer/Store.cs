@@ -47,6 +47,14 @@ public sealed partial class GameServer
 
     // ---- test-only: purchases are never verified, so paid states come only from these ----
 
+    readonly Dictionary<string, Dictionary<string, object>> configs = new Dictionary<string, Dictionary<string, object>>();
+
+    /// <summary>Test-only: DataStore's config request for this version answers these keys (instead of Config()).</summary>
+    public void SetConfigForTest(string version, Dictionary<string, object> answer)
+    {
+        lock (gate) configs[version] = answer;
+    }
+
     /// <summary>Test-only: makes the user's VIP of the given type paid until expire.</summary>
     public void SetVipForTest(string userId, int type, DateTime expire)
     {
