@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -52,7 +53,7 @@ public sealed class Session
             case "wait": runFrames(float.Parse(words[1], CultureInfo.InvariantCulture)); return true;
             case "call":
                 try { Call(words[1], words.Skip(2).ToArray()); }
-                catch (Exception e) { Console.WriteLine("call failed: " + (e.InnerException ?? e).Message); }
+                catch (Exception e) { Console.WriteLine("call failed: " + (e.InnerException ?? e)); }
                 EngineLoop.Step(FrameSeconds);
                 return true;
             default: Console.WriteLine("unknown command: " + words[0]); return true;
@@ -72,13 +73,17 @@ public sealed class Session
             ?? type.GetProperty("I", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null)
             ?? type.GetField("Current", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null);
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
-            .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length)
+            .FirstOrDefault(m => m.Name == name && m.GetParameters().Count(p => !IsEventData(p.ParameterType)) == args.Length)
             ?? throw new ArgumentException("no public method " + target + " with " + args.Length + " arguments");
         if (!method.IsStatic && instance == null) throw new ArgumentException("no live " + type.Name);
-        var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+        var next = 0;
+        var values = method.GetParameters().Select(p => IsEventData(p.ParameterType) ? Activator.CreateInstance(p.ParameterType, new object[] { EventSystem.current }) : Convert(args[next++], p.ParameterType)).ToArray();
         var result = method.Invoke(method.IsStatic ? null : instance, values);
         if (result is IEnumerator routine && instance is MonoBehaviour mb) mb.StartCoroutine(routine);
     }
+
+    /// <summary>A pointer handler's event data is made for the tap, not typed.</summary>
+    static bool IsEventData(Type type) { return typeof(BaseEventData).IsAssignableFrom(type); }
 
     static object Convert(string text, Type type)
     {

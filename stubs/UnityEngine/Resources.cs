@@ -72,6 +72,13 @@ namespace UnityEngine
             ["AppMain.uiConnectingPrefab"] = "Canvas",
         };
 
+        /// <summary>"Type.field" references whose object sits in a panel of its own, which the code shows and hides
+        /// through the object's parent (a nickname dialog's error text).</summary>
+        public static readonly HashSet<string> InPanel = new HashSet<string>
+        {
+            "UI_DialogTutorialNickName.textErrMsg",
+        };
+
         static bool IsPrefabReference(string name, Type type)
         {
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
@@ -156,7 +163,9 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name, type == typeof(RectTransform));
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
-            var c = Child(owner, name).gameObject.AddComponent(type);
+            var child = Child(owner, name);
+            if (InPanel.Contains(owner.GetType().Name + "." + name)) child.SetParentQuiet(Child(owner, name + "Panel"));
+            var c = child.gameObject.AddComponent(type);
             Fill(c, depth - 1);
             return c;
         }
