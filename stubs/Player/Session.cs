@@ -53,7 +53,7 @@ public sealed class Session
             case "wait": runFrames(float.Parse(words[1], CultureInfo.InvariantCulture)); return true;
             case "call":
                 try { Call(words[1], words.Skip(2).ToArray()); }
-                catch (Exception e) { Console.WriteLine("call failed: " + (e.InnerException ?? e)); }
+                catch (Exception e) { Console.WriteLine("call failed: " + (e.InnerException ?? e).Message); }
                 EngineLoop.Step(FrameSeconds);
                 return true;
             default: Console.WriteLine("unknown command: " + words[0]); return true;

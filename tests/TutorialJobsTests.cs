@@ -1,0 +1,41 @@
+using Cymemex.Framework;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[Collection("Engine")]
+public class TutorialJobsTests
+{
+    static App.System.User User => Core.I.App.user;
+    static string Scene => SceneManager.GetActiveScene().name;
+
+    /// <summary>Taps through a tutorial scene (messages, the cursor, the dialogs' buttons) until it changes scene.</summary>
+    static void TapThrough(Session s, string scene, params string[] taps)
+    {
+        for (var i = 0; i < 60 && Scene == scene; i++)
+        {
+            foreach (var t in taps) s.Run("call " + t);
+            s.Run("wait 1");
+        }
+    }
+
+    [Fact]
+    public void FirstRunStartsTheTutorialFromTheMovieAndTutorial1LeadsToTutorial2()
+    {
+        var s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonStartClick", "wait 1", "call UI_DialogFirstRunPrivacyPolicy.OnYesClick", "wait 1",
+            "call TitleController.OnButtonStartClick", "wait 3", "call UI_DialogTutorialSkip.OnYesClick", "wait 15");
+        // Step 0 plays the intro movie, which records step 2 and goes on to Tutorial1.
+        Assert.Equal("Tutorial1", Scene);
+        Assert.Equal(2, User.TutorialStep);
+        Game.Run(s, "call UI_DialogTutorialNickName.set_Nickname くま", "call UI_DialogTutorialNickName.set_Term true",
+            "call UI_DialogTutorialNickName.OnButtonOkClick", "wait 3");
+        Assert.Equal(3, User.TutorialStep);
+        Assert.Equal("くま", User.Nickname);
+        TapThrough(s, "Tutorial1", "UI_MessageWindow.OnPointerClick", "UI_TutorialCursor.OnPointerClick",
+            "UI_DialogTutorialToyGet.OnButtonPlaceClick", "UI_DialogTutorialSummary.OnButtonOkClick");
+        Assert.Equal("Tutorial2", Scene);
+        Assert.Equal(8, User.TutorialStep);
+        Assert.False(User.Tutorial);
+        Assert.Contains(User.ToyList, t => t.toyId == 95);
+    }
+}
