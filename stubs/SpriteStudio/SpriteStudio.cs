@@ -41,6 +41,15 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         public AttributeUserData Data;
     }
 
+    /// <summary>The user data keys of the animation data that the code waits on, by the name of the object that plays
+    /// it (the field holding it; a copy's "(Clone)" left out): (animation, seconds into a loop, text).</summary>
+    public static readonly Dictionary<string, (int animation, float time, string text)[]> DataKeys = new Dictionary<string, (int, float, string)[]>
+    {
+        ["animeOpen"] = new[] { (0, 0.5f, "fade") },  // PresentController: the present image shows at the fade
+        ["animeOpenDia"] = new[] { (2, 0.5f, "fade") },
+        ["ScoringAnimation"] = new[] { (-1, 0.9f, "dialog_start_to_open") },  // HomeController: opens the score result
+    };
+
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
     /// <summary>Length of one loop of any animation (the stand-in has no animation data).</summary>
     public float SecondsPerPlay = 1f;
@@ -81,6 +90,12 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         if (IndexTexture < 0 || DataTexture == null) return false;
         textures[IndexTexture] = DataTexture;
         return true;
+    }
+
+    void Awake()
+    {
+        if (UserDataKeys.Count == 0 && DataKeys.TryGetValue(gameObject.name.Replace("(Clone)", ""), out var keys))
+            foreach (var (animation, time, text) in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = animation, Time = time, Data = new AttributeUserData(text) });
     }
 
     void Start()

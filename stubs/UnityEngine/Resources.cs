@@ -72,6 +72,20 @@ namespace UnityEngine
             ["AppMain.uiConnectingPrefab"] = "Canvas",
         };
 
+        /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
+        /// field of each element that holds its index, or null). A room has three play areas: UI_Room's toy places and
+        /// CharacterManager's characters are read by play area index, and each Character keeps its own.</summary>
+        public static readonly Dictionary<string, (int count, string index)> Counts = new Dictionary<string, (int, string)>
+        {
+            ["UI_Room.toyPlaces"] = (3, null),
+            ["CharacterManager.characters"] = (3, "playAreaIndex"),
+            ["UI_DialogMission2.missions"] = (3, null),  // the three daily missions
+        };
+
+        /// <summary>While SceneBuilder builds a scene: the component types of which it holds one object, with that object
+        /// once made, so that every reference of the type in the scene is the same object.</summary>
+        internal static readonly Dictionary<Type, Component> Singles = new Dictionary<Type, Component>();
+
         static bool IsPrefabReference(string name, Type type)
         {
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
@@ -96,6 +110,10 @@ namespace UnityEngine
             {
                 var o = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
                 o.name = name;
+                // A data asset's references to prefabs and other assets are blank ones.
+                if (o is ScriptableObject)
+                    foreach (var f in Cloner.SerializedFields(type))
+                        if (f.GetValue(o) == null && typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(o, Asset(f.FieldType, f.Name));
                 return o;
             }
             catch (MissingMethodException) { return null; }
@@ -131,10 +149,17 @@ namespace UnityEngine
                 var type = f.FieldType;
                 var old = f.GetValue(owner);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-                if (element != null && typeof(Object).IsAssignableFrom(element) && ((System.Collections.IList)old)?.Count is null or 0 && Make(owner, f.Name, element, depth) is Object one)
+                if (element != null && typeof(Object).IsAssignableFrom(element) && (old as System.Collections.IList)?.Cast<object>().All(o => o == null) != false && Make(owner, f.Name, element, depth) is Object one)
                 {
-                    var list = type.IsArray ? Array.CreateInstance(element, 1) : (System.Collections.IList)Activator.CreateInstance(type);
-                    if (type.IsArray) list[0] = one; else list.Add(one);
+                    // An array of empty slots (a script's own "new T[3]") gets an object in each.
+                    var (count, index) = Counts.TryGetValue(owner.GetType().Name + "." + f.Name, out var n) ? n : (Math.Max(1, (old as Array)?.Length ?? 0), null);
+                    var list = type.IsArray ? Array.CreateInstance(element, count) : (System.Collections.IList)Activator.CreateInstance(type);
+                    for (var i = 0; i < count; i++)
+                    {
+                        var item = i == 0 ? one : Make(owner, f.Name, element, depth);
+                        if (index != null) item.GetType().GetField(index)?.SetValue(item, i);
+                        if (type.IsArray) list[i] = item; else list.Add(item);
+                    }
                     f.SetValue(owner, list);
                 }
                 else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
@@ -156,8 +181,12 @@ namespace UnityEngine
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name, type == typeof(RectTransform));
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
+            Component s = null;
+            var single = !owner.gameObject.asset && Singles.TryGetValue(type, out s);
+            if (single && s != null) return s;
             var c = Child(owner, name).gameObject.AddComponent(type);
-            Fill(c, depth - 1);
+            if (single) Singles[type] = c;
+            Fill(c, single ? Depth : depth - 1);
             return c;
         }
 

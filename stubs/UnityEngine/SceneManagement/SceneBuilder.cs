@@ -20,6 +20,8 @@ namespace UnityEngine.SceneManagement
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
             ["Puzzle"] = new[] { "UI_PuzzleGallary" },
+            // HomeController gets the room and scoring controllers with GetComponent.
+            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
@@ -34,6 +36,13 @@ namespace UnityEngine.SceneManagement
                 ["Home"] = new[] { ("/UICamera", "Camera", true) },
             };
 
+        /// <summary>Component types of which a scene holds one object that its scripts share: scene -> type names (the
+        /// roots' components are such objects too). Home's controllers all read the one room of its FloorController.</summary>
+        public static readonly Dictionary<string, string[]> Singles = new Dictionary<string, string[]>
+        {
+            ["Home"] = new[] { "FloorController", "CharacterManager", "PutToyController", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
+        };
+
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
         /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
@@ -42,6 +51,8 @@ namespace UnityEngine.SceneManagement
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
             var controllers = new List<Component>();
+            Blank.Singles.Clear();
+            foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
             foreach (var entry in names)
             {
                 var name = entry.Split('+')[0];
@@ -55,7 +66,9 @@ namespace UnityEngine.SceneManagement
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 controllers.Add(controller);
-                foreach (var more in entry.Split('+').Skip(1)) Blank.Fill(root.AddComponent(ProjectTypes.Find(more)), Blank.Depth);
+                var others = entry.Split('+').Skip(1).Select(more => root.AddComponent(ProjectTypes.Find(more))).ToList();
+                foreach (var c in others.Prepend(controller)) Blank.Singles[c.GetType()] = c;
+                foreach (var c in others) Blank.Fill(c, Blank.Depth);
                 foreach (var (path, component, active) in parts)
                     if (!path.Contains("/")) AddPart(controller, path, component, active);
                 Blank.Fill(controller, Blank.Depth);
@@ -72,6 +85,7 @@ namespace UnityEngine.SceneManagement
                 if (parent != null) go.transform.SetParent(parent, false);
                 if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
             }
+            Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
 

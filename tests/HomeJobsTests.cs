@@ -1,0 +1,46 @@
+using System.Linq;
+using App.UI;
+using Cymemex.Framework;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The Home room, its missions and the Present scene, played from Home as the player taps.</summary>
+[Collection("Engine")]
+public class HomeJobsTests
+{
+    static AppMain App => Core.I.App;
+
+    [Fact]
+    public void A_toy_picked_in_the_stock_list_is_put_in_a_play_area()
+    {
+        var session = Game.Home();
+        // What the stock list does when the player picks the first toy to put.
+        App.appState = AppMain.AppState.PutToyFromStock;
+        App.selectedIndex = 0;
+        Core.I.ChangeScene("Home");
+        Game.Run(session, "wait 5", "call PutToyController.OnPlayAreaClick 0", "wait 1", "call UI_DialogPutToy.OnOkClick", "wait 20");
+        var toy = App.master.toys[App.user.ToyList[0].toyId];
+        Assert.Equal(0, App.user.room.playArea[0].toyListIndex);
+        Assert.Equal(toy.presentIdKuma, App.user.room.playArea[0].presentId);
+    }
+
+    [Fact]
+    public void A_kept_present_opened_with_a_key_goes_to_the_presents()
+    {
+        var session = Game.Home();
+        // A present the player chose to keep after a draw.
+        App.user.KeepBoxList.Add(new App.System.User.KeepBoxItem { presentId = 12, keepDate = System.DateTime.Now });
+        var keys = App.user.Key;
+        Game.Run(session, "call HomeController.OnKeepBoxClick", "wait 1");
+        var item = Object.FindObjectsOfType<UI_KeepBoxItem>().First(i => i.name == "KeepBoxItem0");
+        Object.FindObjectOfType<UI_DialogKeepBox>().OnButtonKeepBoxItemOpenClick(item);
+        Game.Run(session, "wait 1", "call UI_DialogUseKey.OnButtonYesClick", "wait 10");
+        Assert.Equal("Present", SceneManager.GetActiveScene().name);
+        Assert.Equal(keys - 1, App.user.Key);
+        Assert.Empty(App.user.KeepBoxList);
+        Assert.Contains(App.user.PresentList, p => p.presentId == 12);
+        Game.Run(session, "call PresentController.OnButtonPutLaterClick", "wait 5");
+        Assert.Equal("Home", SceneManager.GetActiveScene().name);
+    }
+}
