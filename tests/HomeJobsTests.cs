@@ -23,6 +23,7 @@ public class HomeJobsTests
         var toy = App.master.toys[App.user.ToyList[0].toyId];
         Assert.Equal(0, App.user.room.playArea[0].toyListIndex);
         Assert.Equal(toy.presentIdKuma, App.user.room.playArea[0].presentId);
+        Assert.Equal(AppMain.AppState.Normal, App.appState);
     }
 
     [Fact]

@@ -42,12 +42,13 @@ public class Script_SpriteStudio_Root : MonoBehaviour
     }
 
     /// <summary>The user data keys of the animation data that the code waits on, by the name of the object that plays
-    /// it (the field holding it; a copy's "(Clone)" left out): (animation, seconds into a loop, text).</summary>
+    /// it (the field holding it or its control prefab; a copy's "(Clone)" left out): (animation, seconds into a loop, text).</summary>
     public static readonly Dictionary<string, (int animation, float time, string text)[]> DataKeys = new Dictionary<string, (int, float, string)[]>
     {
         ["animeOpen"] = new[] { (0, 0.5f, "fade") },  // PresentController: the present image shows at the fade
         ["animeOpenDia"] = new[] { (2, 0.5f, "fade") },
         ["ScoringAnimation"] = new[] { (-1, 0.9f, "dialog_start_to_open") },  // HomeController: opens the score result
+        ["AnimeTakeToy"] = new[] { (-1, 0.5f, "change") },  // PutToyController: any key of the smoke shows the character
     };
 
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
@@ -94,7 +95,8 @@ public class Script_SpriteStudio_Root : MonoBehaviour
 
     void Awake()
     {
-        if (UserDataKeys.Count == 0 && DataKeys.TryGetValue(gameObject.name.Replace("(Clone)", ""), out var keys))
+        var holder = transform.parent != null ? transform.parent.GetComponent<Script_SpriteStudio_ControlPrefab>() : null;
+        if (UserDataKeys.Count == 0 && DataKeys.TryGetValue((holder != null ? holder.name : name).Replace("(Clone)", ""), out var keys))
             foreach (var (animation, time, text) in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = animation, Time = time, Data = new AttributeUserData(text) });
     }
 

@@ -80,6 +80,7 @@ namespace UnityEngine
             ["UI_Room.toyPlaces"] = (3, null),
             ["CharacterManager.characters"] = (3, "playAreaIndex"),
             ["UI_DialogMission2.missions"] = (3, null),  // the three daily missions
+            ["UI_PutToyNaviArrow.icon"] = (3, null),  // Kuma, Kokuma and Tori
         };
 
         /// <summary>While SceneBuilder builds a scene: the component types of which it holds one object, with that object

@@ -20,8 +20,8 @@ namespace UnityEngine.SceneManagement
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
             ["Puzzle"] = new[] { "UI_PuzzleGallary" },
-            // HomeController gets the room and scoring controllers with GetComponent.
-            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController" },
+            // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
+            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
@@ -33,14 +33,15 @@ namespace UnityEngine.SceneManagement
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
-                ["Home"] = new[] { ("/UICamera", "Camera", true) },
+                // AppMain finds the header and footer below the scene's "UI" object.
+                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header", true) },
             };
 
         /// <summary>Component types of which a scene holds one object that its scripts share: scene -> type names (the
         /// roots' components are such objects too). Home's controllers all read the one room of its FloorController.</summary>
         public static readonly Dictionary<string, string[]> Singles = new Dictionary<string, string[]>
         {
-            ["Home"] = new[] { "FloorController", "CharacterManager", "PutToyController", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
+            ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
         };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
@@ -81,9 +82,10 @@ namespace UnityEngine.SceneManagement
                 var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
                 var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
                 var go = new GameObject(path.Substring(slash + 1)) { blank = true };
-                go.SetActive(active);
+                go.SetActive(false);
                 if (parent != null) go.transform.SetParent(parent, false);
-                if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
+                if (ProjectTypes.Find(component) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
+                go.SetActive(active);
             }
             Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
