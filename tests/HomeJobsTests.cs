@@ -1,7 +1,11 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using App.UI;
 using Cymemex.Framework;
 using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -44,4 +48,23 @@ public class HomeJobsTests
         Game.Run(session, "call PresentController.OnButtonPutLaterClick", "wait 5");
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
     }
+
+    [Fact]
+    public void A_daily_mission_met_in_play_gives_its_reward_from_the_server()
+    {
+        var session = Game.Home();
+        // The present the tutorial's Rilakkuma gave has met one of today's missions.
+        var daily = App.user.dailyMission;
+        var index = Array.FindIndex(daily.mission, m => m.num >= App.master.dailyMissions[m.missionId].num);
+        var mission = App.master.dailyMissions[daily.mission[index].missionId];
+        var coin = App.user.Coin;
+        Game.Run(session, "call HomeController.OnMissionClick", "wait 2");
+        var row = Object.FindObjectsOfType<UI_DialogMissionOne>().First(r => (int)Field(r, "missionIndex") == index);
+        ((GameObject)Field(row, "getButton")).GetComponent<Button>().onClick.Invoke();
+        Game.Run(session, "wait 3");
+        Assert.True(daily.IsReceived(index));
+        Assert.Equal(coin + mission.rewardNum, App.user.Coin);
+    }
+
+    static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 }

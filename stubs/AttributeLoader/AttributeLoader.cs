@@ -19,7 +19,7 @@ namespace LSLibrary.AttributeLoader
     {
         /// <summary>When set, a field left empty is reported as an error.</summary>
         internal bool must;
-        /// <summary>The child path of ChildComponent(s), which a blank owner makes when missing (see Blank).</summary>
+        /// <summary>The child path of ChildComponent(s), which a blank owner makes when missing (see Blank); "" for the owner's own.</summary>
         internal string childPath;
         internal abstract IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex);
     }
@@ -28,7 +28,7 @@ namespace LSLibrary.AttributeLoader
     public class ChildComponentAttribute : LoaderAttribute
     {
         readonly string path;
-        public ChildComponentAttribute(string path = null, bool must = true) { this.path = childPath = path; this.must = must; }
+        public ChildComponentAttribute(string path = null, bool must = true) { this.path = path; childPath = path ?? ""; this.must = must; }
         public ChildComponentAttribute(bool must) : this(null, must) { }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
@@ -127,9 +127,9 @@ namespace LSLibrary.AttributeLoader
                     var found = a.Find(target, element ?? f.FieldType, includeInactive, regex).SelectMany(o => Take(o, element ?? f.FieldType));
                     if (element != null) { f.SetValue(target, Collection(f.FieldType, element, found.ToList())); continue; }
                     var value = found.FirstOrDefault();
-                    if (value == null && target.gameObject.blank && !regex && !string.IsNullOrEmpty(a.childPath))
+                    if (value == null && target.gameObject.blank && !regex && a.childPath != null)
                     {
-                        var child = target.transform.Find(a.childPath);
+                        var child = a.childPath == "" ? target.transform : target.transform.Find(a.childPath);
                         value = f.FieldType == typeof(GameObject) ? child.gameObject : (object)child.GetComponent(f.FieldType);
                     }
                     if (value == null && a.must) Debug.LogError(target.GetType().Name + "." + f.Name + ": no " + f.FieldType.Name + " found for " + a.GetType().Name);

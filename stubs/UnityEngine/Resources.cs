@@ -79,8 +79,14 @@ namespace UnityEngine
         {
             ["UI_Room.toyPlaces"] = (3, null),
             ["CharacterManager.characters"] = (3, "playAreaIndex"),
-            ["UI_DialogMission2.missions"] = (3, null),  // the three daily missions
             ["UI_PutToyNaviArrow.icon"] = (3, null),  // Kuma, Kokuma and Tori
+        };
+
+        /// <summary>Children that the code shows a prefab's component to find by name: type -> (child name, component).
+        /// The mission dialog's rows Mission0-2 (found by a pattern) are the day's three missions.</summary>
+        public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
+        {
+            ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
         };
 
         /// <summary>While SceneBuilder builds a scene: the component types of which it holds one object, with that object
@@ -145,6 +151,8 @@ namespace UnityEngine
         public static void Fill(Component owner, int depth)
         {
             if (depth <= 0 || owner == null) return;
+            foreach (var (name, component) in Children.TryGetValue(owner.GetType().Name, out var kids) ? kids : new (string, string)[0])
+                Fill(Child(owner, name).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
             foreach (var f in Cloner.SerializedFields(owner.GetType()))
             {
                 var type = f.FieldType;
@@ -171,6 +179,8 @@ namespace UnityEngine
         static Object Make(Component owner, string name, Type type, int depth)
         {
             if (type.IsAbstract) return null;
+            // A reference to a type that an object above holds is that object (a row pointing at its dialog).
+            if (typeof(Component).IsAssignableFrom(type) && owner.transform.parent?.gameObject.GetComponentsInParent(type, true).FirstOrDefault() is Component above) return above;
             if (IsPrefabReference(name, type))
             {
                 var value = Asset(type, name);
