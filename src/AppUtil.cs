@@ -833,7 +833,8 @@ public static class AppUtil
 			tCount++;
 		}
 		// A stroke reminder is scheduled only while stages remain after the current turn. Once
-		// they run out it is cancelled, but the heart-decrease reminder below is still reset.
+		// they run out it is cancelled, but the heart-decrease reminder below is still reset,
+		// from a zero wait as CharacterState counts the present stage.
 		if (tCount > Core.I.App.user.room.playArea[charaIdx].turn)
 		{
 			Core.I.App.SetStrokeLocalNotification((AppMain.CharacterIndex)charaIdx, new TimeSpan(0, timeArr[Core.I.App.user.room.playArea[charaIdx].turn], 0));
@@ -842,7 +843,8 @@ public static class AppUtil
 		{
 			Core.I.App.CancelStrokeLocalNotification((AppMain.CharacterIndex)charaIdx);
 		}
-		Core.I.App.SetHeartDescreaseLocalNotification((AppMain.CharacterIndex)charaIdx, isSpecial, new TimeSpan(0, timeArr [Core.I.App.user.room.playArea [charaIdx].turn], 0) + AppMain.TimeUpTime);
+		int turn = Core.I.App.user.room.playArea [charaIdx].turn;
+		Core.I.App.SetHeartDescreaseLocalNotification((AppMain.CharacterIndex)charaIdx, isSpecial, new TimeSpan(0, turn < timeArr.Length ? timeArr [turn] : 0, 0) + AppMain.TimeUpTime);
 	}
 
 	/// <summary>

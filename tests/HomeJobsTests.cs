@@ -16,7 +16,7 @@ public class HomeJobsTests
     static AppMain App => Core.I.App;
 
     [Fact]
-    public void A_toy_picked_in_the_stock_list_is_put_in_a_play_area()
+    public void A_toy_put_from_the_stock_list_is_stroked_until_its_present_opens()
     {
         var session = Game.Home();
         // What the stock list does when the player picks the first toy to put.
@@ -28,6 +28,25 @@ public class HomeJobsTests
         Assert.Equal(0, App.user.room.playArea[0].toyListIndex);
         Assert.Equal(toy.presentIdKuma, App.user.room.playArea[0].presentId);
         Assert.Equal(AppMain.AppState.Normal, App.appState);
+
+        // Each time the character's wait is over, the player strokes it; once the toy is played out it has a present.
+        var room = Object.FindObjectOfType<RoomController>();
+        var chara = Object.FindObjectOfType<CharacterManager>().Characters[0];
+        for (var turn = 0; chara.state.State != AppMain.PlayAreaState.Present && turn < 10; turn++)
+        {
+            App.user.room.playArea[0].baseTime -= chara.state.Time + TimeSpan.FromMinutes(1);  // the wait passes on the clock
+            Game.Run(session, "call UI_CharaCommand.Close", "wait 1");
+            room.OnCharacterStroke(chara);
+            Game.Run(session, "wait 3");
+        }
+        var presents = App.user.PresentList.Where(p => p.presentId == toy.presentIdKuma).Sum(p => p.num);
+        var keys = App.user.Key;
+        Game.Run(session, "call UI_CharaCommand.Close", "wait 1");
+        room.OnCharacterClick(chara);
+        Game.Run(session, "call UI_CharaCommand.OnButtonPresentClick", "wait 5", "call PresentController.OnButtonOpenClick", "wait 5");
+        Assert.Equal("Present", SceneManager.GetActiveScene().name);
+        Assert.Equal(keys - 1, App.user.Key);
+        Assert.Equal(presents + 1, App.user.PresentList.Where(p => p.presentId == toy.presentIdKuma).Sum(p => p.num));
     }
 
     [Fact]
