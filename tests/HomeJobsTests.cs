@@ -85,5 +85,16 @@ public class HomeJobsTests
         Assert.Equal(coin + mission.rewardNum, App.user.Coin);
     }
 
+    [Fact]
+    public void Rating_the_room_from_the_floor_list_opens_its_score()
+    {
+        var session = Game.Home();
+        Object.FindObjectOfType<UI_Footer>().OnButtonClick(new GameObject("ButtonHome"));  // the footer's Home button
+        Game.Run(session, "wait 2", "call UI_DialogRoomRankList.OnButtonRateClick 1", "wait 10");
+        Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        Assert.NotNull(Object.FindObjectOfType<UI_DialogRoomScoreResult>());
+        Assert.False(App.userTemporary.scoreRoom);
+    }
+
     static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 }

@@ -65,11 +65,13 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
-        /// <summary>What the code shows a referenced prefab to hold: "Type.field" -> component. AppMain.ShowLoading
-        /// sets the worldCamera of the Canvas on its uiConnectingPrefab's copies.</summary>
+        /// <summary>What the code shows a referenced prefab to hold: "Type.field" -> component (made in place of the
+        /// field's type when it is a kind of it). AppMain.ShowLoading sets the worldCamera of the Canvas on its
+        /// uiConnectingPrefab's copies.</summary>
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
+            ["UI_WindowCustomController.prefabWindow"] = "UI_WindowCustom",  // its Start casts the window to it
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -82,11 +84,13 @@ namespace UnityEngine
             ["UI_PutToyNaviArrow.icon"] = (3, null),  // Kuma, Kokuma and Tori
         };
 
-        /// <summary>Children that the code shows a prefab's component to find by name: type -> (child name, component).
-        /// The mission dialog's rows Mission0-2 (found by a pattern) are the day's three missions.</summary>
+        /// <summary>Objects below a component that the code shows to be there: type -> (path, component). The mission
+        /// dialog's rows Mission0-2 (found by a pattern) are the day's three missions; a room's present area holds a
+        /// shelf, whose front and back colliders give the width the room score is divided by.</summary>
         public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
         {
             ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
+            ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
         };
 
         /// <summary>While SceneBuilder builds a scene: the component types of which it holds one object, with that object
@@ -151,8 +155,6 @@ namespace UnityEngine
         public static void Fill(Component owner, int depth)
         {
             if (depth <= 0 || owner == null) return;
-            foreach (var (name, component) in Children.TryGetValue(owner.GetType().Name, out var kids) ? kids : new (string, string)[0])
-                Fill(Child(owner, name).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
             foreach (var f in Cloner.SerializedFields(owner.GetType()))
             {
                 var type = f.FieldType;
@@ -173,6 +175,8 @@ namespace UnityEngine
                 }
                 else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
             }
+            foreach (var (path, component) in Children.TryGetValue(owner.GetType().Name, out var kids) ? kids : new (string, string)[0])
+                Fill(owner.transform.Find(path).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
         }
 
         /// <summary>The blank object for a serialized reference of the type, named after the field.</summary>
@@ -183,10 +187,11 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(type) && owner.transform.parent?.gameObject.GetComponentsInParent(type, true).FirstOrDefault() is Component above) return above;
             if (IsPrefabReference(name, type))
             {
-                var value = Asset(type, name);
+                var t = PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) ? ProjectTypes.Find(part) : null;
+                var sub = t != null && type.IsAssignableFrom(t);  // the prefab's component is of a kind of the field's type
+                var value = Asset(sub ? t : type, name);
                 var go = value as GameObject ?? (value as Component)?.gameObject;
-                if (go != null && PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) && ProjectTypes.Find(part) is Type t)
-                    go.AddComponent(t);
+                if (go != null && t != null && !sub) go.AddComponent(t);
                 return value;
             }
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
