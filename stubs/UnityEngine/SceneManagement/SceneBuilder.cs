@@ -20,18 +20,21 @@ namespace UnityEngine.SceneManagement
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
             ["Puzzle"] = new[] { "UI_PuzzleGallary" },
+            // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
+            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
         /// A path without "/" is a field of a root component that holds the object: SplashController's "core"
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
-        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds). "Name*N" makes N such objects.</summary>
+        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
+        /// AppMain.UpdateHeader finds the header and footer under "UI". "Name*N" makes N such objects.</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
-                ["Home"] = new[] { ("/UICamera", "Camera", true) },
+                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
                 // RoomRankingController.SetRoomScores fills the 100 ranking rows it finds under itemHolder.
                 ["RoomRanking"] = new[] { ("itemHolder/Item*100", "UI_DialogRoomRankingItem", true) },
             };
@@ -46,6 +49,13 @@ namespace UnityEngine.SceneManagement
         /// <summary>The root components of the scene built last.</summary>
         public static List<Component> Controllers { get; private set; } = new List<Component>();
 
+        /// <summary>Component types of which a scene holds one object that its scripts share: scene -> type names (the
+        /// roots' components are such objects too). Home's controllers all read the one room of its FloorController.</summary>
+        public static readonly Dictionary<string, string[]> Singles = new Dictionary<string, string[]>
+        {
+            ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
+        };
+
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
         /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
@@ -54,6 +64,8 @@ namespace UnityEngine.SceneManagement
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
             var controllers = Controllers = new List<Component>();
+            Blank.Singles.Clear();
+            foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
             foreach (var entry in names)
             {
                 var name = entry.Split('+')[0];
@@ -67,7 +79,9 @@ namespace UnityEngine.SceneManagement
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 controllers.Add(controller);
-                foreach (var more in entry.Split('+').Skip(1)) Blank.Fill(root.AddComponent(ProjectTypes.Find(more)), Blank.Depth);
+                var others = entry.Split('+').Skip(1).Select(more => root.AddComponent(ProjectTypes.Find(more))).ToList();
+                foreach (var c in others.Prepend(controller)) Blank.Singles[c.GetType()] = c;
+                foreach (var c in others) Blank.Fill(c, Blank.Depth);
                 foreach (var (path, component, active) in parts)
                     if (!path.Contains("/")) AddPart(controller, path, component, active);
                 Blank.Fill(controller, Blank.Depth);
@@ -90,11 +104,13 @@ namespace UnityEngine.SceneManagement
                 for (var i = 0; i < (name.Length > 1 ? int.Parse(name[1]) : 1); i++)
                 {
                     var go = new GameObject(name[0]) { blank = true };
-                    go.SetActive(active);
+                    go.SetActive(false);
                     if (parent != null) go.transform.SetParent(parent, false);
-                    if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
+                    foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
+                    go.SetActive(active);
                 }
             }
+            Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
 
