@@ -65,31 +65,22 @@ public class FriendJobsTests
     }
 
     [Fact]
-    public void TheRoomRankingShowsTheRegisteredScores()
+    public void TheRoomRankingShowsTheScoreOfTheRatedRoom()
     {
-        Game.Home();
-        RegisterScore(731);
+        // Rating the room from the floor list scores it at Home and registers the score; the floor list then opens the ranking.
         var session = Game.Home();
-        RegisterScore(729);
-        Game.Run(session, "call HomeController.MoveFriendScreen", "wait 3", "call UI_DialogFriendListItem.OnButtonVisit", "wait 3",
-            "call VisitFriendController.OnFriendButtonRanking", "wait 3");
+        Game.Run(session, "call UI_Footer.OnButtonClick ButtonHome", "wait 2", "call UI_DialogRoomRankList.OnButtonRateClick 1", "wait 10");
+        var rated = Shown(Object.FindObjectOfType<App.UI.UI_DialogRoomScoreResult>(), "totalScoreText");
+        Game.Run(session, "call UI_DialogRoomScoreResult.OnClose", "wait 1", "call UI_Footer.OnButtonClick ButtonHome", "wait 2", "call UI_DialogRoomRankList.OnButtonViewHighscore", "wait 3");
         Assert.Equal("RoomRanking", SceneManager.GetActiveScene().name);
         var ranking = Object.FindObjectOfType<RoomRankingController>();
-        // Total, weekly: the player's own score, and the rows in order with the other user's above it.
-        Assert.Equal("729点", Shown(ranking, "textPlayerScore"));
-        var rows = Object.FindObjectsOfType<App.UI.UI_DialogRoomRankingItem>().Select(r => Shown(r, "Score")).ToList();
-        Assert.True(rows.IndexOf("731点") >= 0 && rows.IndexOf("731点") < rows.IndexOf("729点"));
-        Assert.Equal(rows.IndexOf("729点") + 1 + "位", Shown(ranking, "textPlayerRank"));
+        // Total, weekly: the player's own score and rank, and the row at that rank. Floor 1 adds 8, 27 and 64 to an empty room.
+        Assert.Equal(("24点", "24点"), (rated, Shown(ranking, "textPlayerScore")));
+        var rank = int.Parse(Shown(ranking, "textPlayerRank").TrimEnd('位'));
+        Assert.Equal("24点", Shown(Object.FindObjectsOfType<App.UI.UI_DialogRoomRankingItem>()[rank - 1], "Score"));
         // The appeal tab shows the appeal part of the same registration.
         Game.Run(session, "call RoomRankingController.OnButtonRatingFilter 1");
         Assert.Equal("8点", Shown(ranking, "textPlayerScore"));
-    }
-
-    /// <summary>What the room scoring sends for the user's current room.</summary>
-    static void RegisterScore(int total)
-    {
-        Core.I.App.api.SaveRoomScore(new App.UI.RoomScoringController.Room { totalAppeal = 8, totalScore = total }, ok => { });
-        Session.Frames(1);
     }
 
     static string Shown(Component c, string child) => c.transform.Find(child).GetComponent<UnityEngine.UI.Text>().text;
