@@ -83,4 +83,17 @@ public class TitleJobsTests
         Assert.Equal(30, store.followerLimit);             // only the second answers
         Assert.Equal(60 * 72, store.vipExipiredDialogWaitTime); // neither answers: the default stays
     }
+
+    [Fact]
+    public void AReturningUserGetsTheComebackBonusAfterTheOtherHomeDialogs()
+    {
+        Game.Home();
+        Game.Server.SetLastLoginForTest(Core.I.App.user.id, DateTime.Now.AddDays(-8));
+        var s = new Session(Game.Server.BaseAddress, Application.persistentDataPath); // the app started again
+        Game.Run(s, "wait 10", "call TitleController.OnButtonStartClick", "wait 10", "call UI_DialogInfoDetail.OnButtonOkClick", "wait 1",
+            "call UI_DialogInfo.OnButtonOkClick", "wait 1", "call UI_DialogLoginBonus.OnButtonOkClick", "wait 1", "call UI_DialogStartDashBonus.OnButtonOkClick", "wait 1");
+        Assert.NotNull(Live<UI_DialogComebackBonus>());
+        Assert.Equal(0, Core.I.App.userTemporary.comeBackBonusId);
+        Assert.Contains(Core.I.App.master.gifts, g => g.category == 1 && g.num == 300);
+    }
 }

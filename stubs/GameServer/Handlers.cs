@@ -379,7 +379,7 @@ public sealed partial class GameServer
             }
             var (day, date) = p.Comeback[bonus.Id];
             return date != DateTime.Today && s.Rows("ComebackBonusItem").Any(i => i.I(1) == bonus.Id && i.I(2) == day + 1)
-                ? Ok(("comebackBonusId", bonus.Id), ("day", day + 1)) : Ok();
+                ? Ok(("comebackBonusId", bonus.Id), ("day", day + 1), ("retrievableDate", bonus.S(3))) : Ok();
         },
         ["comeback_bonus_update"] = (s, r, p) =>
         {

@@ -55,6 +55,12 @@ public sealed partial class GameServer
         lock (gate) configs[version] = answer;
     }
 
+    /// <summary>Test-only: the user's last login was at this time (a returning user).</summary>
+    public void SetLastLoginForTest(string userId, DateTime at)
+    {
+        lock (gate) players[userId].LastLogin = at;
+    }
+
     /// <summary>Test-only: makes the user's VIP of the given type paid until expire.</summary>
     public void SetVipForTest(string userId, int type, DateTime expire)
     {

@@ -78,6 +78,14 @@ namespace UnityEngine
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (5)"] = "UI_DialogStartDashBonusDay",
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (6)"] = "UI_DialogStartDashBonusDay",
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (7)"] = "UI_DialogStartDashBonusDay",
+            // UI_DialogComebackBonus likewise (ChildComponents, traverse).
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (1)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (2)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (3)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (4)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (5)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (6)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (7)"] = "UI_DialogComebackBonusDay",
         };
 
         /// <summary>Serialized references whose object the code shows to lie below a panel of the owner: "Type.field" ->
