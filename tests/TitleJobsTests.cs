@@ -26,6 +26,17 @@ public class TitleJobsTests
     }
 
     [Fact]
+    public void DecliningThePolicyKeepsStartAtThePolicy()
+    {
+        var s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonStartClick", "wait 1", "call UI_DialogFirstRunPrivacyPolicy.OnNoClick", "wait 1",
+            "call TitleController.OnButtonStartClick", "wait 3");
+        Assert.NotNull(Live<UI_DialogFirstRunPrivacyPolicy>());
+        Assert.False(Core.I.App.user.FirstRunPrivacyPolicy);
+        Assert.Equal("", Core.I.App.user.id);
+    }
+
+    [Fact]
     public void MenuSettingsMuteBgmAndTheNicknameReachesTheServer()
     {
         var s = Game.Home();
