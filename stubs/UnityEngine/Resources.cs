@@ -94,6 +94,7 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> FieldParents = new Dictionary<string, string>
         {
             ["UI_DialogNickName.textErrMsg"] = "ErrorPanel",
+            ["UI_DialogTutorialNickName.textErrMsg"] = "ErrorPanel",
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
