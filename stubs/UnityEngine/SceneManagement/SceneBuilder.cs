@@ -52,7 +52,7 @@ namespace UnityEngine.SceneManagement
                     Debug.LogWarning("Scene " + scene + ": no component " + name);
                     continue;
                 }
-                var root = new GameObject(type.Name);
+                var root = new GameObject(type.Name) { blank = true };
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 controllers.Add(controller);
@@ -68,12 +68,12 @@ namespace UnityEngine.SceneManagement
                 var slash = path.LastIndexOf('/');
                 var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
                 var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
-                var go = new GameObject(path.Substring(slash + 1));
+                var go = new GameObject(path.Substring(slash + 1)) { blank = true };
                 go.SetActive(active);
                 if (parent != null) go.transform.SetParent(parent, false);
                 foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
             }
-            if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
 
         static System.Reflection.FieldInfo Field(Component c, string name)
@@ -87,7 +87,7 @@ namespace UnityEngine.SceneManagement
             if (f == null) return;
             var type = ProjectTypes.Find(component);
             if (type == null) { Debug.LogWarning("Scene part " + field + ": no component " + component); return; }
-            var go = new GameObject(field);
+            var go = new GameObject(field) { blank = true };
             go.SetActive(false);
             var c = go.AddComponent(type);
             Blank.Fill(c, Blank.Depth);
