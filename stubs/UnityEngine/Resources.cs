@@ -72,6 +72,15 @@ namespace UnityEngine
             ["AppMain.uiConnectingPrefab"] = "Canvas",
         };
 
+        /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
+        /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
+        public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+        {
+            ["UI_ScrollExt.ColNum"] = 3,
+            ["UI_ScrollExt.RowNum"] = 3,
+            ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
+        };
+
         static bool IsPrefabReference(string name, Type type)
         {
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
@@ -130,6 +139,8 @@ namespace UnityEngine
             {
                 var type = f.FieldType;
                 var old = f.GetValue(owner);
+                if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v) 
+                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type)))) f.SetValue(owner, v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && ((System.Collections.IList)old)?.Count is null or 0 && Make(owner, f.Name, element, depth) is Object one)
                 {

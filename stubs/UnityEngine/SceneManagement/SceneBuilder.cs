@@ -27,12 +27,14 @@ namespace UnityEngine.SceneManagement
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
         /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
-        /// AppMain.UpdateHeader finds the header and footer under "UI".</summary>
+        /// AppMain.UpdateHeader finds the header and footer under "UI". "field/field2" puts the object of a root
+        /// component's field2 under field's: a list's item template in its list, whose other children the code clears.</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
+                ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
             };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
@@ -68,10 +70,12 @@ namespace UnityEngine.SceneManagement
                 var slash = path.LastIndexOf('/');
                 var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
                 var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
-                var go = new GameObject(path.Substring(slash + 1)) { blank = true };
-                go.SetActive(active);
+                var name = path.Substring(slash + 1);
+                var own = controllers.Select(c => Field(c, name)?.GetValue(c)).FirstOrDefault(v => v != null);
+                var go = own as GameObject ?? (own as Component)?.gameObject;
+                if (go == null) { go = new GameObject(name) { blank = true }; go.SetActive(active); }
                 if (parent != null) go.transform.SetParent(parent, false);
-                foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
+                if (own == null) foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
             }
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }

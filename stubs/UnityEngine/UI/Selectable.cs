@@ -36,7 +36,8 @@ namespace UnityEngine.UI
             return interactable;
         }
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
-        protected virtual void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
+        /// <summary>The target graphic is the object's own Graphic; a blank control has an Image, as made in the editor.</summary>
+        protected virtual void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>() ?? (gameObject.blank ? gameObject.AddComponent<Image>() : null); }
     }
 
     public partial class Button : Selectable, IPointerClickHandler
