@@ -41,6 +41,20 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         public AttributeUserData Data;
     }
 
+    /// <summary>The user data keys that the animation data holds, by the name of the root's object (the field
+    /// that holds it): (animation, seconds into a loop, text). Only what the code waits on.</summary>
+    public static readonly Dictionary<string, (int animation, float time, string text)[]> KnownKeys = new Dictionary<string, (int, float, string)[]>
+    {
+        // GachaController.DrawGachaProc: "item" reveals the prizes, "fade" closes the transition.
+        ["animeDrawGacha2"] = new[] { (0, 0.1f, "item"), (0, 0.9f, "fade") },
+    };
+
+    void Awake()
+    {
+        if (UserDataKeys.Count == 0 && KnownKeys.TryGetValue(name, out var keys))
+            foreach (var k in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = k.animation, Time = k.time, Data = new AttributeUserData(k.text) });
+    }
+
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
     /// <summary>Length of one loop of any animation (the stand-in has no animation data).</summary>
     public float SecondsPerPlay = 1f;

@@ -59,7 +59,7 @@ namespace UnityEngine
     public static class Blank
     {
         /// <summary>How deep Fill goes into the components it creates.</summary>
-        public static int Depth = 3;
+        public static int Depth = 4;
 
         /// <summary>Base types whose serialized references are prefabs, not scene objects: the project's
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
@@ -149,6 +149,8 @@ namespace UnityEngine
                     f.SetValue(owner, list);
                 }
                 else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
+                else if (element != null && typeof(Object).IsAssignableFrom(element) && old is System.Collections.IList slots)
+                    for (var i = 0; i < slots.Count; i++) if (slots[i] == null) slots[i] = Make(owner, f.Name, element, depth); // an array sized in code
             }
         }
 

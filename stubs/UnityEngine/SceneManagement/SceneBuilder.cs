@@ -35,6 +35,8 @@ namespace UnityEngine.SceneManagement
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
                 ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
+                ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
+                    ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
             };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
