@@ -110,12 +110,18 @@ namespace UnityEngine
             catch (MissingMethodException) { return null; }
         }
 
+        static readonly HashSet<string> building = new HashSet<string>();
+
         /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene.</summary>
         public static GameObject Prefab(string name, Type component)
         {
             var go = new GameObject(name) { blank = true };
             go.SetActiveQuiet(false);
-            if (component != null) Fill(go.AddComponent(component), Depth);
+            // Prefabs that refer to each other: the inner one met again while it is being filled stays unfilled.
+            var key = name + ":" + component;
+            if (component != null && building.Add(key))
+                try { Fill(go.AddComponent(component), Depth); } finally { building.Remove(key); }
+            else if (component != null) go.AddComponent(component);
             MarkAsset(go);
             go.SetActiveQuiet(true);
             return go;
@@ -174,22 +180,25 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Gives the object a RectTransform in place of its Transform (as adding one does in the engine).</summary>
+        internal static RectTransform ToRect(GameObject go)
+        {
+            var old = go.transform; var rt = new RectTransform { gameObject = go, name = go.name };
+            rt.localPosition = old.localPosition; rt.localRotation = old.localRotation; rt.localScale = old.localScale;
+            go.components[0] = rt;
+            var index = old.GetSiblingIndex();
+            rt.SetParentQuiet(old.parent); rt.SetSiblingIndex(index); old.SetParentQuiet(null);
+            foreach (Transform child in old) child.SetParentQuiet(rt);
+            return rt;
+        }
+
         /// <summary>GetComponent on a blank object that lacks a concrete component type: the component, added
         /// and filled before its Awake and started at once, as the prefab would have held it (a plain
         /// Transform asked for a RectTransform becomes one); otherwise null.</summary>
         internal static Component Add(GameObject go, Type type)
         {
             if (!go.blank || go.destroyed) return null;
-            if (type == typeof(RectTransform))
-            {
-                var old = go.transform; var rt = new RectTransform { gameObject = go, name = go.name };
-                rt.localPosition = old.localPosition; rt.localRotation = old.localRotation; rt.localScale = old.localScale;
-                go.components[0] = rt;
-                var index = old.GetSiblingIndex();
-                rt.SetParentQuiet(old.parent); rt.SetSiblingIndex(index); old.SetParentQuiet(null);
-                foreach (Transform child in old) child.SetParentQuiet(rt);
-                return rt;
-            }
+            if (type == typeof(RectTransform)) return ToRect(go);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface
                 || type.ContainsGenericParameters || typeof(Transform).IsAssignableFrom(type)) return null;
             var before = go.AllBehaviours().ToList();

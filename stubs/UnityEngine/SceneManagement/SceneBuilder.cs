@@ -39,6 +39,13 @@ namespace UnityEngine.SceneManagement
                     ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
             };
 
+        /// <summary>Where a scene places a root component's field object (local position): the roulette's pointer
+        /// stands over the wheel's rim (radius 220 in RouletteController.OnDrawCircle), at the top.</summary>
+        public static readonly Dictionary<string, (string field, Vector3 position)[]> Places = new Dictionary<string, (string, Vector3)[]>
+        {
+            ["Roulette"] = new[] { ("indicator", new Vector3(0, 200, 0)) },
+        };
+
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
         /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
@@ -79,6 +86,9 @@ namespace UnityEngine.SceneManagement
                 if (parent != null) go.transform.SetParent(parent, false);
                 if (own == null) foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
             }
+            if (Places.TryGetValue(scene, out var places))
+                foreach (var (field, position) in places)
+                    if (controllers.Select(c => Field(c, field)?.GetValue(c)).FirstOrDefault(v => v != null) is Component at) at.transform.localPosition = position;
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
 
