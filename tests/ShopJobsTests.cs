@@ -1,0 +1,89 @@
+using System.Linq;
+using App.UI;
+using Cymemex.Framework;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The shop, gacha and roulette, reached from Home with the player's taps.</summary>
+[Collection("Engine")]
+public class ShopJobsTests
+{
+    static App.System.User User => Core.I.App.user;
+
+    static Session Shop()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonShop", "call UI_Footer.OnButtonClick ButtonShopNormal", "wait 5");
+        Assert.Equal("Shop", SceneManager.GetActiveScene().name);
+        return s;
+    }
+
+    static Session Gacha()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonGacha", "wait 5", "call UI_DialogSummary.OnButtonOkClick", "wait 1");
+        Assert.Equal("Gacha", SceneManager.GetActiveScene().name);
+        return s;
+    }
+
+    [Fact]
+    public void BuyingAToyWithCoinPaysTheServerAndOwnsTheToy()
+    {
+        var s = Shop();
+        var coin = User.Coin;
+        Game.Run(s, "call ShopController.OnButtonShopItemClick content/Toy1", "call ShopController.OnButtonShopBuyClick", "wait 3");
+        Assert.Equal(coin - 100, User.Coin); // Product 1: toy 1 for 100 coin
+        Assert.Equal(1, User.GetToyNum(1));
+        Assert.IsType<UI_DialogShopComplete>(Core.I.App.dialogManager.GetTopDialog());
+    }
+
+    [Fact]
+    public void BuyingDiaWithMoneyEndsUnpaidWithTheFailureDialog()
+    {
+        var s = Shop();
+        var dia = User.Dia;
+        Game.Run(s, "call ShopController.OnButtonDiaShopClick", "wait 1", "call Button@DiaShopItem2/buy.OnPointerClick null", "wait 2");
+        Assert.Equal("dia_10", Object.FindObjectsOfType<UI_DiaShopItem>().Single(i => i.name == "DiaShopItem2").ProductId);
+        var failed = Assert.IsType<UI_DialogOk>(Core.I.App.dialogManager.GetTopDialog());
+        Assert.Equal("購入に失敗しました。\n時間を置いてから再度行ってください。", failed.text);
+        Assert.Equal(dia, User.Dia);
+        Assert.False(Core.I.App.iAPManager.isPurchaseInProgress);
+    }
+
+    [Fact]
+    public void AGachaDrawGivesAMasterToyThatIsThenOwned()
+    {
+        var s = Gacha();
+        var coin = User.Coin;
+        Game.Run(s, "call GachaController.OnButtonGachaClick Gacha0", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 10");
+        Assert.Equal(coin - 300, User.Coin); // Gacha 1 costs 300 coin
+        var drawn = Object.FindObjectsOfType<UI_GachaElectItem>().Single(i => i.name == "GachaSelect0").GachaItem;
+        var toy = Core.I.App.master.gachaItems[drawn.gachaItemId].itemId;
+        var before = User.GetToyNum(toy);
+        Game.Run(s, "call GachaController.OnButtonSelectClick GachaSelect0", "wait 1", "call UI_DialogGachaSelectConfirm.OnButtonYesClick", "wait 3");
+        Assert.Equal(before + 1, User.GetToyNum(toy));
+        Assert.IsType<UI_DialogGachaComplete>(Core.I.App.dialogManager.GetTopDialog());
+    }
+
+    [Theory]
+    [InlineData(-2254.5f, 1)] // brings cell 0 (180 to 189 degrees before turning) under the pointer at the top
+    [InlineData(-2200f, 0)]   // brings cell 34 there
+    public void ARouletteSpinWinsATicketOnlyWhenTheWinningCellStopsUnderThePointer(float rotation, int tickets)
+    {
+        var s = Gacha();
+        // A round left unfinished, in which only cell 0 wins.
+        User.rouletteStatus.status = 1;
+        User.rouletteStatus.winningCells.Add(0);
+        User.rouletteStatus.rotation = rotation;
+        Game.Run(s, "call GachaController.OnButtonGachaClick Gacha1", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 1",
+            "call UI_DialogGachaTicketLack.OnButtonRouletteClick", "wait 5");
+        Assert.Equal("Roulette", SceneManager.GetActiveScene().name);
+        var coin = User.Coin;
+        Game.Run(s, "call RouletteController.SpinRoulette", "wait 8");
+        Assert.Equal(coin - 500, User.Coin);
+        Assert.Equal(tickets, User.GachaTicket);
+        Assert.Equal(tickets == 1, Core.I.App.dialogManager.GetTopDialog() is UI_DialogRouletteWin);
+        Assert.Equal(0, User.rouletteStatus.status);
+    }
+}
