@@ -1,6 +1,7 @@
 using System.Linq;
 using App.UI;
 using Cymemex.Framework;
+using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -38,16 +39,22 @@ public class ShopJobsTests
         Assert.IsType<UI_DialogShopComplete>(Core.I.App.dialogManager.GetTopDialog());
     }
 
-    [Fact]
-    public void BuyingDiaWithMoneyEndsUnpaidWithTheFailureDialog()
+    [Theory]
+    [InlineData("dia_10", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem2/buy.OnPointerClick null")]
+    [InlineData("vip_week", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem0/detailVip.OnPointerClick null", "call UI_DialogVipBuyCheck.OnWeekClick")]
+    [InlineData("pack_3", "call UI_Pack.OnButtonPackShopClick", "call Button@PackShopItem2/buttonBuy.OnPointerClick null", "call UI_DialogPackShopConfirm.OnButtonYesClick")]
+    public void BuyingWithMoneyEndsUnpaidWithTheFailureDialog(string productId, params string[] taps)
     {
         var s = Shop();
-        var dia = User.Dia;
-        Game.Run(s, "call ShopController.OnButtonDiaShopClick", "wait 1", "call Button@DiaShopItem2/buy.OnPointerClick null", "wait 2");
-        Assert.Equal("dia_10", Object.FindObjectsOfType<UI_DiaShopItem>().Single(i => i.name == "DiaShopItem2").ProductId);
+        var (dia, coin) = (User.Dia, User.Coin);
+        string failedId = null;
+        Core.I.App.iAPController.FailedAsObservable().Subscribe(id => failedId = id);
+        foreach (var tap in taps) Game.Run(s, tap, "wait 2");
+        Assert.Equal(productId, failedId);
         var failed = Assert.IsType<UI_DialogOk>(Core.I.App.dialogManager.GetTopDialog());
         Assert.Equal("購入に失敗しました。\n時間を置いてから再度行ってください。", failed.text);
-        Assert.Equal(dia, User.Dia);
+        Assert.Equal((dia, coin), (User.Dia, User.Coin));
+        Assert.False(Core.I.App.iAPController.hasVip.Value);
         Assert.False(Core.I.App.iAPManager.isPurchaseInProgress);
     }
 
