@@ -73,6 +73,29 @@ public class ShopJobsTests
         Assert.IsType<UI_DialogGachaComplete>(Core.I.App.dialogManager.GetTopDialog());
     }
 
+    /// <summary>From the gacha without tickets: the ticket gacha's shortfall dialog leads to the roulette.</summary>
+    static void ToRoulette(Session s)
+    {
+        Game.Run(s, "call GachaController.OnButtonGachaClick Gacha1", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 1",
+            "call UI_DialogGachaTicketLack.OnButtonRouletteClick", "wait 5");
+        Assert.Equal("Roulette", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void RouletteChancesCostMoreEachAndStopWhenTheSpinCouldNoLongerBePaid()
+    {
+        var s = Gacha();
+        ToRoulette(s);
+        Assert.Equal(5000, User.Coin);
+        // The k-th extra cell costs 100k on top of the spin (500 + 100 * (1 + ... + k-1)); with 5000 coin
+        // nine extra cells fit (spin 5000), the tenth does not.
+        for (var i = 0; i < 10; i++) Game.Run(s, "call RouletteController.OnChanceIncreaseButton");
+        Assert.Equal(10, User.rouletteStatus.winningCells.Count);
+        Assert.IsType<UI_DialogRouletteCoinLack>(Core.I.App.dialogManager.GetTopDialog());
+        Game.Run(s, "call UI_DialogRouletteCoinLack.OnButtonCancelClick", "call RouletteController.SpinRoulette", "wait 8");
+        Assert.Equal(0, User.Coin);
+    }
+
     [Theory]
     [InlineData(-2254.5f, 1)] // brings cell 0 (180 to 189 degrees before turning) under the pointer at the top
     [InlineData(-2200f, 0)]   // brings cell 34 there
@@ -83,9 +106,7 @@ public class ShopJobsTests
         User.rouletteStatus.status = 1;
         User.rouletteStatus.winningCells.Add(0);
         User.rouletteStatus.rotation = rotation;
-        Game.Run(s, "call GachaController.OnButtonGachaClick Gacha1", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 1",
-            "call UI_DialogGachaTicketLack.OnButtonRouletteClick", "wait 5");
-        Assert.Equal("Roulette", SceneManager.GetActiveScene().name);
+        ToRoulette(s);
         var coin = User.Coin;
         Game.Run(s, "call RouletteController.SpinRoulette", "wait 8");
         Assert.Equal(coin - 500, User.Coin);
