@@ -40,9 +40,9 @@ public class ShopJobsTests
     }
 
     [Theory]
-    [InlineData("dia_10", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem2/buy.OnPointerClick null")]
-    [InlineData("vip_week", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem0/detailVip.OnPointerClick null", "call UI_DialogVipBuyCheck.OnWeekClick")]
-    [InlineData("pack_3", "call UI_Pack.OnButtonPackShopClick", "call Button@PackShopItem2/buttonBuy.OnPointerClick null", "call UI_DialogPackShopConfirm.OnButtonYesClick")]
+    [InlineData("dia_10", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem2/buy.OnPointerClick")]
+    [InlineData("vip_week", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem0/detailVip.OnPointerClick", "call UI_DialogVipBuyCheck.OnWeekClick")]
+    [InlineData("pack_3", "call UI_Pack.OnButtonPackShopClick", "call Button@PackShopItem2/buttonBuy.OnPointerClick", "call UI_DialogPackShopConfirm.OnButtonYesClick")]
     public void BuyingWithMoneyEndsUnpaidWithTheFailureDialog(string productId, params string[] taps)
     {
         var s = Shop();

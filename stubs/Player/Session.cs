@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -74,10 +75,11 @@ public sealed class Session
             ?? type.GetProperty("I", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null)
             ?? type.GetField("Current", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null);
         var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public)
-            .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length)
+            .FirstOrDefault(m => m.Name == name && m.GetParameters().Count(p => !IsEventData(p.ParameterType)) == args.Length)
             ?? throw new ArgumentException("no public method " + target + " with " + args.Length + " arguments");
         if (!method.IsStatic && instance == null) throw new ArgumentException("no live " + type.Name);
-        var values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+        var next = 0;
+        var values = method.GetParameters().Select(p => IsEventData(p.ParameterType) ? Activator.CreateInstance(p.ParameterType, new object[] { EventSystem.current }) : Convert(args[next++], p.ParameterType)).ToArray();
         var result = method.Invoke(method.IsStatic ? null : instance, values);
         if (result is IEnumerator routine && instance is MonoBehaviour mb) mb.StartCoroutine(routine);
     }
@@ -90,10 +92,12 @@ public sealed class Session
 
     static string PathOf(Transform t) { return t == null ? "" : PathOf(t.parent) + "/" + t.name; }
 
+    /// <summary>A pointer handler's event data is made for the tap, not typed.</summary>
+    static bool IsEventData(Type type) { return typeof(BaseEventData).IsAssignableFrom(type); }
+
     static object Convert(string text, Type type)
     {
         if (type.IsEnum) return Enum.Parse(type, text, true);
-        if (text == "null" && !type.IsValueType) return null;
         // A button's GameObject, passed by its name: the tapped button.
         if (type == typeof(GameObject)) return GameObject.Find(text) ?? new GameObject(text);
         if (typeof(Component).IsAssignableFrom(type)) return Live(type, text) ?? throw new ArgumentException("no live " + type.Name + " at " + text);

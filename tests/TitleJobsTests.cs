@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using App.UI;
+using UniRx;
+using Object = UnityEngine.Object;
+using Cymemex.Framework;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>Title and login, the settings dialogs, the Home bonuses and the debug screens, as the player taps them.</summary>
+[Collection("Engine")]
+public class TitleJobsTests
+{
+    static T Live<T>() where T : Object => Object.FindObjectOfType<T>();
+
+    [Fact]
+    public void FirstRunAgreesRegistersSkipsTheTutorialAndStartsHome()
+    {
+        Game.Home();
+        Assert.NotNull(Live<HomeController>());
+        Assert.NotEqual("", Core.I.App.user.id);
+        Assert.True(Core.I.App.user.Tutorial);
+    }
+
+    [Fact]
+    public void MenuSettingsMuteBgmAndTheNicknameReachesTheServer()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Header.OnButtonMenuClick ButtonMenu", "call UI_DialogMenu.OnButtonSettingClick",
+            "call UI_DialogSetting.set_Bgm False", "call UI_DialogSetting.OnButtonBgmClick DialogSetting(Clone)/toggleBgm", "call UI_DialogSetting.OnClose", "wait 1",
+            "call UI_DialogMenu.OnButtonNickNameClick", "call UI_DialogNickName.set_Nickname Momo", "call UI_DialogNickName.OnButtonYesClick", "wait 2");
+        Assert.False(Core.I.App.pref.Bgm);
+        Assert.Equal("Momo", Core.I.App.user.Nickname);
+    }
+
+    [Fact]
+    public void HomeShowsTodaysLoginBonusThenTheStartDashBonus()
+    {
+        var s = Game.Home();
+        var app = Core.I.App;
+        Game.Run(s, "call UI_DialogInfoDetail.OnButtonOkClick", "wait 1", "call UI_DialogInfo.OnButtonOkClick", "wait 1");
+        Assert.NotNull(Live<UI_DialogLoginBonus>());
+        Assert.Equal(0, app.userTemporary.loginBonusItemId);
+        Assert.Contains(app.master.gifts, g => g.msg == "ログインボーナス");
+        Game.Run(s, "call UI_DialogLoginBonus.OnButtonOkClick", "wait 1");
+        Assert.NotNull(Live<UI_DialogStartDashBonus>());
+        Assert.Equal(0, app.userTemporary.startDashBonusId);
+        Assert.Equal(2, app.master.gifts.Count);
+    }
+
+    [Fact]
+    public void TitleDebugButtonsRunTheDevelopSoundAndImageScreens()
+    {
+        var s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonDevelopClick", "wait 3", "call DevelopController.OnButtonInitTestDataClick",
+            "call UI_DialogYesNo.OnYesClick", "call UI_DialogOk.OnOkClick", "wait 10");
+        Assert.Equal("Title", SceneManager.GetActiveScene().name); // reloaded through Invoke with the test save
+        Assert.Equal(50000, Core.I.App.user.Coin);
+        Game.Run(s, "call TitleController.OnButtonSoundTestClick", "wait 3", "call DebugSoundTestController.OnPlayBgmButtonClick",
+            "call DebugSoundTestController.OnBackButtonClick", "wait 3", "call DevelopController.OnButtonBack", "wait 10",
+            "call TitleController.OnButtonImageTestClick", "wait 3", "call DebugImageTestController.OnButtonTypeClick 1", "call DebugImageTestController.OnButtonClick 1");
+        var name = (UnityEngine.UI.Text)typeof(DebugImageTestController).GetField("textName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Live<DebugImageTestController>());
+        Assert.Equal("12. くまのボールとコリラックマ", name.text); // the second present
+    }
+
+    [Fact]
+    public void DataStoreMergesOneConfigPerVersionFirstVersionWinning()
+    {
+        Game.Server.SetConfigForTest("merge-a", new Dictionary<string, object> { ["vip"] = false, ["follow_limit"] = 10 });
+        Game.Server.SetConfigForTest("merge-b", new Dictionary<string, object> { ["vip"] = true, ["follow_limit"] = 20, ["follower_limit"] = 30 });
+        var s = new Session(Game.Server.BaseAddress, Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N")));
+        var store = Live<DataStore>();
+        typeof(DataStore).GetField("versions", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(store, new[] { "merge-a", "merge-b" });
+        var done = false;
+        store.FinishedAsObservable().Subscribe(_ => done = true);
+        for (var i = 0; i < 600 && !done; i++) Game.Run(s, "wait 0.1");
+        Assert.True(done);
+        Assert.False(store.vip);                           // both versions answer: the first wins
+        Assert.Equal(10, store.followLimit);
+        Assert.Equal(30, store.followerLimit);             // only the second answers
+        Assert.Equal(60 * 72, store.vipExipiredDialogWaitTime); // neither answers: the default stays
+    }
+}
