@@ -41,6 +41,7 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         public AttributeUserData Data;
     }
 
+<<<<<<< HEAD
     /// <summary>The user data keys that the animation data holds, by the name of the root's object (the field
     /// that holds it): (animation, seconds into a loop, text). Only what the code waits on.</summary>
     public static readonly Dictionary<string, (int animation, float time, string text)[]> KnownKeys = new Dictionary<string, (int, float, string)[]>
@@ -55,6 +56,18 @@ public class Script_SpriteStudio_Root : MonoBehaviour
             foreach (var k in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = k.animation, Time = k.time, Data = new AttributeUserData(k.text) });
     }
 
+=======
+    /// <summary>The user data keys of the animation data that the code waits on, by the name of the object that plays
+    /// it (the field holding it or its control prefab; a copy's "(Clone)" left out): (animation, seconds into a loop, text).</summary>
+    public static readonly Dictionary<string, (int animation, float time, string text)[]> DataKeys = new Dictionary<string, (int, float, string)[]>
+    {
+        ["animeOpen"] = new[] { (0, 0.5f, "fade") },  // PresentController: the present image shows at the fade
+        ["animeOpenDia"] = new[] { (2, 0.5f, "fade") },
+        ["ScoringAnimation"] = new[] { (-1, 0.9f, "dialog_start_to_open") },  // HomeController: opens the score result
+        ["AnimeTakeToy"] = new[] { (-1, 0.5f, "change") },  // PutToyController: any key of the smoke shows the character
+    };
+
+>>>>>>> main
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
     /// <summary>Length of one loop of any animation (the stand-in has no animation data).</summary>
     public float SecondsPerPlay = 1f;
@@ -95,6 +108,13 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         if (IndexTexture < 0 || DataTexture == null) return false;
         textures[IndexTexture] = DataTexture;
         return true;
+    }
+
+    void Awake()
+    {
+        var holder = transform.parent != null ? transform.parent.GetComponent<Script_SpriteStudio_ControlPrefab>() : null;
+        if (UserDataKeys.Count == 0 && DataKeys.TryGetValue((holder != null ? holder.name : name).Replace("(Clone)", ""), out var keys))
+            foreach (var (animation, time, text) in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = animation, Time = time, Data = new AttributeUserData(text) });
     }
 
     void Start()

@@ -70,6 +70,7 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
+            ["UI_WindowCustomController.prefabWindow"] = "UI_WindowCustom",  // its Start casts the window to it (made in place of the field's type)
             // UI_DialogStartDashBonus takes its days by these names from its children (ChildComponents).
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (1)"] = "UI_DialogStartDashBonusDay",
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (2)"] = "UI_DialogStartDashBonusDay",
@@ -90,6 +91,7 @@ namespace UnityEngine
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
+<<<<<<< HEAD
         /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
         /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
@@ -99,6 +101,31 @@ namespace UnityEngine
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
         };
 
+=======
+        /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
+        /// field of each element that holds its index, or null). A room has three play areas: UI_Room's toy places and
+        /// CharacterManager's characters are read by play area index, and each Character keeps its own.</summary>
+        public static readonly Dictionary<string, (int count, string index)> Counts = new Dictionary<string, (int, string)>
+        {
+            ["UI_Room.toyPlaces"] = (3, null),
+            ["CharacterManager.characters"] = (3, "playAreaIndex"),
+            ["UI_PutToyNaviArrow.icon"] = (3, null),  // Kuma, Kokuma and Tori
+        };
+
+        /// <summary>Objects below a component that the code shows to be there: type -> (path, component). The mission
+        /// dialog's rows Mission0-2 (found by a pattern) are the day's three missions; a room's present area holds a
+        /// shelf, whose front and back colliders give the width the room score is divided by.</summary>
+        public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
+        {
+            ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
+            ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
+        };
+
+        /// <summary>While SceneBuilder builds a scene: the component types of which it holds one object, with that object
+        /// once made, so that every reference of the type in the scene is the same object.</summary>
+        internal static readonly Dictionary<Type, Component> Singles = new Dictionary<Type, Component>();
+
+>>>>>>> main
         static bool IsPrefabReference(string name, Type type)
         {
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
@@ -123,6 +150,10 @@ namespace UnityEngine
             {
                 var o = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
                 o.name = name;
+                // A data asset's references to prefabs and other assets are blank ones.
+                if (o is ScriptableObject)
+                    foreach (var f in Cloner.SerializedFields(type))
+                        if (f.GetValue(o) == null && typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(o, Asset(f.FieldType, f.Name));
                 return o;
             }
             catch (MissingMethodException) { return null; }
@@ -160,32 +191,45 @@ namespace UnityEngine
                 if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v) 
                     && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type)))) f.SetValue(owner, v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-                if (element != null && typeof(Object).IsAssignableFrom(element) && ((System.Collections.IList)old)?.Count is null or 0 && Make(owner, f.Name, element, depth) is Object one)
+                if (element != null && typeof(Object).IsAssignableFrom(element) && (old as System.Collections.IList)?.Cast<object>().All(o => o == null) != false && Make(owner, f.Name, element, depth) is Object one)
                 {
-                    var list = type.IsArray ? Array.CreateInstance(element, 1) : (System.Collections.IList)Activator.CreateInstance(type);
-                    if (type.IsArray) list[0] = one; else list.Add(one);
+                    // An array of empty slots (a script's own "new T[3]") gets an object in each.
+                    var (count, index) = Counts.TryGetValue(owner.GetType().Name + "." + f.Name, out var n) ? n : (Math.Max(1, (old as Array)?.Length ?? 0), null);
+                    var list = type.IsArray ? Array.CreateInstance(element, count) : (System.Collections.IList)Activator.CreateInstance(type);
+                    for (var i = 0; i < count; i++)
+                    {
+                        var item = i == 0 ? one : Make(owner, f.Name, element, depth);
+                        if (index != null) item.GetType().GetField(index)?.SetValue(item, i);
+                        if (type.IsArray) list[i] = item; else list.Add(item);
+                    }
                     f.SetValue(owner, list);
                 }
                 else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
                 else if (element != null && typeof(Object).IsAssignableFrom(element) && old is System.Collections.IList slots)
                     for (var i = 0; i < slots.Count; i++) if (slots[i] == null) slots[i] = Make(owner, f.Name, element, depth); // an array sized in code
             }
+            foreach (var (path, component) in Children.TryGetValue(owner.GetType().Name, out var kids) ? kids : new (string, string)[0])
+                Fill(owner.transform.Find(path).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
         }
 
         /// <summary>The blank object for a serialized reference of the type, named after the field.</summary>
         static Object Make(Component owner, string name, Type type, int depth)
         {
             if (type.IsAbstract) return null;
+            // A reference to a type that an object above holds is that object (a row pointing at its dialog).
+            if (typeof(Component).IsAssignableFrom(type) && owner.transform.parent?.gameObject.GetComponentsInParent(type, true).FirstOrDefault() is Component above) return above;
             if (IsPrefabReference(name, type))
             {
-                var value = Asset(type, name, depth - 1);
+                var t = PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) ? ProjectTypes.Find(part) : null;
+                var sub = t != null && type.IsAssignableFrom(t);  // the prefab's component is of a kind of the field's type
+                var value = Asset(sub ? t : type, name, depth - 1);
                 var go = value as GameObject ?? (value as Component)?.gameObject;
                 var key = owner.GetType().Name + "." + name;
-                if (go != null) foreach (var part in PrefabParts.Where(p => p.Key == key || p.Key.StartsWith(key + "/")))
-                    if (ProjectTypes.Find(part.Value) is Type t)
+                if (go != null) foreach (var p in PrefabParts.Where(p => p.Key == key && !sub || p.Key.StartsWith(key + "/")))
+                    if (ProjectTypes.Find(p.Value) is Type pt)
                     {   // "Type.field/A/B": the prefab's child at that path holds the component
-                        var holder = part.Key == key ? go : go.transform.Find(part.Key.Substring(key.Length + 1)).gameObject;
-                        var held = holder.AddComponent(t);
+                        var holder = p.Key == key ? go : go.transform.Find(p.Key.Substring(key.Length + 1)).gameObject;
+                        var held = holder.AddComponent(pt);
                         if (holder != go) { Fill(held, depth - 1); MarkAsset(holder); }
                     }
                 return value;
@@ -195,8 +239,12 @@ namespace UnityEngine
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
             // A reference to the scene's controller is that controller (an item refers to the scene that lists it).
             if (SceneManagement.SceneBuilder.Controllers.FirstOrDefault(k => k != null && type.IsInstanceOfType(k)) is Component live) return live;
+            Component s = null;
+            var single = !owner.gameObject.asset && Singles.TryGetValue(type, out s);
+            if (single && s != null) return s;
             var c = Child(owner, name).gameObject.AddComponent(type);
-            Fill(c, depth - 1);
+            if (single) Singles[type] = c;
+            Fill(c, single ? Depth : depth - 1);
             return c;
         }
 
