@@ -41,22 +41,6 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         public AttributeUserData Data;
     }
 
-<<<<<<< HEAD
-    /// <summary>The user data keys that the animation data holds, by the name of the root's object (the field
-    /// that holds it): (animation, seconds into a loop, text). Only what the code waits on.</summary>
-    public static readonly Dictionary<string, (int animation, float time, string text)[]> KnownKeys = new Dictionary<string, (int, float, string)[]>
-    {
-        // GachaController.DrawGachaProc: "item" reveals the prizes, "fade" closes the transition.
-        ["animeDrawGacha2"] = new[] { (0, 0.1f, "item"), (0, 0.9f, "fade") },
-    };
-
-    void Awake()
-    {
-        if (UserDataKeys.Count == 0 && KnownKeys.TryGetValue(name, out var keys))
-            foreach (var k in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = k.animation, Time = k.time, Data = new AttributeUserData(k.text) });
-    }
-
-=======
     /// <summary>The user data keys of the animation data that the code waits on, by the name of the object that plays
     /// it (the field holding it or its control prefab; a copy's "(Clone)" left out): (animation, seconds into a loop, text).</summary>
     public static readonly Dictionary<string, (int animation, float time, string text)[]> DataKeys = new Dictionary<string, (int, float, string)[]>
@@ -65,9 +49,9 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         ["animeOpenDia"] = new[] { (2, 0.5f, "fade") },
         ["ScoringAnimation"] = new[] { (-1, 0.9f, "dialog_start_to_open") },  // HomeController: opens the score result
         ["AnimeTakeToy"] = new[] { (-1, 0.5f, "change") },  // PutToyController: any key of the smoke shows the character
+        ["animeDrawGacha2"] = new[] { (0, 0.1f, "item"), (0, 0.9f, "fade") },  // GachaController: the prizes show, the transition closes
     };
 
->>>>>>> main
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
     /// <summary>Length of one loop of any animation (the stand-in has no animation data).</summary>
     public float SecondsPerPlay = 1f;

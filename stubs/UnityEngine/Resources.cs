@@ -91,7 +91,6 @@ namespace UnityEngine
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
-<<<<<<< HEAD
         /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
         /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
@@ -101,7 +100,6 @@ namespace UnityEngine
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
         };
 
-=======
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
         /// field of each element that holds its index, or null). A room has three play areas: UI_Room's toy places and
         /// CharacterManager's characters are read by play area index, and each Character keeps its own.</summary>
@@ -125,7 +123,6 @@ namespace UnityEngine
         /// once made, so that every reference of the type in the scene is the same object.</summary>
         internal static readonly Dictionary<Type, Component> Singles = new Dictionary<Type, Component>();
 
->>>>>>> main
         static bool IsPrefabReference(string name, Type type)
         {
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
