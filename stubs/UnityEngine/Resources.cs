@@ -185,7 +185,7 @@ namespace UnityEngine
             {
                 var type = f.FieldType;
                 var old = f.GetValue(owner);
-                if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v) 
+                if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v)
                     && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type)))) f.SetValue(owner, v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && (old as System.Collections.IList)?.Cast<object>().All(o => o == null) != false && Make(owner, f.Name, element, depth) is Object one)
@@ -202,8 +202,6 @@ namespace UnityEngine
                     f.SetValue(owner, list);
                 }
                 else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
-                else if (element != null && typeof(Object).IsAssignableFrom(element) && old is System.Collections.IList slots)
-                    for (var i = 0; i < slots.Count; i++) if (slots[i] == null) slots[i] = Make(owner, f.Name, element, depth); // an array sized in code
             }
             foreach (var (path, component) in Children.TryGetValue(owner.GetType().Name, out var kids) ? kids : new (string, string)[0])
                 Fill(owner.transform.Find(path).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
