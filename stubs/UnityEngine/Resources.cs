@@ -59,7 +59,7 @@ namespace UnityEngine
     public static class Blank
     {
         /// <summary>How deep Fill goes into the components it creates.</summary>
-        public static int Depth = 3;
+        public static int Depth = 4;
 
         /// <summary>Base types whose serialized references are prefabs, not scene objects: the project's
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
@@ -79,6 +79,14 @@ namespace UnityEngine
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (5)"] = "UI_DialogStartDashBonusDay",
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (6)"] = "UI_DialogStartDashBonusDay",
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (7)"] = "UI_DialogStartDashBonusDay",
+            // UI_DialogComebackBonus likewise (ChildComponents, traverse).
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (1)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (2)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (3)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (4)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (5)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (6)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (7)"] = "UI_DialogComebackBonusDay",
         };
 
         /// <summary>Serialized references whose object the code shows to lie below a panel of the owner: "Type.field" ->
@@ -89,6 +97,15 @@ namespace UnityEngine
             ["UI_DialogNickName.textErrMsg"] = "ErrorPanel",
             ["UI_DialogTutorialNickName.textErrMsg"] = "ErrorPanel",
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
+        };
+
+        /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
+        /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
+        public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+        {
+            ["UI_ScrollExt.ColNum"] = 3,
+            ["UI_ScrollExt.RowNum"] = 3,
+            ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -176,6 +193,8 @@ namespace UnityEngine
             {
                 var type = f.FieldType;
                 var old = f.GetValue(owner);
+                if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v)
+                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type)))) f.SetValue(owner, v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && (old as System.Collections.IList)?.Cast<object>().All(o => o == null) != false && Make(owner, f.Name, element, depth) is Object one)
                 {
@@ -232,22 +251,25 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Gives the object a RectTransform in place of its Transform (as adding one does in the engine).</summary>
+        internal static RectTransform ToRect(GameObject go)
+        {
+            var old = go.transform; var rt = new RectTransform { gameObject = go, name = go.name };
+            rt.localPosition = old.localPosition; rt.localRotation = old.localRotation; rt.localScale = old.localScale;
+            go.components[0] = rt;
+            var index = old.GetSiblingIndex();
+            rt.SetParentQuiet(old.parent); rt.SetSiblingIndex(index); old.SetParentQuiet(null);
+            foreach (Transform child in old) child.SetParentQuiet(rt);
+            return rt;
+        }
+
         /// <summary>GetComponent on a blank object that lacks a concrete component type: the component, added
         /// and filled before its Awake and started at once, as the prefab would have held it (a plain
         /// Transform asked for a RectTransform becomes one); otherwise null.</summary>
         internal static Component Add(GameObject go, Type type)
         {
             if (!go.blank || go.destroyed) return null;
-            if (type == typeof(RectTransform))
-            {
-                var old = go.transform; var rt = new RectTransform { gameObject = go, name = go.name };
-                rt.localPosition = old.localPosition; rt.localRotation = old.localRotation; rt.localScale = old.localScale;
-                go.components[0] = rt;
-                var index = old.GetSiblingIndex();
-                rt.SetParentQuiet(old.parent); rt.SetSiblingIndex(index); old.SetParentQuiet(null);
-                foreach (Transform child in old) child.SetParentQuiet(rt);
-                return rt;
-            }
+            if (type == typeof(RectTransform)) return ToRect(go);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface
                 || type.ContainsGenericParameters || typeof(Transform).IsAssignableFrom(type)) return null;
             var before = go.AllBehaviours().ToList();

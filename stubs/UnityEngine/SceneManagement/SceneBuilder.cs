@@ -29,12 +29,17 @@ namespace UnityEngine.SceneManagement
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
         /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
-        /// AppMain.UpdateHeader finds the header and footer under "UI". "Name*N" makes N such objects.</summary>
+        /// AppMain.UpdateHeader finds the header and footer under "UI". "field/field2" puts the object of a root
+        /// component's field2 under field's: a list's item template in its list, whose other children the code clears.
+        /// "Name*N" makes N such objects.</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
+                ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
+                ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
+                    ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
                 // RoomRankingController.SetRoomScores fills the 100 ranking rows it finds under itemHolder.
                 ["RoomRanking"] = new[] { ("itemHolder/Item*100", "UI_DialogRoomRankingItem", true) },
             };
@@ -44,6 +49,13 @@ namespace UnityEngine.SceneManagement
         public static readonly Dictionary<string, (string array, string[] fields)[]> Lists = new Dictionary<string, (string, string[])[]>
         {
             ["Friend"] = new[] { ("Tabs", new[] { "RecommendedTab", "FollowsTab", "FollowersTab", "ProfileTab", "HistoryTab" }) },
+        };
+
+        /// <summary>Where a scene places a root component's field object (local position): the roulette's pointer
+        /// stands over the wheel's rim (radius 220 in RouletteController.OnDrawCircle), at the top.</summary>
+        public static readonly Dictionary<string, (string field, Vector3 position)[]> Places = new Dictionary<string, (string, Vector3)[]>
+        {
+            ["Roulette"] = new[] { ("indicator", new Vector3(0, 200, 0)) },
         };
 
         /// <summary>The root components of the scene built last.</summary>
@@ -103,13 +115,18 @@ namespace UnityEngine.SceneManagement
                 var name = path.Substring(slash + 1).Split('*');
                 for (var i = 0; i < (name.Length > 1 ? int.Parse(name[1]) : 1); i++)
                 {
-                    var go = new GameObject(name[0]) { blank = true };
-                    go.SetActive(false);
+                    var own = controllers.Select(c => Field(c, name[0])?.GetValue(c)).FirstOrDefault(v => v != null);
+                    var go = own as GameObject ?? (own as Component)?.gameObject;
+                    if (own == null) { go = new GameObject(name[0]) { blank = true }; go.SetActive(false); }
                     if (parent != null) go.transform.SetParent(parent, false);
+                    if (own != null) continue;
                     foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
                     go.SetActive(active);
                 }
             }
+            if (Places.TryGetValue(scene, out var places))
+                foreach (var (field, position) in places)
+                    if (controllers.Select(c => Field(c, field)?.GetValue(c)).FirstOrDefault(v => v != null) is Component at) at.transform.localPosition = position;
             Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
