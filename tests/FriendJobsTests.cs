@@ -6,8 +6,8 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Core = Cymemex.Framework.Core;
 
-// The friend jobs as the player taps them, against the game-server stand-in: a first session registers
-// the user that the second one finds, follows, likes and visits.
+// The friend, visiting and ranking jobs as the player taps them, against the game-server stand-in: where a
+// second user is needed, a first session registers the user that the second one finds, follows, likes and visits.
 [Collection("Engine")]
 public class FriendJobsTests
 {
