@@ -59,15 +59,17 @@ public sealed class Session
         }
     }
 
-    /// <summary>Invokes a public method on the live object of a type, or on its static Current or I.</summary>
+    /// <summary>Invokes a public method on the live object of a type ("Type@Parent/Child" picks it by its hierarchy
+    /// path), or on its static Current or I. Component arguments are given by path, as such objects.</summary>
     static void Call(string target, string[] args)
     {
         var dot = target.LastIndexOf('.');
-        var type = ProjectTypes.Find(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target.Substring(0, dot));
+        var typeName = target.Substring(0, dot).Split('@');
+        var type = ProjectTypes.Find(typeName[0]) ?? throw new ArgumentException("no type " + typeName[0]);
         var name = target.Substring(dot + 1);
         object instance = null;
         if (typeof(Object).IsAssignableFrom(type))
-            instance = Object.FindObjectsOfType(type).FirstOrDefault();
+            instance = Live(type, typeName.Length > 1 ? typeName[1] : null);
         instance = instance ?? type.GetProperty("Current", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null)
             ?? type.GetProperty("I", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null)
             ?? type.GetField("Current", BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy)?.GetValue(null);
@@ -80,9 +82,21 @@ public sealed class Session
         if (result is IEnumerator routine && instance is MonoBehaviour mb) mb.StartCoroutine(routine);
     }
 
+    /// <summary>The first live object of the type; with a path ("Parent/Child"), the one whose hierarchy path ends so.</summary>
+    static Object Live(Type type, string path)
+    {
+        return Object.FindObjectsOfType(type).FirstOrDefault(o => path == null || PathOf((o as Component)?.transform).EndsWith("/" + path));
+    }
+
+    static string PathOf(Transform t) { return t == null ? "" : PathOf(t.parent) + "/" + t.name; }
+
     static object Convert(string text, Type type)
     {
         if (type.IsEnum) return Enum.Parse(type, text, true);
+        if (text == "null" && !type.IsValueType) return null;
+        // A button's GameObject, passed by its name: the tapped button.
+        if (type == typeof(GameObject)) return GameObject.Find(text) ?? new GameObject(text);
+        if (typeof(Component).IsAssignableFrom(type)) return Live(type, text) ?? throw new ArgumentException("no live " + type.Name + " at " + text);
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 }

@@ -72,6 +72,13 @@ namespace UnityEngine
             ["AppMain.uiConnectingPrefab"] = "Canvas",
         };
 
+        /// <summary>Plain serialized values that the code shows a scene or prefab to set: "Type.field" -> value, set
+        /// where the field holds its default. UI_ScrollExt divides by ColNum and makes ColNum x RowNum items.</summary>
+        public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+        {
+            ["UI_ScrollExt.ColNum"] = 1, ["UI_ScrollExt.RowNum"] = 1,
+        };
+
         static bool IsPrefabReference(string name, Type type)
         {
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))) return false;
@@ -123,21 +130,27 @@ namespace UnityEngine
         /// a component gets a new child GameObject carrying it (a field named "...Prefab" or of a PrefabBases type
         /// gets a prefab), a
         /// GameObject a new child, an asset a blank one. The created components are filled to depth - 1.</summary>
-        public static void Fill(Component owner, int depth)
+        public static void Fill(Component owner, int depth) { Fill(owner, owner, depth); }
+
+        /// <summary>Fills the target's references (the owner's own, or those of a plain serializable object it holds,
+        /// whose blank objects become the owner's children).</summary>
+        static void Fill(Component owner, object target, int depth)
         {
             if (depth <= 0 || owner == null) return;
-            foreach (var f in Cloner.SerializedFields(owner.GetType()))
+            foreach (var f in Cloner.SerializedFields(target.GetType()))
             {
+                if (Values.TryGetValue(target.GetType().Name + "." + f.Name, out var set) && Equals(f.GetValue(target), Activator.CreateInstance(f.FieldType))) f.SetValue(target, set);
                 var type = f.FieldType;
-                var old = f.GetValue(owner);
+                var old = f.GetValue(target);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && ((System.Collections.IList)old)?.Count is null or 0 && Make(owner, f.Name, element, depth) is Object one)
                 {
                     var list = type.IsArray ? Array.CreateInstance(element, 1) : (System.Collections.IList)Activator.CreateInstance(type);
                     if (type.IsArray) list[0] = one; else list.Add(one);
-                    f.SetValue(owner, list);
+                    f.SetValue(target, list);
                 }
-                else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
+                else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(target, value);
+                else if (old != null && type.IsClass && type.IsSerializable && !(old is Object) && type.Assembly != typeof(object).Assembly) Fill(owner, old, depth);
             }
         }
 

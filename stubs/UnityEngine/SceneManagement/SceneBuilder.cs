@@ -26,12 +26,13 @@ namespace UnityEngine.SceneManagement
         /// A path without "/" is a field of a root component that holds the object: SplashController's "core"
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
-        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds).</summary>
+        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
+        /// AppMain.UpdateHeader finds the header and footer under "UI".</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
-                ["Home"] = new[] { ("/UICamera", "Camera", true) },
+                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
             };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
@@ -70,7 +71,7 @@ namespace UnityEngine.SceneManagement
                 var go = new GameObject(path.Substring(slash + 1)) { blank = true };
                 go.SetActive(active);
                 if (parent != null) go.transform.SetParent(parent, false);
-                if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
+                foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
             }
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
