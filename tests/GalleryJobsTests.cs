@@ -26,8 +26,22 @@ public class GalleryJobsTests
         Assert.Equal(master.presents[11].name, detail.transform.Find("textName").GetComponent<Text>().text);
         Assert.False(detail.Exist);
         Game.Run(s, "call GalleryController.OnButtonBackClick", "call GalleryController.OnButtonBackClick", "call GalleryController.OnButtonGalleryListFilterClick", "wait 1");
-        GameObject.Find("toggleComplete").GetComponent<Toggle>().isOn = true; // the tap turns the toggle on, then calls its handler
-        Game.Run(s, "call UI_DialogGalleryFilter.OnFilterStateClick toggleComplete", "call UI_DialogGalleryFilter.OnOkClick", "wait 1");
+        // A tap on the Complete toggle turns it on, which calls the handler wired to it.
+        Game.Run(s, "call Toggle@toggleComplete.OnPointerClick null", "call UI_DialogGalleryFilter.OnFilterStateClick toggleComplete", "call UI_DialogGalleryFilter.OnOkClick", "wait 1");
         Assert.Equal(0, GameObject.Find("scrGalleryTopList").GetComponent<UI_ScrollExt>().ItemNum);
+    }
+
+    [Fact]
+    public void MinigamesListTheMasterGamesAndStartOne()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonMinigame", "wait 3");
+        Assert.Equal("Minigames", SceneManager.GetActiveScene().name);
+        Assert.Single(Object.FindObjectsOfType<UI_MinigameItem>()); // the one row of the Minigame master
+        // The first pick shows the game's tutorial page; the next one starts the game's scene.
+        Game.Run(s, "call UI_MinigameItem.OnClick", "wait 1");
+        Assert.EndsWith(Core.I.App.master.minigame[1].tutorialImages, Object.FindObjectOfType<UI_DialogWebView>().url);
+        Game.Run(s, "call UI_DialogWebView.OnClose", "wait 1", "call UI_MinigameItem.OnClick", "wait 3");
+        Assert.Equal(Core.I.App.master.minigame[1].sceneName, SceneManager.GetActiveScene().name);
     }
 }

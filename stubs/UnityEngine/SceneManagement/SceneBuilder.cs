@@ -19,7 +19,7 @@ namespace UnityEngine.SceneManagement
             ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
-            ["Puzzle"] = new[] { "UI_PuzzleGallary" },
+            ["Puzzle"] = new[] { "UI_Puzzle" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
