@@ -44,4 +44,25 @@ public class GalleryJobsTests
         Game.Run(s, "call UI_DialogWebView.OnClose", "wait 1", "call UI_MinigameItem.OnClick", "wait 3");
         Assert.Equal(Core.I.App.master.minigame[1].sceneName, SceneManager.GetActiveScene().name);
     }
+    [Fact]
+    public void PuzzleBuyPlayClear()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonMinigame", "wait 3", "call UI_MinigameItem.OnClick", "wait 1", "call UI_DialogWebView.OnClose", "call UI_MinigameItem.OnClick", "wait 3");
+        Assert.Equal("Puzzle", SceneManager.GetActiveScene().name);
+        var app = Core.I.App;
+        var coin = app.user.Coin;
+        var price = Object.FindObjectOfType<UI_PuzzleSelect>().Price;
+        // The first puzzle is bought with coins.
+        Game.Run(s, "call Button@select/buy.OnPointerClick null", "wait 1", "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3");
+        Assert.Equal(coin - price, app.user.Coin);
+        Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).buy);
+        // Its easy level is played: the video hint completes the piece, the last piece clears the puzzle and the server gives its reward.
+        Game.Run(s, "call Button@select/easy.OnPointerClick null", "wait 1", "call Button@loading/start.OnPointerClick null", "wait 3", "call UI_DialogOk.OnOkClick",
+            "call Button@game/Board/Bottom/Hints.OnPointerClick null", "wait 1", "call UI_DialogYesNo.OnYesClick", "wait 5");
+        Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).easy);
+        var gift = app.master.gifts.Single();
+        Assert.Equal(app.master.puzzleItems[1].easyReward, gift.num);
+        Assert.True(Object.FindObjectOfType<UI_PuzzleSelect>().gameObject.activeInHierarchy);
+    }
 }

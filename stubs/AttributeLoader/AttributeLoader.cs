@@ -79,6 +79,8 @@ namespace LSLibrary.AttributeLoader
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
             var found = string.IsNullOrEmpty(path) ? Object.FindObjectOfType(type) : GameObject.Find(path);
+            // A blank scene object (see Blank) holds the component asked of it.
+            if (found is GameObject g && g.blank && typeof(Component).IsAssignableFrom(type)) found = g.GetComponent(type) ?? found;
             if (found != null) yield return found;
         }
     }
@@ -125,16 +127,31 @@ namespace LSLibrary.AttributeLoader
                     var element = ElementType(f.FieldType);
                     var regex = f.IsDefined(typeof(RegexFindAttribute), true);
                     var found = a.Find(target, element ?? f.FieldType, includeInactive, regex).SelectMany(o => Take(o, element ?? f.FieldType));
-                    if (element != null) { f.SetValue(target, Collection(f.FieldType, element, found.ToList())); continue; }
-                    var value = found.FirstOrDefault();
-                    if (value == null && target.gameObject.blank && !regex && !string.IsNullOrEmpty(a.childPath))
+                    var list = found.ToList();
+                    if (element != null && list.Count == 0 && target.gameObject.blank && a is ChildComponentsAttribute)
+                        list = BlankChildren(target.transform, a.childPath ?? f.Name, regex).Select(c => element == typeof(GameObject) ? c.gameObject : (object)c.GetComponent(element)).Where(c => c != null).ToList();
+                    if (element != null) { f.SetValue(target, Collection(f.FieldType, element, list)); continue; }
+                    var value = list.FirstOrDefault();
+                    if (value == null && target.gameObject.blank && !regex && (a is ChildComponentAttribute || !string.IsNullOrEmpty(a.childPath)))
                     {
-                        var child = target.transform.Find(a.childPath);
+                        var child = target.transform.Find(a.childPath ?? f.Name);
                         value = f.FieldType == typeof(GameObject) ? child.gameObject : (object)child.GetComponent(f.FieldType);
                     }
                     if (value == null && a.must) Debug.LogError(target.GetType().Name + "." + f.Name + ": no " + f.FieldType.Name + " found for " + a.GetType().Name);
                     f.SetValue(target, value);
                 }
+        }
+
+        /// <summary>What a blank owner holds for an empty collection: the children that its path names, each "[a-z]"
+        /// class of a regular expression path spelled out ("rare[1-3]": rare1, rare2, rare3); with no path, one child
+        /// named after the field.</summary>
+        static IEnumerable<Transform> BlankChildren(Transform owner, string path, bool regex)
+        {
+            var names = new List<string> { path };
+            for (Match m; regex && (m = Regex.Match(names[0], @"\[(.)-(.)\]")).Success;)
+                names = names.SelectMany(n => Enumerable.Range(m.Groups[1].Value[0], m.Groups[2].Value[0] - m.Groups[1].Value[0] + 1)
+                    .Select(c => n.Substring(0, m.Index) + (char)c + n.Substring(m.Index + m.Length))).ToList();
+            return names.Select(n => owner.Find(n));
         }
 
         static Type ElementType(Type t)

@@ -84,7 +84,12 @@ namespace UnityEngine
             else if (wasActive && !gameObject.activeInHierarchy)
                 foreach (var b in gameObject.AllBehaviours().ToList()) EngineLoop.Disable(b);
         }
-        public Transform GetChild(int index) { return children[index]; }
+        /// <summary>A blank object (see Blank) makes the children up to the index that it is asked for.</summary>
+        public Transform GetChild(int index)
+        {
+            while (gameObject.blank && index >= children.Count && index >= 0) Blank.Child(this, "GameObject", this is RectTransform);
+            return children[index];
+        }
         public Transform Find(string n)
         {
             var t = this;

@@ -33,6 +33,8 @@ namespace UnityEngine.SceneManagement
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
+                // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad".
+                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true) },
             };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
