@@ -22,8 +22,9 @@ public class GalleryJobsTests
         Assert.Equal(toy.themeId, row.galleryId);
         Assert.Equal("1/16", row.transform.Find("textCompNum").GetComponent<Text>().text);
         Game.Run(s, "call GalleryController.OnButtonGalleryItemClick " + row.name, "call GalleryController.OnButtonGalleryPresentItemClick Present0", "wait 1");
-        var detail = Object.FindObjectsOfType<UI_GalleryDetailItem>().Single().GalleryPresentDetail;
-        Assert.Equal(master.presents[11].name, detail.transform.Find("textName").GetComponent<Text>().text);
+        // The detail pages show the first present, not owned.
+        var detail = Object.FindObjectsOfType<UI_GalleryDetailItem>().Select(d => d.GalleryPresentDetail)
+            .First(d => d.transform.Find("textName").GetComponent<Text>().text == master.presents[11].name);
         Assert.False(detail.Exist);
         Game.Run(s, "call GalleryController.OnButtonBackClick", "call GalleryController.OnButtonBackClick", "call GalleryController.OnButtonGalleryListFilterClick", "wait 1");
         // A tap on the Complete toggle turns it on, which calls the handler wired to it.

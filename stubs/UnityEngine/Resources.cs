@@ -59,7 +59,7 @@ namespace UnityEngine
     public static class Blank
     {
         /// <summary>How deep Fill goes into the components it creates.</summary>
-        public static int Depth = 3;
+        public static int Depth = 4;
 
         /// <summary>Base types whose serialized references are prefabs, not scene objects: the project's
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
@@ -72,11 +72,13 @@ namespace UnityEngine
             ["AppMain.uiConnectingPrefab"] = "Canvas",
         };
 
-        /// <summary>Plain serialized values that the code shows a scene or prefab to set: "Type.field" -> value, set
-        /// where the field holds its default. UI_ScrollExt divides by ColNum and makes ColNum x RowNum items.</summary>
+        /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
+        /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
-            ["UI_ScrollExt.ColNum"] = 1, ["UI_ScrollExt.RowNum"] = 1,
+            ["UI_ScrollExt.ColNum"] = 3,
+            ["UI_ScrollExt.RowNum"] = 3,
+            ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
         };
 
         static bool IsPrefabReference(string name, Type type)
@@ -130,28 +132,35 @@ namespace UnityEngine
         /// a component gets a new child GameObject carrying it (a field named "...Prefab" or of a PrefabBases type
         /// gets a prefab), a
         /// GameObject a new child, an asset a blank one. The created components are filled to depth - 1.</summary>
-        public static void Fill(Component owner, int depth) { Fill(owner, owner, depth); }
-
-        /// <summary>Fills the target's references (the owner's own, or those of a plain serializable object it holds,
-        /// whose blank objects become the owner's children).</summary>
-        static void Fill(Component owner, object target, int depth)
+        public static void Fill(Component owner, int depth)
         {
             if (depth <= 0 || owner == null) return;
-            foreach (var f in Cloner.SerializedFields(target.GetType()))
+            foreach (var f in Cloner.SerializedFields(owner.GetType()))
             {
-                if (Values.TryGetValue(target.GetType().Name + "." + f.Name, out var set) && Equals(f.GetValue(target), Activator.CreateInstance(f.FieldType))) f.SetValue(target, set);
                 var type = f.FieldType;
-                var old = f.GetValue(target);
+                var old = f.GetValue(owner);
+                if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v) 
+                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type)))) f.SetValue(owner, v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && ((System.Collections.IList)old)?.Count is null or 0 && Make(owner, f.Name, element, depth) is Object one)
                 {
                     var list = type.IsArray ? Array.CreateInstance(element, 1) : (System.Collections.IList)Activator.CreateInstance(type);
                     if (type.IsArray) list[0] = one; else list.Add(one);
-                    f.SetValue(target, list);
+                    f.SetValue(owner, list);
                 }
-                else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(target, value);
-                else if (old != null && type.IsClass && type.IsSerializable && !(old is Object) && type.Assembly != typeof(object).Assembly) Fill(owner, old, depth);
+                else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
+                else if (element != null && typeof(Object).IsAssignableFrom(element) && old is System.Collections.IList slots)
+                    for (var i = 0; i < slots.Count; i++) if (slots[i] == null) slots[i] = Make(owner, f.Name, element, depth); // an array sized in code
+                if (old != null && type.IsClass && type.IsSerializable && !(old is Object) && type.Assembly != typeof(object).Assembly) FillPlain(owner, old, depth);
             }
+        }
+
+        /// <summary>A plain serializable object's null references (as GalleryController's detail header holds), made
+        /// as the owner's children.</summary>
+        static void FillPlain(Component owner, object plain, int depth)
+        {
+            foreach (var f in Cloner.SerializedFields(plain.GetType()))
+                if (f.GetValue(plain) == null && typeof(Object).IsAssignableFrom(f.FieldType) && Make(owner, f.Name, f.FieldType, depth) is Object value) f.SetValue(plain, value);
         }
 
         /// <summary>The blank object for a serialized reference of the type, named after the field.</summary>
@@ -174,22 +183,25 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>Gives the object a RectTransform in place of its Transform (as adding one does in the engine).</summary>
+        internal static RectTransform ToRect(GameObject go)
+        {
+            var old = go.transform; var rt = new RectTransform { gameObject = go, name = go.name };
+            rt.localPosition = old.localPosition; rt.localRotation = old.localRotation; rt.localScale = old.localScale;
+            go.components[0] = rt;
+            var index = old.GetSiblingIndex();
+            rt.SetParentQuiet(old.parent); rt.SetSiblingIndex(index); old.SetParentQuiet(null);
+            foreach (Transform child in old) child.SetParentQuiet(rt);
+            return rt;
+        }
+
         /// <summary>GetComponent on a blank object that lacks a concrete component type: the component, added
         /// and filled before its Awake and started at once, as the prefab would have held it (a plain
         /// Transform asked for a RectTransform becomes one); otherwise null.</summary>
         internal static Component Add(GameObject go, Type type)
         {
             if (!go.blank || go.destroyed) return null;
-            if (type == typeof(RectTransform))
-            {
-                var old = go.transform; var rt = new RectTransform { gameObject = go, name = go.name };
-                rt.localPosition = old.localPosition; rt.localRotation = old.localRotation; rt.localScale = old.localScale;
-                go.components[0] = rt;
-                var index = old.GetSiblingIndex();
-                rt.SetParentQuiet(old.parent); rt.SetSiblingIndex(index); old.SetParentQuiet(null);
-                foreach (Transform child in old) child.SetParentQuiet(rt);
-                return rt;
-            }
+            if (type == typeof(RectTransform)) return ToRect(go);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface
                 || type.ContainsGenericParameters || typeof(Transform).IsAssignableFrom(type)) return null;
             var before = go.AllBehaviours().ToList();
