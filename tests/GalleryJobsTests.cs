@@ -66,4 +66,21 @@ public class GalleryJobsTests
         Assert.Equal(app.master.puzzleItems[1].easyReward, gift.num);
         Assert.True(Object.FindObjectOfType<UI_PuzzleSelect>().gameObject.activeInHierarchy);
     }
+
+    [Fact]
+    public void StockListShowsOwnedItems()
+    {
+        var s = Game.Home();
+        var app = Core.I.App;
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonStock", "wait 3");
+        Assert.Equal("StockList", SceneManager.GetActiveScene().name);
+        // The toy list shows the one toy that the skipped tutorial gives, the present list its one present, the interior list none.
+        var toy = Object.FindObjectsOfType<App.UI.UI_ToyItem>().Single();
+        Assert.Equal(app.master.toys[app.user.ToyList[0].toyId].name, toy.transform.Find("textName").GetComponent<Text>().text);
+        Game.Run(s, "call StockListController.OnPresentListButtonClick", "wait 1");
+        var present = Object.FindObjectsOfType<App.UI.UI_PresentItem>().Single();
+        Assert.Equal((0, app.user.PresentList[0].num), (present.listIdx, present.num));
+        Game.Run(s, "call StockListController.OnInteriorListButtonClick", "wait 1");
+        Assert.Empty(Object.FindObjectsOfType<App.UI.UI_PresentItem>());
+    }
 }
