@@ -19,7 +19,7 @@ namespace LSLibrary.AttributeLoader
     {
         /// <summary>When set, a field left empty is reported as an error.</summary>
         internal bool must;
-        /// <summary>The child path of ChildComponent(s), which a blank owner makes when missing (see Blank).</summary>
+        /// <summary>The child path of ChildComponent(s), which a blank owner makes when missing (see Blank); "" for the owner's own.</summary>
         internal string childPath;
         internal abstract IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex);
     }
@@ -28,7 +28,7 @@ namespace LSLibrary.AttributeLoader
     public class ChildComponentAttribute : LoaderAttribute
     {
         readonly string path;
-        public ChildComponentAttribute(string path = null, bool must = true) { this.path = childPath = path; this.must = must; }
+        public ChildComponentAttribute(string path = null, bool must = true) { this.path = path; childPath = path ?? ""; this.must = must; }
         public ChildComponentAttribute(bool must) : this(null, must) { }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
@@ -127,14 +127,11 @@ namespace LSLibrary.AttributeLoader
                     var element = ElementType(f.FieldType);
                     var regex = f.IsDefined(typeof(RegexFindAttribute), true);
                     var found = a.Find(target, element ?? f.FieldType, includeInactive, regex).SelectMany(o => Take(o, element ?? f.FieldType));
-                    var list = found.ToList();
-                    if (element != null && list.Count == 0 && target.gameObject.blank && a is ChildComponentsAttribute)
-                        list = BlankChildren(target.transform, a.childPath ?? f.Name, regex).Select(c => element == typeof(GameObject) ? c.gameObject : (object)c.GetComponent(element)).Where(c => c != null).ToList();
-                    if (element != null) { f.SetValue(target, Collection(f.FieldType, element, list)); continue; }
-                    var value = list.FirstOrDefault();
-                    if (value == null && target.gameObject.blank && !regex && (a is ChildComponentAttribute || !string.IsNullOrEmpty(a.childPath)))
+                    if (element != null) { f.SetValue(target, Collection(f.FieldType, element, BlankItems(target, a, f, element, includeInactive, regex) ?? found.ToList())); continue; }
+                    var value = found.FirstOrDefault();
+                    if (value == null && target.gameObject.blank && !regex && a.childPath != null)
                     {
-                        var child = target.transform.Find(a.childPath ?? f.Name);
+                        var child = a.childPath == "" ? target.transform : target.transform.Find(a.childPath);
                         value = f.FieldType == typeof(GameObject) ? child.gameObject : (object)child.GetComponent(f.FieldType);
                     }
                     if (value == null && a.must) Debug.LogError(target.GetType().Name + "." + f.Name + ": no " + f.FieldType.Name + " found for " + a.GetType().Name);
@@ -142,16 +139,17 @@ namespace LSLibrary.AttributeLoader
                 }
         }
 
-        /// <summary>What a blank owner holds for an empty collection: the children that its path names, each "[a-z]"
-        /// class of a regular expression path spelled out ("rare[1-3]": rare1, rare2, rare3); with no path, one child
-        /// named after the field.</summary>
-        static IEnumerable<Transform> BlankChildren(Transform owner, string path, bool regex)
+        /// <summary>What a blank owner (see Blank) holds for a ChildComponents collection that finds nothing: the
+        /// children that its path names, each "[a-z]" class of a regular expression path spelled out ("rare[1-3]":
+        /// rare1, rare2, rare3); with no path, one child named after the field. Otherwise null.</summary>
+        static List<object> BlankItems(MonoBehaviour target, LoaderAttribute a, FieldInfo f, Type element, bool includeInactive, bool regex)
         {
-            var names = new List<string> { path };
+            if (!target.gameObject.blank || !(a is ChildComponentsAttribute) || a.Find(target, element, includeInactive, regex).SelectMany(o => Take(o, element)).Any()) return null;
+            var names = new List<string> { a.childPath ?? f.Name };
             for (Match m; regex && (m = Regex.Match(names[0], @"\[(.)-(.)\]")).Success;)
                 names = names.SelectMany(n => Enumerable.Range(m.Groups[1].Value[0], m.Groups[2].Value[0] - m.Groups[1].Value[0] + 1)
                     .Select(c => n.Substring(0, m.Index) + (char)c + n.Substring(m.Index + m.Length))).ToList();
-            return names.Select(n => owner.Find(n));
+            return names.Select(n => target.transform.Find(n)).Select(c => element == typeof(GameObject) ? c.gameObject : (object)c.GetComponent(element)).Where(c => c != null).ToList();
         }
 
         static Type ElementType(Type t)
