@@ -65,11 +65,28 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
-        /// <summary>What the code shows a referenced prefab to hold: "Type.field" -> component. AppMain.ShowLoading
+        /// <summary>What the code shows a referenced prefab to hold: "Type.field" (or a child, "Type.field/A/B") -> component. AppMain.ShowLoading
         /// sets the worldCamera of the Canvas on its uiConnectingPrefab's copies.</summary>
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
+            // UI_DialogStartDashBonus takes its days by these names from its children (ChildComponents).
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (1)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (2)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (3)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (4)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (5)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (6)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (7)"] = "UI_DialogStartDashBonusDay",
+        };
+
+        /// <summary>Serialized references whose object the code shows to lie below a panel of the owner: "Type.field" ->
+        /// the panel's path. UI_DialogNickName shows and hides textErrMsg's parent, DebugImageTestController hides
+        /// stateIcon's (not themselves).</summary>
+        public static readonly Dictionary<string, string> FieldParents = new Dictionary<string, string>
+        {
+            ["UI_DialogNickName.textErrMsg"] = "ErrorPanel",
+            ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
         /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
@@ -171,13 +188,21 @@ namespace UnityEngine
             {
                 var value = Asset(type, name, depth - 1);
                 var go = value as GameObject ?? (value as Component)?.gameObject;
-                if (go != null && PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) && ProjectTypes.Find(part) is Type t)
-                    go.AddComponent(t);
+                var key = owner.GetType().Name + "." + name;
+                if (go != null) foreach (var part in PrefabParts.Where(p => p.Key == key || p.Key.StartsWith(key + "/")))
+                    if (ProjectTypes.Find(part.Value) is Type t)
+                    {   // "Type.field/A/B": the prefab's child at that path holds the component
+                        var holder = part.Key == key ? go : go.transform.Find(part.Key.Substring(key.Length + 1)).gameObject;
+                        var held = holder.AddComponent(t);
+                        if (holder != go) { Fill(held, depth - 1); MarkAsset(holder); }
+                    }
                 return value;
             }
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name, type == typeof(RectTransform));
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
+            // A reference to the scene's controller is that controller (an item refers to the scene that lists it).
+            if (SceneManagement.SceneBuilder.Controllers.FirstOrDefault(k => k != null && type.IsInstanceOfType(k)) is Component live) return live;
             var c = Child(owner, name).gameObject.AddComponent(type);
             Fill(c, depth - 1);
             return c;
@@ -239,9 +264,10 @@ namespace UnityEngine
 
         internal static Transform Child(Component owner, string name, bool rect = false)
         {
+            var parent = FieldParents.TryGetValue(owner.GetType().Name + "." + name, out var at) ? owner.transform.Find(at) ?? owner.transform : owner.transform;
             var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
             go.blank = true;
-            go.transform.SetParentQuiet(owner.transform);
+            go.transform.SetParentQuiet(parent);
             if (owner.gameObject.asset) MarkAsset(go);
             return go.transform;
         }
