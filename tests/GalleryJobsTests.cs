@@ -28,7 +28,7 @@ public class GalleryJobsTests
         Assert.False(detail.Exist);
         Game.Run(s, "call GalleryController.OnButtonBackClick", "call GalleryController.OnButtonBackClick", "call GalleryController.OnButtonGalleryListFilterClick", "wait 1");
         // A tap on the Complete toggle turns it on, which calls the handler wired to it.
-        Game.Run(s, "call Toggle@toggleComplete.OnPointerClick null", "call UI_DialogGalleryFilter.OnFilterStateClick toggleComplete", "call UI_DialogGalleryFilter.OnOkClick", "wait 1");
+        Game.Run(s, "call Toggle@toggleComplete.OnPointerClick", "call UI_DialogGalleryFilter.OnFilterStateClick toggleComplete", "call UI_DialogGalleryFilter.OnOkClick", "wait 1");
         Assert.Equal(0, GameObject.Find("scrGalleryTopList").GetComponent<UI_ScrollExt>().ItemNum);
     }
 
@@ -55,12 +55,12 @@ public class GalleryJobsTests
         var coin = app.user.Coin;
         var price = Object.FindObjectOfType<UI_PuzzleSelect>().Price;
         // The first puzzle is bought with coins.
-        Game.Run(s, "call Button@select/buy.OnPointerClick null", "wait 1", "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3");
+        Game.Run(s, "call Button@select/buy.OnPointerClick", "wait 1", "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3");
         Assert.Equal(coin - price, app.user.Coin);
         Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).buy);
         // Its easy level is played: the video hint completes the piece, the last piece clears the puzzle and the server gives its reward.
-        Game.Run(s, "call Button@select/easy.OnPointerClick null", "wait 1", "call Button@loading/start.OnPointerClick null", "wait 3", "call UI_DialogOk.OnOkClick",
-            "call Button@game/Board/Bottom/Hints.OnPointerClick null", "wait 1", "call UI_DialogYesNo.OnYesClick", "wait 5");
+        Game.Run(s, "call Button@select/easy.OnPointerClick", "wait 1", "call Button@loading/start.OnPointerClick", "wait 3", "call UI_DialogOk.OnOkClick",
+            "call Button@game/Board/Bottom/Hints.OnPointerClick", "wait 1", "call UI_DialogYesNo.OnYesClick", "wait 5");
         Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).easy);
         var gift = app.master.gifts.Single();
         Assert.Equal(app.master.puzzleItems[1].easyReward, gift.num);

@@ -26,6 +26,17 @@ public class TitleJobsTests
     }
 
     [Fact]
+    public void DecliningThePolicyKeepsStartAtThePolicy()
+    {
+        var s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonStartClick", "wait 1", "call UI_DialogFirstRunPrivacyPolicy.OnNoClick", "wait 1",
+            "call TitleController.OnButtonStartClick", "wait 3");
+        Assert.NotNull(Live<UI_DialogFirstRunPrivacyPolicy>());
+        Assert.False(Core.I.App.user.FirstRunPrivacyPolicy);
+        Assert.Equal("", Core.I.App.user.id);
+    }
+
+    [Fact]
     public void MenuSettingsMuteBgmAndTheNicknameReachesTheServer()
     {
         var s = Game.Home();
@@ -82,5 +93,18 @@ public class TitleJobsTests
         Assert.Equal(10, store.followLimit);
         Assert.Equal(30, store.followerLimit);             // only the second answers
         Assert.Equal(60 * 72, store.vipExipiredDialogWaitTime); // neither answers: the default stays
+    }
+
+    [Fact]
+    public void AReturningUserGetsTheComebackBonusAfterTheOtherHomeDialogs()
+    {
+        Game.Home();
+        Game.Server.SetLastLoginForTest(Core.I.App.user.id, DateTime.Now.AddDays(-8));
+        var s = new Session(Game.Server.BaseAddress, Application.persistentDataPath); // the app started again
+        Game.Run(s, "wait 10", "call TitleController.OnButtonStartClick", "wait 10", "call UI_DialogInfoDetail.OnButtonOkClick", "wait 1",
+            "call UI_DialogInfo.OnButtonOkClick", "wait 1", "call UI_DialogLoginBonus.OnButtonOkClick", "wait 1", "call UI_DialogStartDashBonus.OnButtonOkClick", "wait 1");
+        Assert.NotNull(Live<UI_DialogComebackBonus>());
+        Assert.Equal(0, Core.I.App.userTemporary.comeBackBonusId);
+        Assert.Contains(Core.I.App.master.gifts, g => g.category == 1 && g.num == 300);
     }
 }

@@ -20,6 +20,8 @@ namespace UnityEngine.SceneManagement
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
             ["Puzzle"] = new[] { "UI_Puzzle" },
+            // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
+            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
@@ -40,6 +42,14 @@ namespace UnityEngine.SceneManagement
         /// <summary>The root components of the scene built last.</summary>
         public static List<Component> Controllers { get; private set; } = new List<Component>();
 
+
+        /// <summary>Component types of which a scene holds one object that its scripts share: scene -> type names (the
+        /// roots' components are such objects too). Home's controllers all read the one room of its FloorController.</summary>
+        public static readonly Dictionary<string, string[]> Singles = new Dictionary<string, string[]>
+        {
+            ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
+        };
+
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
         /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
@@ -48,6 +58,8 @@ namespace UnityEngine.SceneManagement
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
             var controllers = Controllers = new List<Component>();
+            Blank.Singles.Clear();
+            foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
             foreach (var entry in names)
             {
                 var name = entry.Split('+')[0];
@@ -61,7 +73,9 @@ namespace UnityEngine.SceneManagement
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 controllers.Add(controller);
-                foreach (var more in entry.Split('+').Skip(1)) Blank.Fill(root.AddComponent(ProjectTypes.Find(more)), Blank.Depth);
+                var others = entry.Split('+').Skip(1).Select(more => root.AddComponent(ProjectTypes.Find(more))).ToList();
+                foreach (var c in others.Prepend(controller)) Blank.Singles[c.GetType()] = c;
+                foreach (var c in others) Blank.Fill(c, Blank.Depth);
                 foreach (var (path, component, active) in parts)
                     if (!path.Contains("/")) AddPart(controller, path, component, active);
                 Blank.Fill(controller, Blank.Depth);
@@ -74,10 +88,12 @@ namespace UnityEngine.SceneManagement
                 var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
                 var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
                 var go = new GameObject(path.Substring(slash + 1)) { blank = true };
-                go.SetActive(active);
+                go.SetActive(false);
                 if (parent != null) go.transform.SetParent(parent, false);
                 foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
+                go.SetActive(active);
             }
+            Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
 
