@@ -68,7 +68,7 @@ public class GalleryJobsTests
     }
 
     [Fact]
-    public void StockListShowsOwnedItems()
+    public void StockListShowsOwnedItemsAndTakesAToyOut()
     {
         var s = Game.Home();
         var app = Core.I.App;
@@ -82,5 +82,13 @@ public class GalleryJobsTests
         Assert.Equal((0, app.user.PresentList[0].num), (present.listIdx, present.num));
         Game.Run(s, "call StockListController.OnInteriorListButtonClick", "wait 1");
         Assert.Empty(Object.FindObjectsOfType<App.UI.UI_PresentItem>());
+        // The toy is put in the room's first play area, then taken out from the stock list: the play is confirmed away.
+        Game.Run(s, "call StockListController.OnToyListButtonClick", "call StockListController.OnItemClick ItemOriginal(Clone)", "call StockListController.OnButtonPutToyClick", "wait 5",
+            "call PutToyController.OnPlayAreaClick 0", "wait 1", "call UI_DialogPutToy.OnOkClick", "wait 20");
+        Assert.Equal(0, app.user.room.playArea[0].toyListIndex);
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonStock", "wait 3", "call StockListController.OnItemClick ItemOriginal(Clone)", "call StockListController.OnButtonTakeToyClick", "wait 1",
+            "call UI_DialogTakeToyConfirm.OnYesClick", "wait 1");
+        Assert.Equal((-1, 0), (app.user.room.playArea[0].toyListIndex, app.user.room.playArea[0].presentId));
+        Assert.NotNull(Object.FindObjectOfType<App.UI.UI_DialogTakeToy>());
     }
 }

@@ -116,7 +116,8 @@ namespace UnityEngine
             ["UI_Room.toyPlaces"] = (3, null),
             ["CharacterManager.characters"] = (3, "playAreaIndex"),
             ["UI_PutToyNaviArrow.icon"] = (3, null),  // Kuma, Kokuma and Tori
-            ["StockListController.roomToys"] = (3, null), ["StockListController.imageRoomToys"] = (3, null),  // the stock list's room, by play area
+            ["StockListController.roomToys"] = (3, null), ["StockListController.imageRoomToys"] = (3, null),
+            ["StockListController.imageRoomToyNothings"] = (3, null),  // the stock list's room, by play area
         };
 
         /// <summary>Objects below a component that the code shows to be there: type -> (path, component). The mission

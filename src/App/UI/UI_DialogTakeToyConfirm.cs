@@ -224,7 +224,7 @@ namespace App.UI
 			this.playAreaState = playAreaState;
 		}
 
-		private void OnNoClick ()
+		public void OnNoClick ()
 		{
 			Close ();
 			if (OnNo != null)
@@ -233,7 +233,7 @@ namespace App.UI
 			}
 		}
 
-		private void OnYesClick()
+		public void OnYesClick()
         {
 			Close ();
 			if (OnYes != null)
