@@ -90,6 +90,7 @@ namespace UnityEngine
         public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
         {
             ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
+            ["UI_DialogStartDashBonus"] = Enumerable.Range(1, 7).Select(day => ("Window/Days/Row/LoginDay (" + day + ")", "UI_DialogStartDashBonusDay")).ToArray(),  // by name, four levels down (today's stamp moves up there)
             ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
         };
 
