@@ -86,11 +86,23 @@ public class HomeJobsTests
     }
 
     [Fact]
-    public void Rating_the_room_from_the_floor_list_opens_its_score()
+    public void A_floor_bought_in_the_floor_list_is_moved_to_and_rated()
     {
         var session = Game.Home();
+        var coin = App.user.Coin;
         Object.FindObjectOfType<UI_Footer>().OnButtonClick(new GameObject("ButtonHome"));  // the footer's Home button
-        Game.Run(session, "wait 2", "call UI_DialogRoomRankList.OnButtonRateClick 1", "wait 10");
+        Game.Run(session, "wait 2");
+        var floor2 = Object.FindObjectsOfType<UI_DialogRoomRankListItem>().First(i => i.Json.id == 2);
+        ((Button)Field(floor2, "buyCoin")).onClick.Invoke();
+        Game.Run(session, "wait 1");
+        Object.FindObjectOfType<UI_DialogFloorConfirm>().GetComponent<UI_WindowController>().OnYes.Invoke();
+        Game.Run(session, "wait 3");
+        Assert.Equal(coin - App.master.floors[2].price, App.user.Coin);
+        ((Button)Field(floor2, "move")).onClick.Invoke();
+        Game.Run(session, "wait 5");
+        Assert.Equal(1, App.pref.CurrentFloor);
+        Object.FindObjectOfType<UI_Footer>().OnButtonClick(new GameObject("ButtonHome"));
+        Game.Run(session, "wait 2", "call UI_DialogRoomRankList.OnButtonRateClick 2", "wait 10");
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
         Assert.NotNull(Object.FindObjectOfType<UI_DialogRoomScoreResult>());
         Assert.False(App.userTemporary.scoreRoom);

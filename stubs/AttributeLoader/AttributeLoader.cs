@@ -56,6 +56,7 @@ namespace LSLibrary.AttributeLoader
     /// <summary>On the same GameObject.</summary>
     public class CurrentComponentAttribute : LoaderAttribute
     {
+        public CurrentComponentAttribute() { childPath = ""; }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex) { yield return owner.gameObject; }
     }
 
