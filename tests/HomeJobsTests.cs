@@ -49,21 +49,25 @@ public class HomeJobsTests
         Assert.Equal(presents + 1, App.user.PresentList.Where(p => p.presentId == toy.presentIdKuma).Sum(p => p.num));
     }
 
-    [Fact]
-    public void A_kept_present_opened_with_a_key_goes_to_the_presents()
+    [Theory]
+    [InlineData(true)]   // a kept present opens with a key
+    [InlineData(false)]  // a thrown-away one with diamonds
+    public void A_present_from_the_keep_or_trash_box_opens_into_the_presents(bool keep)
     {
         var session = Game.Home();
-        // A present the player chose to keep after a draw.
-        App.user.KeepBoxList.Add(new App.System.User.KeepBoxItem { presentId = 12, keepDate = System.DateTime.Now });
-        var keys = App.user.Key;
-        Game.Run(session, "call HomeController.OnKeepBoxClick", "wait 1");
-        var item = Object.FindObjectsOfType<UI_KeepBoxItem>().First(i => i.name == "KeepBoxItem0");
-        Object.FindObjectOfType<UI_DialogKeepBox>().OnButtonKeepBoxItemOpenClick(item);
-        Game.Run(session, "wait 1", "call UI_DialogUseKey.OnButtonYesClick", "wait 10");
+        // A present the player kept (or threw away) after a draw.
+        if (keep) App.user.KeepBoxList.Add(new App.System.User.KeepBoxItem { presentId = 12, keepDate = DateTime.Now });
+        else App.user.TrashBoxList.Add(new App.System.User.TrashBoxItem { presentId = 12, trashDate = DateTime.Now });
+        var (keys, dia) = (App.user.Key, App.user.Dia);
+        Game.Run(session, keep ? "call HomeController.OnKeepBoxClick" : "call HomeController.OnTrashBoxClick", "wait 1");
+        if (keep) Object.FindObjectOfType<UI_DialogKeepBox>().OnButtonKeepBoxItemOpenClick(Object.FindObjectsOfType<UI_KeepBoxItem>().First(i => i.name == "KeepBoxItem0"));
+        else Object.FindObjectOfType<UI_DialogTrashBox>().OnButtonTrashBoxItemOpenClick(Object.FindObjectsOfType<UI_TrashBoxItem>().First(i => i.name == "TrashBoxItem0"));
+        Game.Run(session, "wait 1", keep ? "call UI_DialogUseKey.OnButtonYesClick" : "call UI_DialogTrashBoxConfirm.OnButtonOkClick", "wait 10");
         Assert.Equal("Present", SceneManager.GetActiveScene().name);
-        Assert.Equal(keys - 1, App.user.Key);
-        Assert.Empty(App.user.KeepBoxList);
+        Assert.Equal(keep ? (keys - 1, dia) : (keys, dia - AppMain.TrashBoxOpenDia), (App.user.Key, App.user.Dia));
+        Assert.Empty(keep ? (System.Collections.IList)App.user.KeepBoxList : App.user.TrashBoxList);
         Assert.Contains(App.user.PresentList, p => p.presentId == 12);
+        Assert.True(((Image)Field(Object.FindObjectOfType<PresentController>(), "imgPresent")).gameObject.activeSelf);  // shown at the fade
         Game.Run(session, "call PresentController.OnButtonPutLaterClick", "wait 5");
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
     }

@@ -4,6 +4,7 @@
 // calls FunctionPlayEnd when its loops are done, so code that waits on it goes on.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Library_SpriteStudio;
 using Library_SpriteStudio.Data;
@@ -95,7 +96,7 @@ public class Script_SpriteStudio_Root : MonoBehaviour
 
     void Awake()
     {
-        var holder = transform.parent != null ? transform.parent.GetComponent<Script_SpriteStudio_ControlPrefab>() : null;
+        var holder = transform.parent != null ? transform.parent.gameObject.GetComponents<Script_SpriteStudio_ControlPrefab>().FirstOrDefault() : null;
         if (UserDataKeys.Count == 0 && DataKeys.TryGetValue((holder != null ? holder.name : name).Replace("(Clone)", ""), out var keys))
             foreach (var (animation, time, text) in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = animation, Time = time, Data = new AttributeUserData(text) });
     }
