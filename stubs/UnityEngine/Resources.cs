@@ -65,13 +65,38 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
-        /// <summary>What the code shows a referenced prefab to hold: "Type.field" -> component (made in place of the
-        /// field's type when it is a kind of it). AppMain.ShowLoading sets the worldCamera of the Canvas on its
-        /// uiConnectingPrefab's copies.</summary>
+        /// <summary>What the code shows a referenced prefab to hold: "Type.field" (or a child, "Type.field/A/B") -> component. AppMain.ShowLoading
+        /// sets the worldCamera of the Canvas on its uiConnectingPrefab's copies.</summary>
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
-            ["UI_WindowCustomController.prefabWindow"] = "UI_WindowCustom",  // its Start casts the window to it
+            ["UI_WindowCustomController.prefabWindow"] = "UI_WindowCustom",  // its Start casts the window to it (made in place of the field's type)
+            // UI_DialogStartDashBonus takes its days by these names from its children (ChildComponents).
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (1)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (2)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (3)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (4)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (5)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (6)"] = "UI_DialogStartDashBonusDay",
+            ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (7)"] = "UI_DialogStartDashBonusDay",
+            // UI_DialogComebackBonus likewise (ChildComponents, traverse).
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (1)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (2)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (3)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (4)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (5)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (6)"] = "UI_DialogComebackBonusDay",
+            ["HomeDialogController.DialogComeBackBonus/Contents/Days/LoginDay (7)"] = "UI_DialogComebackBonusDay",
+        };
+
+        /// <summary>Serialized references whose object the code shows to lie below a panel of the owner: "Type.field" ->
+        /// the panel's path. UI_DialogNickName shows and hides textErrMsg's parent, DebugImageTestController hides
+        /// stateIcon's (not themselves).</summary>
+        public static readonly Dictionary<string, string> FieldParents = new Dictionary<string, string>
+        {
+            ["UI_DialogNickName.textErrMsg"] = "ErrorPanel",
+            ["UI_DialogTutorialNickName.textErrMsg"] = "ErrorPanel",
+            ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -192,12 +217,21 @@ namespace UnityEngine
                 var sub = t != null && type.IsAssignableFrom(t);  // the prefab's component is of a kind of the field's type
                 var value = Asset(sub ? t : type, name, depth - 1);
                 var go = value as GameObject ?? (value as Component)?.gameObject;
-                if (go != null && t != null && !sub) go.AddComponent(t);
+                var key = owner.GetType().Name + "." + name;
+                if (go != null) foreach (var p in PrefabParts.Where(p => p.Key == key && !sub || p.Key.StartsWith(key + "/")))
+                    if (ProjectTypes.Find(p.Value) is Type pt)
+                    {   // "Type.field/A/B": the prefab's child at that path holds the component
+                        var holder = p.Key == key ? go : go.transform.Find(p.Key.Substring(key.Length + 1)).gameObject;
+                        var held = holder.AddComponent(pt);
+                        if (holder != go) { Fill(held, depth - 1); MarkAsset(holder); }
+                    }
                 return value;
             }
             if (type == typeof(GameObject)) return Child(owner, name).gameObject;
             if (typeof(Transform).IsAssignableFrom(type)) return Child(owner, name, type == typeof(RectTransform));
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
+            // A reference to the scene's controller is that controller (an item refers to the scene that lists it).
+            if (SceneManagement.SceneBuilder.Controllers.FirstOrDefault(k => k != null && type.IsInstanceOfType(k)) is Component live) return live;
             Component s = null;
             var single = !owner.gameObject.asset && Singles.TryGetValue(type, out s);
             if (single && s != null) return s;
@@ -260,9 +294,10 @@ namespace UnityEngine
 
         internal static Transform Child(Component owner, string name, bool rect = false)
         {
+            var parent = FieldParents.TryGetValue(owner.GetType().Name + "." + name, out var at) ? owner.transform.Find(at) ?? owner.transform : owner.transform;
             var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
             go.blank = true;
-            go.transform.SetParentQuiet(owner.transform);
+            go.transform.SetParentQuiet(parent);
             if (owner.gameObject.asset) MarkAsset(go);
             return go.transform;
         }

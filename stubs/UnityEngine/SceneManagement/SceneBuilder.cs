@@ -28,14 +28,18 @@ namespace UnityEngine.SceneManagement
         /// A path without "/" is a field of a root component that holds the object: SplashController's "core"
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
-        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds).</summary>
+        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
+        /// AppMain.UpdateHeader finds the header and footer under "UI".</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
-                // AppMain finds the header and footer below the scene's "UI" object.
-                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header", true) },
+                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
             };
+
+        /// <summary>The root components of the scene built last.</summary>
+        public static List<Component> Controllers { get; private set; } = new List<Component>();
+
 
         /// <summary>Component types of which a scene holds one object that its scripts share: scene -> type names (the
         /// roots' components are such objects too). Home's controllers all read the one room of its FloorController.</summary>
@@ -51,7 +55,7 @@ namespace UnityEngine.SceneManagement
             var names = Roots.TryGetValue(scene, out var r) ? r : new[] { scene + "Controller" };
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
-            var controllers = new List<Component>();
+            var controllers = Controllers = new List<Component>();
             Blank.Singles.Clear();
             foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
             foreach (var entry in names)
@@ -84,7 +88,7 @@ namespace UnityEngine.SceneManagement
                 var go = new GameObject(path.Substring(slash + 1)) { blank = true };
                 go.SetActive(false);
                 if (parent != null) go.transform.SetParent(parent, false);
-                if (ProjectTypes.Find(component) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
+                foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
                 go.SetActive(active);
             }
             Blank.Singles.Clear();
