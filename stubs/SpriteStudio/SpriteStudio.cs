@@ -50,6 +50,7 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         ["animeOpenDia"] = new[] { (2, 0.5f, "fade") },
         ["ScoringAnimation"] = new[] { (-1, 0.9f, "dialog_start_to_open") },  // HomeController: opens the score result
         ["AnimeTakeToy"] = new[] { (-1, 0.5f, "change") },  // PutToyController: any key of the smoke shows the character
+        ["animeDrawGacha2"] = new[] { (0, 0.1f, "item"), (0, 0.9f, "fade") },  // GachaController: the prizes show, the transition closes
     };
 
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
