@@ -73,7 +73,7 @@ public class HomeJobsTests
     }
 
     [Fact]
-    public void A_daily_mission_met_in_play_gives_its_reward_from_the_server()
+    public void A_daily_mission_met_gives_its_reward_from_the_server()
     {
         var session = Game.Home();
         // The present the tutorial's Rilakkuma gave has met one of today's missions.
