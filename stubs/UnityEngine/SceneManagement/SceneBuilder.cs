@@ -29,7 +29,8 @@ namespace UnityEngine.SceneManagement
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
         /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
-        /// AppMain.UpdateHeader finds the header and footer under "UI".</summary>
+        /// AppMain.UpdateHeader finds the header and footer under "UI". "field/field2" puts the object of a root
+        /// component's field2 under field's: a list's item template in its list, whose other children the code clears.</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
@@ -37,7 +38,17 @@ namespace UnityEngine.SceneManagement
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
                 // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad".
                 ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true) },
+                ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
+                ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
+                    ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
             };
+
+        /// <summary>Where a scene places a root component's field object (local position): the roulette's pointer
+        /// stands over the wheel's rim (radius 220 in RouletteController.OnDrawCircle), at the top.</summary>
+        public static readonly Dictionary<string, (string field, Vector3 position)[]> Places = new Dictionary<string, (string, Vector3)[]>
+        {
+            ["Roulette"] = new[] { ("indicator", new Vector3(0, 200, 0)) },
+        };
 
         /// <summary>The root components of the scene built last.</summary>
         public static List<Component> Controllers { get; private set; } = new List<Component>();
@@ -87,12 +98,18 @@ namespace UnityEngine.SceneManagement
                 var slash = path.LastIndexOf('/');
                 var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
                 var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
-                var go = new GameObject(path.Substring(slash + 1)) { blank = true };
-                go.SetActive(false);
+                var name = path.Substring(slash + 1);
+                var own = controllers.Select(c => Field(c, name)?.GetValue(c)).FirstOrDefault(v => v != null);
+                var go = own as GameObject ?? (own as Component)?.gameObject;
+                if (own == null) { go = new GameObject(name) { blank = true }; go.SetActive(false); }
                 if (parent != null) go.transform.SetParent(parent, false);
+                if (own != null) continue;
                 foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
                 go.SetActive(active);
             }
+            if (Places.TryGetValue(scene, out var places))
+                foreach (var (field, position) in places)
+                    if (controllers.Select(c => Field(c, field)?.GetValue(c)).FirstOrDefault(v => v != null) is Component at) at.transform.localPosition = position;
             Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
