@@ -213,8 +213,6 @@ namespace UnityEngine
                     f.SetValue(owner, list);
                 }
                 else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
-                else if (element != null && typeof(Object).IsAssignableFrom(element) && old is System.Collections.IList slots)
-                    for (var i = 0; i < slots.Count; i++) if (slots[i] == null) slots[i] = Make(owner, f.Name, element, depth); // an array sized in code
                 if (old != null && type.IsClass && type.IsSerializable && !(old is Object) && type.Assembly != typeof(object).Assembly) FillPlain(owner, old, depth);
             }
             foreach (var (path, component) in Children.TryGetValue(owner.GetType().Name, out var kids) ? kids : new (string, string)[0])
