@@ -45,6 +45,7 @@ public class GalleryJobsTests
         Game.Run(s, "call UI_DialogWebView.OnClose", "wait 1", "call UI_MinigameItem.OnClick", "wait 3");
         Assert.Equal(Core.I.App.master.minigame[1].sceneName, SceneManager.GetActiveScene().name);
     }
+
     [Fact]
     public void PuzzleBuyPlayClear()
     {
