@@ -116,6 +116,8 @@ namespace UnityEngine
             ["UI_Room.toyPlaces"] = (3, null),
             ["CharacterManager.characters"] = (3, "playAreaIndex"),
             ["UI_PutToyNaviArrow.icon"] = (3, null),  // Kuma, Kokuma and Tori
+            ["StockListController.roomToys"] = (3, null), ["StockListController.imageRoomToys"] = (3, null),
+            ["StockListController.imageRoomToyNothings"] = (3, null),  // the stock list's room, by play area
         };
 
         /// <summary>Objects below a component that the code shows to be there: type -> (path, component). The mission
@@ -124,6 +126,7 @@ namespace UnityEngine
         public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
         {
             ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
+            ["UI_DialogStartDashBonus"] = Enumerable.Range(1, 7).Select(day => ("Window/Days/Row/LoginDay (" + day + ")", "UI_DialogStartDashBonusDay")).ToArray(),  // by name, four levels down (today's stamp moves up there)
             ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
         };
 
@@ -210,9 +213,18 @@ namespace UnityEngine
                     f.SetValue(owner, list);
                 }
                 else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
+                if (old != null && type.IsClass && type.IsSerializable && !(old is Object) && type.Assembly != typeof(object).Assembly) FillPlain(owner, old, depth);
             }
             foreach (var (path, component) in Children.TryGetValue(owner.GetType().Name, out var kids) ? kids : new (string, string)[0])
                 Fill(owner.transform.Find(path).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
+        }
+
+        /// <summary>A plain serializable object's null references (as GalleryController's detail header holds), made
+        /// as the owner's children.</summary>
+        static void FillPlain(Component owner, object plain, int depth)
+        {
+            foreach (var f in Cloner.SerializedFields(plain.GetType()))
+                if (f.GetValue(plain) == null && typeof(Object).IsAssignableFrom(f.FieldType) && Make(owner, f.Name, f.FieldType, depth) is Object value) f.SetValue(plain, value);
         }
 
         /// <summary>The blank object for a serialized reference of the type, named after the field.</summary>
