@@ -38,4 +38,25 @@ public class TutorialJobsTests
         Assert.False(User.Tutorial);
         Assert.Contains(User.ToyList, t => t.toyId == 95);
     }
+
+    [Fact]
+    public void CleaningUsesAKeyStartsOnItsSignalAndBringsTheCoinsHome()
+    {
+        var s = Game.Home();
+        int coin = User.Coin, key = User.Key;
+        Game.Run(s, "call HomeController.OnCleanBoxClick", "wait 2", "call UI_DialogUseKey.OnButtonYesClick", "wait 5");
+        Assert.Equal("Cleaning", Scene);
+        Assert.Equal(key - 1, User.Key);
+        // Two taps throw one coin; it flies back into the bag (the coin's tween ends in GetCoin).
+        Game.Run(s, "call CleaningController.OnButtonGetCoinClick", "call CleaningController.OnButtonGetCoinClick", "wait 3",
+            "call CleaningController.GetCoin coinOriginal(Clone)", "wait 40", "call CleaningController.OnButtonFinishCleaningClick", "wait 10");
+        Assert.Equal("Home", Scene);
+        Assert.Equal(coin + 1, User.Coin);
+        // The server counted the coin at cleaning_finish: reading the currencies back keeps it.
+        var read = false;
+        Core.I.App.api.GetUserCurrencies(ok => read = ok);
+        Game.Run(s, "wait 2");
+        Assert.True(read);
+        Assert.Equal(coin + 1, User.Coin);
+    }
 }

@@ -132,6 +132,8 @@ namespace LSLibrary.AttributeLoader
                         var child = target.transform.Find(a.childPath);
                         value = f.FieldType == typeof(GameObject) ? child.gameObject : (object)child.GetComponent(f.FieldType);
                     }
+                    // A blank object holds the component that its own script asks for (Blank.Add).
+                    if (value == null && target.gameObject.blank && a.GetType() == typeof(CurrentComponentAttribute)) value = target.GetComponent(f.FieldType);
                     if (value == null && a.must) Debug.LogError(target.GetType().Name + "." + f.Name + ": no " + f.FieldType.Name + " found for " + a.GetType().Name);
                     f.SetValue(target, value);
                 }

@@ -88,6 +88,7 @@ public sealed class Session
     static object Convert(string text, Type type)
     {
         if (type.IsEnum) return Enum.Parse(type, text, true);
+        if (type == typeof(GameObject)) return GameObject.Find(text); // an object of the scene, by name
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 }

@@ -41,6 +41,22 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         public AttributeUserData Data;
     }
 
+    /// <summary>The animation data that the code waits on, by the name of the root's object (the field holding it):
+    /// the length of a loop, and its user data keys (animation, seconds into a loop, a number or a text).</summary>
+    public static readonly Dictionary<string, (float seconds, (int animation, float time, object data)[] keys)> Data =
+        new Dictionary<string, (float, (int, float, object)[])>
+    {
+        ["gameStartObj"] = (3f, new[] { (-1, 2f, (object)0) }),  // CleaningController.StartGame: number 0 starts the game
+    };
+
+    void Awake()
+    {
+        if (UserDataKeys.Count > 0 || !Data.TryGetValue(name.Replace("(Clone)", ""), out var d)) return;
+        SecondsPerPlay = d.seconds;
+        foreach (var (animation, time, data) in d.keys)
+            UserDataKeys.Add(new UserDataKey { AnimationNo = animation, Time = time, Data = data is int n ? new AttributeUserData(n) : new AttributeUserData((string)data) });
+    }
+
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
     /// <summary>Length of one loop of any animation (the stand-in has no animation data).</summary>
     public float SecondsPerPlay = 1f;

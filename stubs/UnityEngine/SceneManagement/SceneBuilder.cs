@@ -32,6 +32,8 @@ namespace UnityEngine.SceneManagement
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true) },
+                // CleaningController.MainGame takes one piece of the trash away every 5 s of its 32 s.
+                ["Cleaning"] = Enumerable.Range(1, 6).Select(i => ("trash/Trash" + i, "UnityEngine.UI.Image", true)).ToArray(),
             };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
