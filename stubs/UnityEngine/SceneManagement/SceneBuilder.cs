@@ -26,15 +26,19 @@ namespace UnityEngine.SceneManagement
         /// A path without "/" is a field of a root component that holds the object: SplashController's "core"
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
-        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds).</summary>
+        /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
+        /// AppMain.UpdateHeader finds the header and footer under "UI".</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
-                ["Home"] = new[] { ("/UICamera", "Camera", true) },
+                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
                 // CleaningController.MainGame takes one piece of the trash away every 5 s of its 32 s.
                 ["Cleaning"] = Enumerable.Range(1, 6).Select(i => ("trash/Trash" + i, "UnityEngine.UI.Image", true)).ToArray(),
             };
+
+        /// <summary>The root components of the scene built last.</summary>
+        public static List<Component> Controllers { get; private set; } = new List<Component>();
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
         /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
@@ -43,7 +47,7 @@ namespace UnityEngine.SceneManagement
             var names = Roots.TryGetValue(scene, out var r) ? r : new[] { scene + "Controller" };
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
-            var controllers = new List<Component>();
+            var controllers = Controllers = new List<Component>();
             foreach (var entry in names)
             {
                 var name = entry.Split('+')[0];
@@ -72,7 +76,7 @@ namespace UnityEngine.SceneManagement
                 var go = new GameObject(path.Substring(slash + 1)) { blank = true };
                 go.SetActive(active);
                 if (parent != null) go.transform.SetParent(parent, false);
-                if (ProjectTypes.Find(component) is Type t) go.AddComponent(t);
+                foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
             }
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
