@@ -39,6 +39,26 @@ public class TutorialJobsTests
         Assert.Contains(User.ToyList, t => t.toyId == 95);
     }
 
+    /// <summary>A player who left the tutorial at a saved step starts again from the title: "from the beginning" goes to
+    /// the scene InitTutorial names for that step, and tapping through it reaches the next one.</summary>
+    [Theory]
+    [InlineData(26, "Tutorial8", "Home")]
+    public void AResumedTutorialSceneLeadsOnToTheNext(int step, string scene, string next)
+    {
+        var s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonStartClick", "wait 1", "call UI_DialogFirstRunPrivacyPolicy.OnYesClick", "wait 1",
+            "call TitleController.OnButtonStartClick", "wait 3");
+        User.InitByDefaultData(); // what the tutorial's start (step 0) set up, and Tutorial1's toy
+        Core.I.App.api.AddToy(95, 1);
+        User.TutorialStep = step;
+        Game.Run(s, "call UI_DialogTutorialSkip.OnYesClick", "wait 5");
+        Assert.Equal(scene, Scene);
+        TapThrough(s, scene, "UI_MessageWindow.OnPointerClick", "UI_TutorialCursor.OnPointerClick", "UI_DialogTutorialSummary.OnButtonOkClick");
+        Game.Run(s, "wait 10");
+        Assert.Equal(next, Scene);
+        Assert.Equal(next == "Home", User.Tutorial);
+    }
+
     [Fact]
     public void CleaningUsesAKeyStartsOnItsSignalAndBringsTheCoinsHome()
     {
