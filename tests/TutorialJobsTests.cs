@@ -39,11 +39,18 @@ public class TutorialJobsTests
         Assert.Contains(User.ToyList, t => t.toyId == 95);
     }
 
+    static readonly string[] Taps = { "UI_MessageWindow.OnPointerClick", "UI_TutorialCursor.OnPointerClick",
+        "UI_DialogTutorialSummary.OnButtonOkClick", "UI_DialogTutorialToyGet.OnButtonPlaceClick", "UI_DialogTutorialUseKeyCleaning.OnButtonYesClick",
+        "TutorialCleaningController.OnButtonGetCoinClick", "TutorialCleaningController.OnButtonFinishCleaningClick",
+        "UI_DialogTutorialDressWall.OnOkButtonClick", "UI_DialogTutorialDressFloor.OnOkButtonClick" };
+
     /// <summary>A player who left the tutorial at a saved step starts again from the title: "from the beginning" goes to
-    /// the scene InitTutorial names for that step, and tapping through it reaches the next one.</summary>
+    /// the scene InitTutorial names, and tapping on goes through the scenes that follow (the tutorial's cleaning included),
+    /// each saving its step; the last one finishes the tutorial and reaches Home.</summary>
     [Theory]
-    [InlineData(26, "Tutorial8", "Home")]
-    public void AResumedTutorialSceneLeadsOnToTheNext(int step, string scene, string next)
+    [InlineData(15, "Tutorial4 TutorialCleaning Tutorial6", 19)]
+    [InlineData(26, "Tutorial8 Home", -1)] // FinishTutorial marks the tutorial done
+    public void AResumedTutorialGoesOnToTheNextScenes(int step, string scenes, int lastStep)
     {
         var s = Game.Boot();
         Game.Run(s, "call TitleController.OnButtonStartClick", "wait 1", "call UI_DialogFirstRunPrivacyPolicy.OnYesClick", "wait 1",
@@ -52,11 +59,16 @@ public class TutorialJobsTests
         Core.I.App.api.AddToy(95, 1);
         User.TutorialStep = step;
         Game.Run(s, "call UI_DialogTutorialSkip.OnYesClick", "wait 5");
-        Assert.Equal(scene, Scene);
-        TapThrough(s, scene, "UI_MessageWindow.OnPointerClick", "UI_TutorialCursor.OnPointerClick", "UI_DialogTutorialSummary.OnButtonOkClick");
+        var names = scenes.Split(' ');
+        foreach (var scene in names[..^1])
+        {
+            Assert.Equal(scene, Scene);
+            TapThrough(s, scene, Taps);
+        }
         Game.Run(s, "wait 10");
-        Assert.Equal(next, Scene);
-        Assert.Equal(next == "Home", User.Tutorial);
+        Assert.Equal(names[^1], Scene);
+        Assert.Equal(lastStep, User.TutorialStep);
+        Assert.Equal(names[^1] == "Home", User.Tutorial);
     }
 
     [Fact]
