@@ -98,7 +98,6 @@ public sealed class Session
     static object Convert(string text, Type type)
     {
         if (type.IsEnum) return Enum.Parse(type, text, true);
-        if (text == "null" && !type.IsValueType) return null;
         // A button's GameObject, passed by its name: the tapped button.
         if (type == typeof(GameObject)) return GameObject.Find(text) ?? new GameObject(text);
         if (typeof(Component).IsAssignableFrom(type)) return Live(type, text) ?? throw new ArgumentException("no live " + type.Name + " at " + text);

@@ -41,21 +41,22 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         public AttributeUserData Data;
     }
 
-    /// <summary>The animation data that the code waits on, by the name of the root's object (the field holding it):
-    /// the length of a loop, and its user data keys (animation, seconds into a loop, a number or a text).</summary>
-    public static readonly Dictionary<string, (float seconds, (int animation, float time, object data)[] keys)> Data =
-        new Dictionary<string, (float, (int, float, object)[])>
+    /// <summary>The user data keys of the animation data that the code waits on, by the name of the object that plays
+    /// it (the field holding it or its control prefab; a copy's "(Clone)" left out): (animation, seconds into a loop, text).</summary>
+    public static readonly Dictionary<string, (int animation, float time, string text)[]> DataKeys = new Dictionary<string, (int, float, string)[]>
     {
-        ["gameStartObj"] = (3f, new[] { (-1, 2f, (object)0) }),  // CleaningController.StartGame: number 0 starts the game
+        ["animeOpen"] = new[] { (0, 0.5f, "fade") },  // PresentController: the present image shows at the fade
+        ["animeOpenDia"] = new[] { (2, 0.5f, "fade") },
+        ["ScoringAnimation"] = new[] { (-1, 0.9f, "dialog_start_to_open") },  // HomeController: opens the score result
+        ["AnimeTakeToy"] = new[] { (-1, 0.5f, "change") },  // PutToyController: any key of the smoke shows the character
+        ["animeDrawGacha2"] = new[] { (0, 0.1f, "item"), (0, 0.9f, "fade") },  // GachaController: the prizes show, the transition closes
     };
 
-    void Awake()
+    /// <summary>Animations with a number key, by the same names: (seconds per loop, seconds into a loop, number).</summary>
+    public static readonly Dictionary<string, (float seconds, float time, int number)> NumberKeys = new Dictionary<string, (float, float, int)>
     {
-        if (UserDataKeys.Count > 0 || !Data.TryGetValue(name.Replace("(Clone)", ""), out var d)) return;
-        SecondsPerPlay = d.seconds;
-        foreach (var (animation, time, data) in d.keys)
-            UserDataKeys.Add(new UserDataKey { AnimationNo = animation, Time = time, Data = data is int n ? new AttributeUserData(n) : new AttributeUserData((string)data) });
-    }
+        ["gameStartObj"] = (3f, 2f, 0),  // (Tutorial)CleaningController.StartGame: number 0, after its 1 s wait, starts the game
+    };
 
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
     /// <summary>Length of one loop of any animation (the stand-in has no animation data).</summary>
@@ -97,6 +98,18 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         if (IndexTexture < 0 || DataTexture == null) return false;
         textures[IndexTexture] = DataTexture;
         return true;
+    }
+
+    void Awake()
+    {
+        var holder = transform.parent != null ? transform.parent.GetComponent<Script_SpriteStudio_ControlPrefab>() : null;
+        if (UserDataKeys.Count == 0 && DataKeys.TryGetValue((holder != null ? holder.name : name).Replace("(Clone)", ""), out var keys))
+            foreach (var (animation, time, text) in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = animation, Time = time, Data = new AttributeUserData(text) });
+        if (UserDataKeys.Count == 0 && NumberKeys.TryGetValue(name.Replace("(Clone)", ""), out var k))
+        {
+            SecondsPerPlay = k.seconds;
+            UserDataKeys.Add(new UserDataKey { Time = k.time, Data = new AttributeUserData(k.number) });
+        }
     }
 
     void Start()

@@ -20,6 +20,8 @@ namespace UnityEngine.SceneManagement
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
             ["Puzzle"] = new[] { "UI_PuzzleGallary" },
+            // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
+            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
@@ -27,18 +29,37 @@ namespace UnityEngine.SceneManagement
         /// object holds Core and is switched on in its Start. "field/Name" is a child of that object and "/Name"
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
         /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
-        /// AppMain.UpdateHeader finds the header and footer under "UI".</summary>
+        /// AppMain.UpdateHeader finds the header and footer under "UI". "field/field2" puts the object of a root
+        /// component's field2 under field's: a list's item template in its list, whose other children the code clears.</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
+                ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
+                ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
+                    ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
                 // CleaningController.MainGame takes one piece of the trash away every 5 s of its 32 s.
                 ["Cleaning"] = Enumerable.Range(1, 6).Select(i => ("trash/Trash" + i, "UnityEngine.UI.Image", true)).ToArray(),
             };
 
+        /// <summary>Where a scene places a root component's field object (local position): the roulette's pointer
+        /// stands over the wheel's rim (radius 220 in RouletteController.OnDrawCircle), at the top.</summary>
+        public static readonly Dictionary<string, (string field, Vector3 position)[]> Places = new Dictionary<string, (string, Vector3)[]>
+        {
+            ["Roulette"] = new[] { ("indicator", new Vector3(0, 200, 0)) },
+        };
+
         /// <summary>The root components of the scene built last.</summary>
         public static List<Component> Controllers { get; private set; } = new List<Component>();
+
+
+        /// <summary>Component types of which a scene holds one object that its scripts share: scene -> type names (the
+        /// roots' components are such objects too). Home's controllers all read the one room of its FloorController.</summary>
+        public static readonly Dictionary<string, string[]> Singles = new Dictionary<string, string[]>
+        {
+            ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
+        };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
         /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
@@ -48,6 +69,8 @@ namespace UnityEngine.SceneManagement
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
             var controllers = Controllers = new List<Component>();
+            Blank.Singles.Clear();
+            foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
             foreach (var entry in names)
             {
                 var name = entry.Split('+')[0];
@@ -61,7 +84,9 @@ namespace UnityEngine.SceneManagement
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 controllers.Add(controller);
-                foreach (var more in entry.Split('+').Skip(1)) Blank.Fill(root.AddComponent(ProjectTypes.Find(more)), Blank.Depth);
+                var others = entry.Split('+').Skip(1).Select(more => root.AddComponent(ProjectTypes.Find(more))).ToList();
+                foreach (var c in others.Prepend(controller)) Blank.Singles[c.GetType()] = c;
+                foreach (var c in others) Blank.Fill(c, Blank.Depth);
                 foreach (var (path, component, active) in parts)
                     if (!path.Contains("/")) AddPart(controller, path, component, active);
                 Blank.Fill(controller, Blank.Depth);
@@ -73,11 +98,19 @@ namespace UnityEngine.SceneManagement
                 var slash = path.LastIndexOf('/');
                 var holder = controllers.Select(c => Field(c, path.Substring(0, slash))?.GetValue(c)).FirstOrDefault(v => v != null);
                 var parent = (holder as GameObject)?.transform ?? (holder as Component)?.transform;
-                var go = new GameObject(path.Substring(slash + 1)) { blank = true };
-                go.SetActive(active);
+                var name = path.Substring(slash + 1);
+                var own = controllers.Select(c => Field(c, name)?.GetValue(c)).FirstOrDefault(v => v != null);
+                var go = own as GameObject ?? (own as Component)?.gameObject;
+                if (own == null) { go = new GameObject(name) { blank = true }; go.SetActive(false); }
                 if (parent != null) go.transform.SetParent(parent, false);
+                if (own != null) continue;
                 foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
+                go.SetActive(active);
             }
+            if (Places.TryGetValue(scene, out var places))
+                foreach (var (field, position) in places)
+                    if (controllers.Select(c => Field(c, field)?.GetValue(c)).FirstOrDefault(v => v != null) is Component at) at.transform.localPosition = position;
+            Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
 
