@@ -124,6 +124,7 @@ namespace UnityEngine
         public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
         {
             ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
+            ["UI_DialogTutorialMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
         };
 
