@@ -56,6 +56,7 @@ namespace LSLibrary.AttributeLoader
     /// <summary>On the same GameObject.</summary>
     public class CurrentComponentAttribute : LoaderAttribute
     {
+        public CurrentComponentAttribute() { childPath = ""; }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex) { yield return owner.gameObject; }
     }
 
@@ -132,8 +133,6 @@ namespace LSLibrary.AttributeLoader
                         var child = a.childPath == "" ? target.transform : target.transform.Find(a.childPath);
                         value = f.FieldType == typeof(GameObject) ? child.gameObject : (object)child.GetComponent(f.FieldType);
                     }
-                    // A blank object holds the component that its own script asks for (Blank.Add).
-                    if (value == null && target.gameObject.blank && a.GetType() == typeof(CurrentComponentAttribute)) value = target.GetComponent(f.FieldType);
                     if (value == null && a.must) Debug.LogError(target.GetType().Name + "." + f.Name + ": no " + f.FieldType.Name + " found for " + a.GetType().Name);
                     f.SetValue(target, value);
                 }
