@@ -80,6 +80,8 @@ namespace LSLibrary.AttributeLoader
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
             var found = string.IsNullOrEmpty(path) ? Object.FindObjectOfType(type) : GameObject.Find(path);
+            // A blank scene object (see Blank) holds the component asked of it.
+            if (found is GameObject g && g.blank && typeof(Component).IsAssignableFrom(type)) found = g.GetComponent(type) ?? found;
             if (found != null) yield return found;
         }
     }
@@ -126,7 +128,7 @@ namespace LSLibrary.AttributeLoader
                     var element = ElementType(f.FieldType);
                     var regex = f.IsDefined(typeof(RegexFindAttribute), true);
                     var found = a.Find(target, element ?? f.FieldType, includeInactive, regex).SelectMany(o => Take(o, element ?? f.FieldType));
-                    if (element != null) { f.SetValue(target, Collection(f.FieldType, element, found.ToList())); continue; }
+                    if (element != null) { f.SetValue(target, Collection(f.FieldType, element, BlankItems(target, a, f, element, includeInactive, regex) ?? found.ToList())); continue; }
                     var value = found.FirstOrDefault();
                     if (value == null && target.gameObject.blank && !regex && a.childPath != null)
                     {
@@ -136,6 +138,19 @@ namespace LSLibrary.AttributeLoader
                     if (value == null && a.must) Debug.LogError(target.GetType().Name + "." + f.Name + ": no " + f.FieldType.Name + " found for " + a.GetType().Name);
                     f.SetValue(target, value);
                 }
+        }
+
+        /// <summary>What a blank owner (see Blank) holds for a ChildComponents collection that finds nothing: the
+        /// children that its path names, each "[a-z]" class of a regular expression path spelled out ("rare[1-3]":
+        /// rare1, rare2, rare3); with no path, one child named after the field. Otherwise null.</summary>
+        static List<object> BlankItems(MonoBehaviour target, LoaderAttribute a, FieldInfo f, Type element, bool includeInactive, bool regex)
+        {
+            if (!target.gameObject.blank || !(a is ChildComponentsAttribute) || a.Find(target, element, includeInactive, regex).SelectMany(o => Take(o, element)).Any()) return null;
+            var names = new List<string> { a.childPath ?? f.Name };
+            for (Match m; regex && (m = Regex.Match(names[0], @"\[(.)-(.)\]")).Success;)
+                names = names.SelectMany(n => Enumerable.Range(m.Groups[1].Value[0], m.Groups[2].Value[0] - m.Groups[1].Value[0] + 1)
+                    .Select(c => n.Substring(0, m.Index) + (char)c + n.Substring(m.Index + m.Length))).ToList();
+            return names.Select(n => target.transform.Find(n)).Select(c => element == typeof(GameObject) ? c.gameObject : (object)c.GetComponent(element)).Where(c => c != null).ToList();
         }
 
         static Type ElementType(Type t)

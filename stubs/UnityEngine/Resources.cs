@@ -116,6 +116,8 @@ namespace UnityEngine
             ["UI_Room.toyPlaces"] = (3, null),
             ["CharacterManager.characters"] = (3, "playAreaIndex"),
             ["UI_PutToyNaviArrow.icon"] = (3, null),  // Kuma, Kokuma and Tori
+            ["StockListController.roomToys"] = (3, null), ["StockListController.imageRoomToys"] = (3, null),
+            ["StockListController.imageRoomToyNothings"] = (3, null),  // the stock list's room, by play area
         };
 
         /// <summary>Objects below a component that the code shows to be there: type -> (path, component). The mission
@@ -212,9 +214,18 @@ namespace UnityEngine
                     f.SetValue(owner, list);
                 }
                 else if (old == null && typeof(Object).IsAssignableFrom(type) && Make(owner, f.Name, type, depth) is Object value) f.SetValue(owner, value);
+                if (old != null && type.IsClass && type.IsSerializable && !(old is Object) && type.Assembly != typeof(object).Assembly) FillPlain(owner, old, depth);
             }
             foreach (var (path, component) in Children.TryGetValue(owner.GetType().Name, out var kids) ? kids : new (string, string)[0])
                 Fill(owner.transform.Find(path).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
+        }
+
+        /// <summary>A plain serializable object's null references (as GalleryController's detail header holds), made
+        /// as the owner's children.</summary>
+        static void FillPlain(Component owner, object plain, int depth)
+        {
+            foreach (var f in Cloner.SerializedFields(plain.GetType()))
+                if (f.GetValue(plain) == null && typeof(Object).IsAssignableFrom(f.FieldType) && Make(owner, f.Name, f.FieldType, depth) is Object value) f.SetValue(plain, value);
         }
 
         /// <summary>The blank object for a serialized reference of the type, named after the field.</summary>

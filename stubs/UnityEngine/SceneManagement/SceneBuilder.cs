@@ -19,7 +19,7 @@ namespace UnityEngine.SceneManagement
             ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
-            ["Puzzle"] = new[] { "UI_PuzzleGallary" },
+            ["Puzzle"] = new[] { "UI_Puzzle" },
             // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
             ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
         };
@@ -36,6 +36,8 @@ namespace UnityEngine.SceneManagement
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
+                // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad".
+                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true) },
                 ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
                 ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
                     ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
