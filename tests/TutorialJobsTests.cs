@@ -42,7 +42,8 @@ public class TutorialJobsTests
     static readonly string[] Taps = { "UI_MessageWindow.OnPointerClick", "UI_TutorialCursor.OnPointerClick",
         "UI_DialogTutorialSummary.OnButtonOkClick", "UI_DialogTutorialToyGet.OnButtonPlaceClick", "UI_DialogTutorialUseKeyCleaning.OnButtonYesClick",
         "TutorialCleaningController.OnButtonGetCoinClick", "TutorialCleaningController.OnButtonFinishCleaningClick",
-        "UI_DialogTutorialDressWall.OnOkButtonClick", "UI_DialogTutorialDressFloor.OnOkButtonClick" };
+        "UI_DialogTutorialDressWall.OnOkButtonClick", "UI_DialogTutorialDressFloor.OnOkButtonClick",
+        "UI_DialogTutorialMissionRewardItem.OnButtonOkClick", "UI_DialogTutorialMissionRewardLevel.OnButtonShopClick" };
 
     /// <summary>A player who left the tutorial at a saved step starts again from the title: "from the beginning" goes to
     /// the scene InitTutorial names, and tapping on goes through the scenes that follow (the tutorial's cleaning included),
