@@ -76,7 +76,7 @@ public class HomeJobsTests
     public void A_daily_mission_met_gives_its_reward_from_the_server()
     {
         var session = Game.Home();
-        // The present the tutorial's Rilakkuma gave has met one of today's missions.
+        // The present the tutorial's Kuma gave has met one of today's missions.
         var daily = App.user.dailyMission;
         var index = Array.FindIndex(daily.mission, m => m.num >= App.master.dailyMissions[m.missionId].num);
         var mission = App.master.dailyMissions[daily.mission[index].missionId];
