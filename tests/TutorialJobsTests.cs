@@ -38,4 +38,58 @@ public class TutorialJobsTests
         Assert.False(User.Tutorial);
         Assert.Contains(User.ToyList, t => t.toyId == 95);
     }
+
+    static readonly string[] Taps = { "UI_MessageWindow.OnPointerClick", "UI_TutorialCursor.OnPointerClick",
+        "UI_DialogTutorialSummary.OnButtonOkClick", "UI_DialogTutorialToyGet.OnButtonPlaceClick", "UI_DialogTutorialUseKeyCleaning.OnButtonYesClick",
+        "TutorialCleaningController.OnButtonGetCoinClick", "TutorialCleaningController.OnButtonFinishCleaningClick",
+        "UI_DialogTutorialDressWall.OnOkButtonClick", "UI_DialogTutorialDressFloor.OnOkButtonClick",
+        "UI_DialogTutorialMissionRewardItem.OnButtonOkClick", "UI_DialogTutorialMissionRewardLevel.OnButtonShopClick" };
+
+    /// <summary>A player who left the tutorial at a saved step starts again from the title: "from the beginning" goes to
+    /// the scene InitTutorial names, and tapping on goes through the scenes that follow (the tutorial's cleaning included),
+    /// each saving its step; the last one finishes the tutorial and reaches Home.</summary>
+    [Theory]
+    [InlineData(15, "Tutorial4 TutorialCleaning Tutorial6", 19)]
+    [InlineData(26, "Tutorial8 Home", -1)] // FinishTutorial marks the tutorial done
+    public void AResumedTutorialGoesOnToTheNextScenes(int step, string scenes, int lastStep)
+    {
+        var s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonStartClick", "wait 1", "call UI_DialogFirstRunPrivacyPolicy.OnYesClick", "wait 1",
+            "call TitleController.OnButtonStartClick", "wait 3");
+        User.InitByDefaultData(); // what the tutorial's start (step 0) set up, and Tutorial1's toy
+        Core.I.App.api.AddToy(95, 1);
+        User.TutorialStep = step;
+        Game.Run(s, "call UI_DialogTutorialSkip.OnYesClick", "wait 5");
+        var names = scenes.Split(' ');
+        foreach (var scene in names[..^1])
+        {
+            Assert.Equal(scene, Scene);
+            TapThrough(s, scene, Taps);
+        }
+        Game.Run(s, "wait 10");
+        Assert.Equal(names[^1], Scene);
+        Assert.Equal(lastStep, User.TutorialStep);
+        Assert.Equal(names[^1] == "Home", User.Tutorial);
+    }
+
+    [Fact]
+    public void CleaningUsesAKeyStartsOnItsSignalAndBringsTheCoinsHome()
+    {
+        var s = Game.Home();
+        int coin = User.Coin, key = User.Key;
+        Game.Run(s, "call HomeController.OnCleanBoxClick", "wait 2", "call UI_DialogUseKey.OnButtonYesClick", "wait 5");
+        Assert.Equal("Cleaning", Scene);
+        Assert.Equal(key - 1, User.Key);
+        // Two taps throw one coin; it flies back into the bag (the coin's tween ends in GetCoin).
+        Game.Run(s, "call CleaningController.OnButtonGetCoinClick", "call CleaningController.OnButtonGetCoinClick", "wait 3",
+            "call CleaningController.GetCoin coinOriginal(Clone)", "wait 40", "call CleaningController.OnButtonFinishCleaningClick", "wait 10");
+        Assert.Equal("Home", Scene);
+        Assert.Equal(coin + 1, User.Coin);
+        // The server counted the coin at cleaning_finish: reading the currencies back keeps it.
+        var read = false;
+        Core.I.App.api.GetUserCurrencies(ok => read = ok);
+        Game.Run(s, "wait 2");
+        Assert.True(read);
+        Assert.Equal(coin + 1, User.Coin);
+    }
 }

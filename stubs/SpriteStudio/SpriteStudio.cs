@@ -53,6 +53,12 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         ["animeDrawGacha2"] = new[] { (0, 0.1f, "item"), (0, 0.9f, "fade") },  // GachaController: the prizes show, the transition closes
     };
 
+    /// <summary>Animations with a number key, by the same names: (seconds per loop, seconds into a loop, number).</summary>
+    public static readonly Dictionary<string, (float seconds, float time, int number)> NumberKeys = new Dictionary<string, (float, float, int)>
+    {
+        ["gameStartObj"] = (3f, 2f, 0),  // (Tutorial)CleaningController.StartGame: number 0, after its 1 s wait, starts the game
+    };
+
     public Script_SpriteStudio_ManagerDraw InstanceManagerDraw;
     /// <summary>Length of one loop of any animation (the stand-in has no animation data).</summary>
     public float SecondsPerPlay = 1f;
@@ -100,6 +106,11 @@ public class Script_SpriteStudio_Root : MonoBehaviour
         var holder = transform.parent != null ? transform.parent.gameObject.GetComponents<Script_SpriteStudio_ControlPrefab>().FirstOrDefault() : null;
         if (UserDataKeys.Count == 0 && DataKeys.TryGetValue((holder != null ? holder.name : name).Replace("(Clone)", ""), out var keys))
             foreach (var (animation, time, text) in keys) UserDataKeys.Add(new UserDataKey { AnimationNo = animation, Time = time, Data = new AttributeUserData(text) });
+        if (UserDataKeys.Count == 0 && NumberKeys.TryGetValue(name.Replace("(Clone)", ""), out var k))
+        {
+            SecondsPerPlay = k.seconds;
+            UserDataKeys.Add(new UserDataKey { Time = k.time, Data = new AttributeUserData(k.number) });
+        }
     }
 
     void Start()

@@ -42,6 +42,8 @@ namespace UnityEngine.SceneManagement
                 ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
                 ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
                     ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
+                // CleaningController.MainGame takes one piece of the trash away every 5 s of its 32 s.
+                ["Cleaning"] = Enumerable.Range(1, 6).Select(i => ("trash/Trash" + i, "UnityEngine.UI.Image", true)).ToArray(),
                 // RoomRankingController.SetRoomScores fills the 100 ranking rows it finds under itemHolder.
                 ["RoomRanking"] = new[] { ("itemHolder/Item*100", "UI_DialogRoomRankingItem", true) },
             };
