@@ -53,12 +53,10 @@ public sealed partial class GameServer
 
     Row Find(string table, int id) => Rows(table).FirstOrDefault(r => r.Id == id);
 
-    /// <summary>master.php's data: the table's text encrypted and base64-encoded, as Api.GetMasterData decodes it.
-    /// The client's Crypt.Decrypt reads once, which on this runtime yields every block but the last
-    /// (padded) one, and leaves zero bytes after the text: 16 trailing spaces keep the JSON whole.</summary>
+    /// <summary>master.php's data: the table's text encrypted and base64-encoded, as Api.GetMasterData decodes it.</summary>
     string EncryptedTable(string name)
     {
         if (name == "review" || !masterText.TryGetValue(name ?? "", out var text)) return null;
-        return Convert.ToBase64String(new Crypt().Encrypt(Encoding.UTF8.GetBytes(text + new string(' ', 16))));
+        return Convert.ToBase64String(new Crypt().Encrypt(Encoding.UTF8.GetBytes(text)));
     }
 }
