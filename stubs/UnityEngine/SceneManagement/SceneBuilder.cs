@@ -22,6 +22,8 @@ namespace UnityEngine.SceneManagement
             ["Puzzle"] = new[] { "UI_Puzzle" },
             // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
             ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
+            // Tutorial3Controller.Awake reads the room that FloorController's Awake loads: the floor wakes first.
+            ["Tutorial3"] = new[] { "FloorController", "Tutorial3Controller" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
