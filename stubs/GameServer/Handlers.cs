@@ -208,8 +208,9 @@ public sealed partial class GameServer
         ["cleaning_start"] = (s, r, p) => Handlers["key_use"](s, r, p),
         ["buy_key"] = (s, r, p) =>
         {
-            if (!Pay(p, 2, 0, r.I("num") * KeyDia)) return Code(ErrBuy);
-            p.Key = Math.Min(KeyMax, p.Key + r.I("num"));
+            // num is the dia price (the key dialog sends KeyGetFromDia); it buys num / KeyDia keys.
+            if (!Pay(p, 2, 0, r.I("num"))) return Code(ErrBuy);
+            p.Key = Math.Min(KeyMax, p.Key + r.I("num") / KeyDia);
             return Coins(p);
         },
         ["cleaning_finish"] = (s, r, p) => { p.Coin += Math.Max(0, r.I("numCoin")); p.Dia += Math.Max(0, r.I("numDia")); return Coins(p); },
