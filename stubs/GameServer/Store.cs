@@ -78,6 +78,7 @@ public sealed partial class GameServer
     Player NewPlayer(string guid)
     {
         var p = new Player { Id = (nextUserId++).ToString(), Guid = guid };
+        p.Floors.Add(1); // the room a new user lives in
         players[p.Id] = p;
         return p;
     }
