@@ -161,7 +161,7 @@ public sealed partial class GameServer
         ["user_move"] = (s, r, _) =>
         {
             if (!s.players.TryGetValue(r.S("user_id"), out var p) || p.Password == null || p.Password != r.S("password") || r.S("guid") == "")
-                return Code(ErrUserMove);
+                return new Dictionary<string, object> { ["code"] = ErrUserMove, ["message"] = "引き継ぎに失敗しました。\nIDとパスワードをご確認ください。" };
             s.movedGuids.Add(p.Guid);
             foreach (var other in s.players.Values.Where(x => x.Guid == r.S("guid")).ToList()) other.Guid = null;
             p.Guid = r.S("guid"); p.Password = null; p.Session = "";
