@@ -81,14 +81,14 @@ public sealed partial class GameServer : IDisposable
             var path = ctx.Request.Url.AbsolutePath;
             var form = ReadForm(ctx.Request);
             var name = Path.GetFileName(path);
-            if (path.Contains("/app/") && name.EndsWith(".php"))
+            if (name == "master.php" && ctx.Request.HttpMethod == "GET")
+            {   // A plain GET of master.php?name=X, at any path, answers the bare encrypted text (NetworkTestController).
+                type = "text/plain"; body = Encoding.UTF8.GetBytes(EncryptedTable(form.Get("name")) ?? "");
+            }
+            else if (path.Contains("/app/") && name.EndsWith(".php"))
             {
                 var endpoint = name.Substring(0, name.Length - 4);
-                if (endpoint == "master" && ctx.Request.HttpMethod == "GET")
-                {   // A plain GET of master.php?name=X answers the bare encrypted text (NetworkTestController).
-                    type = "text/plain"; body = Encoding.UTF8.GetBytes(EncryptedTable(form.Get("name")) ?? "");
-                }
-                else if (Handlers.TryGetValue(endpoint, out var handler))
+                if (Handlers.TryGetValue(endpoint, out var handler))
                 {
                     Dictionary<string, object> answer;
                     lock (gate) answer = Dispatch(endpoint, handler, new Req(form));
