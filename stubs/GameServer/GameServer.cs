@@ -88,7 +88,13 @@ public sealed partial class GameServer : IDisposable
             else if (path.Contains("/app/") && name.EndsWith(".php"))
             {
                 var endpoint = name.Substring(0, name.Length - 4);
-                if (Handlers.TryGetValue(endpoint, out var handler))
+                var forced = forcedAnswer;
+                if (forced != null)
+                {
+                    if (forced == "") status = 503;
+                    body = Encoding.UTF8.GetBytes(forced);
+                }
+                else if (Handlers.TryGetValue(endpoint, out var handler))
                 {
                     Dictionary<string, object> answer;
                     lock (gate) answer = Dispatch(endpoint, handler, new Req(form));
@@ -121,6 +127,22 @@ public sealed partial class GameServer : IDisposable
         }
         catch (Exception) { }
     }
+
+    /// <summary>The body that every app/*.php call answers while ForceAnswer is on ("" fails the request); null answers as usual.</summary>
+    static volatile string forcedAnswer;
+
+    /// <summary>Makes the following app/*.php calls answer only this code: a number (with the message, when one is
+    /// given), "none" (an answer without a code) or "fail" (a failed request, HTTP 503); "off" answers as usual again.
+    /// The player types it as <c>call GameServer.ForceAnswer 301 message</c>.</summary>
+    public static void ForceAnswer(string code, string message)
+    {
+        if (code == "off" || code == "fail") { forcedAnswer = code == "off" ? null : ""; return; }
+        var answer = code == "none" ? new Dictionary<string, object>() : Code(int.Parse(code, CultureInfo.InvariantCulture));
+        if (message != null) answer["message"] = message;
+        forcedAnswer = Json(answer);
+    }
+
+    public static void ForceAnswer(string code) => ForceAnswer(code, null);
 
     /// <summary>DataStore's config (the keys it reads); prod_host points the Prod api at this server.</summary>
     Dictionary<string, object> Config() => new Dictionary<string, object>
