@@ -112,5 +112,15 @@ public class HomeJobsTests
         Assert.False(App.userTemporary.scoreRoom);
     }
 
+    [Fact]
+    public void A_key_bought_for_diamonds_costs_the_price_the_dialog_asks()
+    {
+        var session = Game.Home();
+        var (keys, dia) = (App.user.Key, App.user.Dia);
+        Game.Run(session, "call UI_Header.OnButtonGetKeyClick", "wait 1", "call UI_DialogKeyLack.OnButtonDiaClick", "wait 1",
+            "call UI_DialogKeyFromDia.OnButtonYesClick", "wait 2");
+        Assert.Equal((keys + 1, dia - AppMain.KeyGetFromDia), (App.user.Key, App.user.Dia));  // as the server answered
+    }
+
     static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 }

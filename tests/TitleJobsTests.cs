@@ -77,6 +77,25 @@ public class TitleJobsTests
         Assert.Equal("12. くまのボールとコリラックマ", name.text); // the second present
     }
 
+    [Theory]
+    [InlineData("104", "この端末のプレイデータは他の端末に移動しました。\n最初から始める場合は一度アプリを削除して再インストールしてください。")]
+    [InlineData("300", "新しいバージョンが出ています\nアプリの更新をお願いします")]
+    [InlineData("302", "端末の時間がおかしくなっています\n時間を修正して下さい")]
+    [InlineData("none", "通信に失敗しました。\nタイトルに戻ります。")]   // an answer without a code
+    [InlineData("fail", "通信に失敗しました。\nリトライしますか？")]      // a failed request
+    [InlineData("301 点検中", "点検中")]                                    // the Maintenance scene shows the server's message
+    public void AnErrorAnswerToTheLoginOpensItsDialog(string answer, string text)
+    {
+        var s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonStartClick", "wait 1", "call UI_DialogFirstRunPrivacyPolicy.OnYesClick", "wait 1");
+        try { Game.Run(s, "call GameServer.ForceAnswer " + answer, "call TitleController.OnButtonStartClick", "wait 3"); }
+        finally { GameServer.ForceAnswer("off"); }
+        var top = Core.I.App.dialogManager.GetTopDialog();
+        var shown = top != null ? top.GetType().GetProperty("text").GetValue(top)
+            : ((UnityEngine.UI.Text)typeof(MaintenanceController).GetField("textMaintenance", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Live<MaintenanceController>())).text;
+        Assert.Equal(text, shown);
+    }
+
     [Fact]
     public void DataStoreMergesOneConfigPerVersionFirstVersionWinning()
     {
