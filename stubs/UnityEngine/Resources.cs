@@ -70,6 +70,7 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
+            ["CleaningController.chirashiPrefab"] = "DoTweenControllerEx",  // UI_Chirashi turns clickable once its tweens complete
             ["UI_WindowCustomController.prefabWindow"] = "UI_WindowCustom",  // its Start casts the window to it (made in place of the field's type)
             // UI_DialogStartDashBonus takes its days by these names from its children (ChildComponents).
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (1)"] = "UI_DialogStartDashBonusDay",
@@ -99,13 +100,14 @@ namespace UnityEngine
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
-        /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
+        /// <summary>Inspector values that a scene or prefab gives a component's plain fields (or a data asset's): "Type.field" -> value.
         /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["UI_ScrollExt.ColNum"] = 3,
             ["UI_ScrollExt.RowNum"] = 3,
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
+            ["DoTweenControllerSetting.playOnAwake"] = true,  // a flyer's drop tweens, which UI_Chirashi waits for, start themselves
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -162,7 +164,8 @@ namespace UnityEngine
                 // A data asset's references to prefabs and other assets are blank ones.
                 if (o is ScriptableObject)
                     foreach (var f in Cloner.SerializedFields(type))
-                        if (f.GetValue(o) == null && typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(o, Asset(f.FieldType, f.Name));
+                        if (Values.TryGetValue(type.Name + "." + f.Name, out var v)) f.SetValue(o, v);
+                        else if (f.GetValue(o) == null && typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(o, Asset(f.FieldType, f.Name));
                 return o;
             }
             catch (MissingMethodException) { return null; }
@@ -245,8 +248,8 @@ namespace UnityEngine
                     if (ProjectTypes.Find(p.Value) is Type pt)
                     {   // "Type.field/A/B": the prefab's child at that path holds the component
                         var holder = p.Key == key ? go : go.transform.Find(p.Key.Substring(key.Length + 1)).gameObject;
-                        var held = holder.AddComponent(pt);
-                        if (holder != go) { Fill(held, depth - 1); MarkAsset(holder); }
+                        Fill(holder.AddComponent(pt), depth - 1);
+                        if (holder != go) MarkAsset(holder);
                     }
                 return value;
             }
