@@ -42,9 +42,8 @@ public class UniRxTests
 
             Object.Destroy(go);
             EngineLoop.Step(0.02f);
-            new Logger("Noisy").Log("tock");
-            Assert.Equal(2, lines.Count);
-            Assert.Contains("tock", lines[1]);
+            new Logger("Shop").Error("no money");
+            Assert.Single(lines);
         }
         finally { Debug.Sink = sink; }
     }

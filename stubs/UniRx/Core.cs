@@ -59,8 +59,6 @@ namespace UniRx
         protected Exception error;
         protected bool stopped;
 
-        public bool HasObservers { get { return observers.Count > 0; } }
-
         public virtual void OnNext(T value)
         {
             if (stopped) return;

@@ -1,5 +1,5 @@
 // Replacement for UniRx.Diagnostics: named loggers whose entries go to ObservableLogger.Listener
-// and, while nobody listens there, straight to the engine's Debug log.
+// (the game's DebugLogPresenter relays them to the engine's Debug log).
 using System;
 using UnityEngine;
 
@@ -23,14 +23,7 @@ namespace UniRx.Diagnostics
         static readonly Subject<LogEntry> listener = new Subject<LogEntry>();
         public static IObservable<LogEntry> Listener { get { return listener; } }
 
-        internal static void Write(LogEntry entry)
-        {
-            if (listener.HasObservers) { listener.OnNext(entry); return; }
-            var line = "[" + entry.LoggerName + "] " + entry.Message;
-            if (entry.LogType == LogType.Error) UnityEngine.Debug.LogError(line);
-            else if (entry.LogType == LogType.Warning) UnityEngine.Debug.LogWarning(line);
-            else UnityEngine.Debug.Log(line);
-        }
+        internal static void Write(LogEntry entry) { listener.OnNext(entry); }
     }
 
     public class Logger

@@ -13,8 +13,14 @@ namespace UnityEngine.SceneManagement
         {
             // The boot scene's data store and video ad objects are kept for the whole run: the game finds
             // them later with FindObjectOfType ("A+B": one object holding both components).
-            ["Boot"] = new[] { "DataStore+DontDestroyOnLoadObject", "BootToSplash", "MaioVideo+DontDestroyOnLoadObject",
-                "ApplovinVideo+DontDestroyOnLoadObject", "AtsurilaAdbrix" },
+            // The relay of the named loggers comes first, so that it hears the other objects' Awake.
+            // The full-screen ads are found by tag ("A+B#Tag"): the cleaning's flyer ads, Home's and the debug panel's.
+            ["Boot"] = new[] { "DebugLogPresenter+DontDestroyOnLoadObject", "DataStore+DontDestroyOnLoadObject", "BootToSplash",
+                "MaioVideo+DontDestroyOnLoadObject", "ApplovinVideo+DontDestroyOnLoadObject", "AtsurilaAdbrix",
+                "ApplovinInterstitial+DontDestroyOnLoadObject#ApplovinInterstitial", "AdmobInterstitial+DontDestroyOnLoadObject#AdmobInterstitial",
+                "AdmobInterstitial+DontDestroyOnLoadObject#AdmobInterstitialNative", "NendInterstitial+DontDestroyOnLoadObject#NendInterstitial",
+                "NendFullboard+DontDestroyOnLoadObject#NendInterstitialNative", "FANInterstitial+DontDestroyOnLoadObject#FANInterstitial",
+                "AdmobRewardVideo+DontDestroyOnLoadObject", "CustomUrlScheme+DontDestroyOnLoadObject" },
             // The splash plays while Invoke loads the asset bundle manifest and then opens Title.
             ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
@@ -82,8 +88,9 @@ namespace UnityEngine.SceneManagement
             var controllers = Controllers = new List<Component>();
             Blank.Singles.Clear();
             foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
-            foreach (var entry in names)
+            foreach (var tagged in names)
             {
+                var entry = tagged.Split('#')[0];
                 var name = entry.Split('+')[0];
                 var type = ProjectTypes.Find(name);
                 if (type == null || !typeof(Component).IsAssignableFrom(type))
@@ -91,7 +98,7 @@ namespace UnityEngine.SceneManagement
                     Debug.LogWarning("Scene " + scene + ": no component " + name);
                     continue;
                 }
-                var root = new GameObject(type.Name) { blank = true };
+                var root = new GameObject(type.Name) { blank = true, tag = tagged.Contains('#') ? tagged.Split('#')[1] : "Untagged" };
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 controllers.Add(controller);
