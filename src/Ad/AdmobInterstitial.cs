@@ -1,12 +1,13 @@
+using System;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using UniRx.Diagnostics;
 
 namespace Ad
 {
     /// <summary>
-    /// AdMob full-screen ad of one ad unit. The AdMob plugin is not part of this build, so, as the
-    /// other wrappers do where their plugin is absent, no ad is loaded: it never gets ready, and a
-    /// Show reports a failure and a close, so that a caller waiting on the ad goes on.
+    /// AdMob full-screen ad of one ad unit. An ad is loaded at Start and a new one after each close;
+    /// a Show before it has loaded is reserved until it has.
     /// </summary>
     public class AdmobInterstitial : InterstitialBase
     {
@@ -14,11 +15,63 @@ namespace Ad
 
         [SerializeField] string android = string.Empty;
 
+        InterstitialAd interstitial;
+
+        void Start()
+        {
+            RequestInterstitial();
+        }
+
+        void RequestInterstitial()
+        {
+            interstitial = new InterstitialAd(android);
+            interstitial.OnAdLoaded += AdLoaded;
+            interstitial.OnAdFailedToLoad += AdFailedToLoad;
+            interstitial.OnAdOpening += AdOpening;
+            interstitial.OnAdClosed += AdClosed;
+            interstitial.LoadAd(new AdRequest.Builder().Build());
+            logger.Log("RequestInterstitial " + android);
+        }
+
+        void AdLoaded(object sender, EventArgs e)
+        {
+            logger.Log("OnAdLoaded");
+            OnReady();
+        }
+
+        void AdFailedToLoad(object sender, AdFailedToLoadEventArgs e)
+        {
+            logger.Log("OnAdFailedToLoad " + e.Message);
+            OnFailed();
+        }
+
+        void AdOpening(object sender, EventArgs e)
+        {
+            logger.Log("OnAdOpening");
+            OnShow();
+        }
+
+        void AdClosed(object sender, EventArgs e)
+        {
+            logger.Log("OnAdClosed");
+            // The closed ad is spent: it is destroyed and the next one loaded before the close is reported.
+            interstitial.Destroy();
+            RequestInterstitial();
+            OnClose();
+        }
+
         public override void Show()
         {
-            logger.Log("no ad loaded for " + android);
-            OnFailed();
-            OnClose();
+            if (IsReady && interstitial.IsLoaded())
+            {
+                logger.Log("Show");
+                interstitial.Show();
+            }
+            else
+            {
+                Reserve();
+                logger.Log("Show not ready! reserve");
+            }
         }
 
         public override void Hide() { }

@@ -1,24 +1,59 @@
+using UnityEngine;
+using UniRx;
 using UniRx.Diagnostics;
 
 namespace Ad
 {
     /// <summary>
-    /// AppLovin full-screen ad. The AppLovin bridge of this build offers rewarded videos only
-    /// (see ApplovinVideo), no full-screen ads, so, as the other wrappers do where their plugin
-    /// is absent, none is loaded: it never gets ready, and a Show reports a failure and a close,
-    /// so that a caller waiting on the ad goes on.
+    /// AppLovin full-screen ad, loaded and shown through the SDK that ApplovinCommon sets up; the
+    /// SDK's load and close come back through ApplovinCommon. A new ad is loaded after each close.
     /// </summary>
     public class ApplovinInterstitial : InterstitialBase
     {
         static Logger logger = new Logger("ApplovinInterstitial");
 
+        [SerializeField]
+        ApplovinCommon common;
+
         public bool IsValid { get { return IsReady; } }
+
+        void Start()
+        {
+            // The SDK is set up once; initialized replays, so the order of Start does not matter.
+            common.InitializedAsObservable().Subscribe(_ => {
+                logger.Log("initialized");
+                AppLovin.PreloadInterstitial();
+            }).AddTo(this);
+
+            common.InterstitialLoadAsObservable().Subscribe(_ => {
+                logger.Log("loaded");
+                OnReady();
+            }).AddTo(this);
+
+            // true: shown and closed by the user; false: a load or a show failed.
+            common.InterstitialFinishedAsObservable().Subscribe(result => {
+                logger.Log("finished " + result);
+                if (result) {
+                    AppLovin.PreloadInterstitial();
+                    OnClose();
+                } else {
+                    OnFailed();
+                }
+            }).AddTo(this);
+        }
 
         public override void Show()
         {
-            logger.Log("no ad loaded");
-            OnFailed();
-            OnClose();
+            if (IsReady)
+            {
+                logger.Log("Show");
+                AppLovin.ShowInterstitial();
+            }
+            else
+            {
+                Reserve();
+                logger.Log("Show not ready! reserve");
+            }
         }
 
         public override void Hide() { }

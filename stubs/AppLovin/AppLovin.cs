@@ -1,7 +1,9 @@
 // Stand-in for the AppLovin SDK's static bridge (AppLovin). As the SDK does, it reports events by
 // sending the message onAppLovinEventReceived, with the event's name, to the object named with
 // SetUnityAdListener, at the end of the frame. A rewarded video, once loaded, is watched to the end:
-// VIDEOBEGAN, REWARDAPPROVEDINFO|amount|currency, VIDEOSTOPPED, HIDDENREWARDED.
+// VIDEOBEGAN, REWARDAPPROVEDINFO|amount|currency, VIDEOSTOPPED, HIDDENREWARDED. A full-screen ad
+// loads (LOADEDINTER) and, shown, is displayed and closed by the user (DISPLAYEDINTER, HIDDENINTER);
+// a show with none loaded fails (LOADINTERFAILED).
 using UnityEngine;
 
 public static class AppLovin
@@ -10,7 +12,7 @@ public static class AppLovin
     const string Reward = "1|Reward";
 
     static string sdkKey, listener;
-    static bool initialized, rewardedReady;
+    static bool initialized, rewardedReady, interstitialReady;
 
     public static void SetSdkKey(string key) { sdkKey = key; }
     public static void InitializeSdk() { initialized = !string.IsNullOrEmpty(sdkKey); }
@@ -29,6 +31,19 @@ public static class AppLovin
         rewardedReady = false;
         foreach (var ev in new[] { "VIDEOBEGAN", "REWARDAPPROVEDINFO|" + Reward, "VIDEOSTOPPED", "HIDDENREWARDED" })
             Send(ev);
+    }
+
+    public static void PreloadInterstitial()
+    {
+        Send(initialized ? "LOADEDINTER" : "LOADINTERFAILED", () => interstitialReady = initialized);
+    }
+
+    public static void ShowInterstitial()
+    {
+        if (!interstitialReady) { Send("LOADINTERFAILED"); return; }
+        interstitialReady = false;
+        Send("DISPLAYEDINTER");
+        Send("HIDDENINTER");
     }
 
     static void Send(string ev, System.Action before = null)

@@ -76,6 +76,8 @@ namespace UnityEngine.SceneManagement
         public static readonly Dictionary<string, string[]> Singles = new Dictionary<string, string[]>
         {
             ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
+            // The AppLovin video and interstitial share the one SDK listener (ApplovinCommon sets it up once).
+            ["Boot"] = new[] { "ApplovinCommon" },
         };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
