@@ -13,8 +13,14 @@ namespace UnityEngine.SceneManagement
         {
             // The boot scene's data store and video ad objects are kept for the whole run: the game finds
             // them later with FindObjectOfType ("A+B": one object holding both components).
-            ["Boot"] = new[] { "DataStore+DontDestroyOnLoadObject", "BootToSplash", "MaioVideo+DontDestroyOnLoadObject",
-                "ApplovinVideo+DontDestroyOnLoadObject", "AtsurilaAdbrix" },
+            // The relay of the named loggers comes first, so that it hears the other objects' Awake.
+            // The full-screen ads are found by tag ("A+B#Tag"): the cleaning's flyer ads, Home's and the debug panel's.
+            ["Boot"] = new[] { "DebugLogPresenter+DontDestroyOnLoadObject", "DataStore+DontDestroyOnLoadObject", "BootToSplash",
+                "MaioVideo+DontDestroyOnLoadObject", "ApplovinVideo+DontDestroyOnLoadObject", "AtsurilaAdbrix",
+                "ApplovinInterstitial+DontDestroyOnLoadObject#ApplovinInterstitial", "AdmobInterstitial+DontDestroyOnLoadObject#AdmobInterstitial",
+                "AdmobInterstitial+DontDestroyOnLoadObject#AdmobInterstitialNative", "NendInterstitial+DontDestroyOnLoadObject#NendInterstitial",
+                "NendFullboard+DontDestroyOnLoadObject#NendInterstitialNative", "FANInterstitial+DontDestroyOnLoadObject#FANInterstitial",
+                "AdmobRewardVideo+DontDestroyOnLoadObject", "CustomUrlScheme+DontDestroyOnLoadObject" },
             // The splash plays while Invoke loads the asset bundle manifest and then opens Title.
             ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
@@ -72,6 +78,8 @@ namespace UnityEngine.SceneManagement
         public static readonly Dictionary<string, string[]> Singles = new Dictionary<string, string[]>
         {
             ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
+            // The AppLovin video and interstitial share the one SDK listener (ApplovinCommon sets it up once).
+            ["Boot"] = new[] { "ApplovinCommon" },
         };
 
         /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
@@ -84,8 +92,9 @@ namespace UnityEngine.SceneManagement
             var controllers = Controllers = new List<Component>();
             Blank.Singles.Clear();
             foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
-            foreach (var entry in names)
+            foreach (var tagged in names)
             {
+                var entry = tagged.Split('#')[0];
                 var name = entry.Split('+')[0];
                 var type = ProjectTypes.Find(name);
                 if (type == null || !typeof(Component).IsAssignableFrom(type))
@@ -93,7 +102,7 @@ namespace UnityEngine.SceneManagement
                     Debug.LogWarning("Scene " + scene + ": no component " + name);
                     continue;
                 }
-                var root = new GameObject(type.Name) { blank = true };
+                var root = new GameObject(type.Name) { blank = true, tag = tagged.Contains('#') ? tagged.Split('#')[1] : "Untagged" };
                 root.SetActiveQuiet(false);
                 var controller = root.AddComponent(type);
                 controllers.Add(controller);
