@@ -72,14 +72,15 @@ namespace UnityEngine.SceneManagement
             ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
         };
 
-        /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
-        /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
+        /// <summary>Builds the named scene's objects, all of them before the roots wake; SceneManager.LoadScene calls it.
+        /// A scene without a main camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
         {
             var names = Roots.TryGetValue(scene, out var r) ? r : new[] { scene + "Controller" };
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
             var controllers = Controllers = new List<Component>();
+            var roots = new List<GameObject>();
             Blank.Singles.Clear();
             foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
             foreach (var entry in names)
@@ -108,7 +109,7 @@ namespace UnityEngine.SceneManagement
                         for (int i = 0; i < fields.Length; i++) items.SetValue(Field(controller, fields[i])?.GetValue(controller), i);
                         f.SetValue(controller, items);
                     }
-                root.SetActive(true);
+                roots.Add(root);
             }
             foreach (var (path, component, active) in parts)
             {
@@ -131,6 +132,7 @@ namespace UnityEngine.SceneManagement
             if (Places.TryGetValue(scene, out var places))
                 foreach (var (field, position) in places)
                     if (controllers.Select(c => Field(c, field)?.GetValue(c)).FirstOrDefault(v => v != null) is Component at) at.transform.localPosition = position;
+            foreach (var root in roots) root.SetActive(true);
             Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
