@@ -69,6 +69,21 @@ public class GalleryJobsTests
     }
 
     [Fact]
+    public void PuzzleTwoIsPagedToPlayedAndSoldByTheInGameMenu()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonMinigame", "wait 3", "call UI_MinigameItem.OnClick", "wait 1", "call UI_DialogWebView.OnClose", "call UI_MinigameItem.OnClick", "wait 3");
+        // A flick to the left pages to the second puzzle; its easy level is played and the game's menu offers it to buy.
+        Assert.Empty(Game.Exceptions(s, "call UI_ScrollPageSnap@select.OnBeginDrag", "call UI_ScrollPageSnap@select.OnEndDrag", "wait 1",
+            "call Button@select/easy.OnPointerClick", "wait 1", "call Button@loading/start.OnPointerClick", "wait 3", "call UI_DialogOk.OnOkClick",
+            "call Button@game/Board/Bottom/Menu.OnPointerClick", "wait 1", "call Button@menu/Buy.OnPointerClick", "wait 1"));
+        Assert.IsType<UI_DialogPuzzleFromDia>(Core.I.App.dialogManager.GetTopDialog());
+        var coin = Core.I.App.user.Coin;
+        Game.Run(s, "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3");
+        Assert.Equal(coin - Core.I.App.master.puzzleItems[2].GetPriceByRarity(), Core.I.App.user.Coin);
+    }
+
+    [Fact]
     public void StockListShowsOwnedItemsAndTakesAToyOut()
     {
         var s = Game.Home();

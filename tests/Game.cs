@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -30,5 +32,16 @@ public static class Game
     public static void Run(Session session, params string[] commands)
     {
         foreach (var c in commands) session.Run(c);
+    }
+
+    /// <summary>Runs the commands; the exceptions logged meanwhile.</summary>
+    public static List<string> Exceptions(Session session, params string[] commands)
+    {
+        var found = new List<string>();
+        var sink = Debug.Sink;
+        Debug.Sink = (type, line) => { if (type == LogType.Exception) found.Add(line); sink(type, line); };
+        try { Run(session, commands); }
+        finally { Debug.Sink = sink; }
+        return found;
     }
 }

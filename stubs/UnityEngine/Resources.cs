@@ -99,13 +99,23 @@ namespace UnityEngine
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
-        /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
-        /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
+        /// <summary>Inspector values that a scene or prefab gives a component's fields: "Type.field" (or "object/Type.field" for the
+        /// object of that name) -> value; for a reference, the path of the object below the owner's. A recycling grid list needs its
+        /// columns and visible rows; a list of labels, one per case the code has. The Shop scene's second shop sells interiors,
+        /// and the puzzle select pages through the frames that it copies into "Contents".</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["UI_ScrollExt.ColNum"] = 3,
             ["UI_ScrollExt.RowNum"] = 3,
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
+            ["select/ScrollRect.content"] = "Contents",
+        };
+
+        /// <summary>Components that a blank object holding the type does not hold, where the code asks for them and does without:
+        /// the puzzle select's page snap counts the pages in its scroll content, as it does with no UI_ScrollExt.</summary>
+        public static readonly Dictionary<string, string[]> Without = new Dictionary<string, string[]>
+        {
+            ["UI_PuzzleSelect"] = new[] { "UI_ScrollExt" },
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -197,8 +207,10 @@ namespace UnityEngine
             {
                 var type = f.FieldType;
                 var old = f.GetValue(owner);
-                if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v)
-                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type)))) f.SetValue(owner, v);
+                var key = owner.GetType().Name + "." + f.Name;
+                if ((Values.TryGetValue(owner.name + "/" + key, out var v) || Values.TryGetValue(key, out v))
+                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type))))
+                    f.SetValue(owner, old = v is string at && typeof(Component).IsAssignableFrom(type) ? owner.transform.Find(at).GetComponent(type) : v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && (old as System.Collections.IList)?.Cast<object>().All(o => o == null) != false && Make(owner, f.Name, element, depth) is Object one)
                 {
@@ -281,7 +293,7 @@ namespace UnityEngine
         /// Transform asked for a RectTransform becomes one); otherwise null.</summary>
         internal static Component Add(GameObject go, Type type)
         {
-            if (!go.blank || go.destroyed) return null;
+            if (!go.blank || go.destroyed || go.components.Any(h => Without.TryGetValue(h.GetType().Name, out var w) && w.Contains(type.Name))) return null;
             if (type == typeof(RectTransform)) return ToRect(go);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface
                 || type.ContainsGenericParameters || typeof(Transform).IsAssignableFrom(type)) return null;

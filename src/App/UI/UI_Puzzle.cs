@@ -51,8 +51,8 @@ namespace App.UI
         {
             App.assetBundleController.LoadPuzzlePiecesImage(select.SelectId, level, sprite =>
             {
-                Show(game);
                 game.Initialize(level, sprite);
+                Show(game);
             });
         }
 

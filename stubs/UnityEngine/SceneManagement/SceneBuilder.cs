@@ -37,8 +37,9 @@ namespace UnityEngine.SceneManagement
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
-                // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad".
-                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true) },
+                // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad". The game
+                // panel is off until a level is played (its fields are found when it is given the level).
+                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true), ("game", "App.UI.UI_PuzzleGame", false) },
                 ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
                 ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
                     ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
@@ -70,6 +71,8 @@ namespace UnityEngine.SceneManagement
         public static readonly Dictionary<string, string[]> Singles = new Dictionary<string, string[]>
         {
             ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
+            // The puzzle's in-game menu sells the puzzle chosen on the select panel.
+            ["Puzzle"] = new[] { "UI_PuzzleSelect" },
         };
 
         /// <summary>Builds the named scene's objects, all of them before the roots wake; SceneManager.LoadScene calls it.
