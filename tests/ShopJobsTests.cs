@@ -39,6 +39,21 @@ public class ShopJobsTests
         Assert.IsType<UI_DialogShopComplete>(Core.I.App.dialogManager.GetTopDialog());
     }
 
+    [Fact]
+    public void AnInteriorBoughtForCoinInTheInteriorShopIsListedInTheStockList()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonShop", "call UI_Footer.OnButtonClick ButtonShopInterior", "wait 5");
+        var coin = User.Coin;
+        // The Normal tab lists interior 1 for 500 coin (InteriorShop 1).
+        Game.Run(s, "call ShopController@ShopInterior.OnButtonInteriaShopListFilter 1", "call ShopController@ShopInterior.OnButtonShopItemClick ShopInterior/scrShopList/content/Present1",
+            "call ShopController@ShopInterior.OnButtonInteriorShopBuyClick", "wait 3");
+        Assert.Equal((coin - 500, 1), (User.Coin, User.GetInteriorNum(1)));
+        Assert.IsType<UI_DialogShopComplete>(Core.I.App.dialogManager.GetTopDialog());
+        Game.Run(s, "call ShopController.OnButtonStockListClick", "wait 3", "call StockListController.OnInteriorListButtonClick", "wait 1");
+        Assert.Equal(0, Object.FindObjectsOfType<UI_PresentItem>().Single().listIdx);
+    }
+
     [Theory]
     [InlineData("dia_10", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem2/buy.OnPointerClick")]
     [InlineData("vip_week", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem0/detailVip.OnPointerClick", "call UI_DialogVipBuyCheck.OnWeekClick")]

@@ -65,11 +65,13 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
-        /// <summary>What the code shows a referenced prefab to hold: "Type.field" (or a child, "Type.field/A/B") -> component. AppMain.ShowLoading
-        /// sets the worldCamera of the Canvas on its uiConnectingPrefab's copies.</summary>
+        /// <summary>What the code shows a referenced prefab (or scene object) to hold: "Type.field" (or a child, "Type.field/A/B") -> component.
+        /// AppMain.ShowLoading sets the worldCamera of the Canvas on its uiConnectingPrefab's copies; the stock list's scroll views are
+        /// recycling lists from the load (its Start switches some off before their first use).</summary>
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
+            ["StockListController.scrollView"] = "UI_ScrollExt",
             ["UI_WindowCustomController.prefabWindow"] = "UI_WindowCustom",  // its Start casts the window to it (made in place of the field's type)
             // UI_DialogStartDashBonus takes its days by these names from its children (ChildComponents).
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (1)"] = "UI_DialogStartDashBonusDay",
@@ -108,6 +110,7 @@ namespace UnityEngine
             ["UI_ScrollExt.ColNum"] = 3,
             ["UI_ScrollExt.RowNum"] = 3,
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
+            ["ShopInterior/ShopController.shopType"] = 1,  // ShopType.Interior
             ["select/ScrollRect.content"] = "Contents",
         };
 
@@ -273,6 +276,7 @@ namespace UnityEngine
             var c = Child(owner, name).gameObject.AddComponent(type);
             if (single) Singles[type] = c;
             Fill(c, single ? Depth : depth - 1);
+            if (PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var also)) Fill(c.gameObject.AddComponent(ProjectTypes.Find(also)), depth - 1);
             return c;
         }
 

@@ -20,6 +20,8 @@ namespace UnityEngine.SceneManagement
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
             ["Puzzle"] = new[] { "UI_Puzzle" },
+            // ShopSelecter pages between the shop and the interior shop ("/ShopInterior" in Parts).
+            ["Shop"] = new[] { "ShopController", "ShopSelecter" },
             // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
             ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
         };
@@ -40,7 +42,7 @@ namespace UnityEngine.SceneManagement
                 // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad". The game
                 // panel is off until a level is played (its fields are found when it is given the level).
                 ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true), ("game", "App.UI.UI_PuzzleGame", false) },
-                ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
+                ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false), ("/ShopInterior", "ShopController", true) },
                 ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
                     ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
                 // CleaningController.MainGame takes one piece of the trash away every 5 s of its 32 s.
