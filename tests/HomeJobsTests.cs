@@ -112,5 +112,14 @@ public class HomeJobsTests
         Assert.False(App.userTemporary.scoreRoom);
     }
 
+    [Fact]
+    public void A_room_posted_to_Twitter_from_the_header_menu_gets_the_days_SNS_gift()
+    {
+        var session = Game.Home();
+        Game.Run(session, "call UI_Header.OnButtonMenuClick ButtonMenu", "wait 1", "call UI_DialogMenu.OnButtonTwitterClick", "wait 3");
+        Assert.True(AppUtil.IsSnsPosted(AppMain.SnsCategory.Twitter));
+        Assert.IsType<UI_DialogGiftArrival>(App.dialogManager.GetTopDialog());
+    }
+
     static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 }

@@ -142,6 +142,7 @@ namespace UnityEngine
             ["UI_DialogTutorialMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_DialogStartDashBonus"] = Enumerable.Range(1, 7).Select(day => ("Window/Days/Row/LoginDay (" + day + ")", "UI_DialogStartDashBonusDay")).ToArray(),  // by name, four levels down (today's stamp moves up there)
             ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
+            ["UI_Header"] = new[] { ("ButtonMenu", "Cymemex.Library.DoTweenController") },  // OnButtonMenuClick plays the tapped button's tween
         };
 
         /// <summary>While SceneBuilder builds a scene: the component types of which it holds one object, with that object
@@ -223,6 +224,7 @@ namespace UnityEngine
                     for (var i = 0; i < count; i++)
                     {
                         var item = i == 0 ? one : Make(owner, f.Name, element, depth);
+                        if (i > 0 && ((item as Component)?.gameObject ?? item as GameObject) is GameObject named) named.name = f.Name + i;  // named apart, as a scene's copies are
                         if (index != null) item.GetType().GetField(index)?.SetValue(item, i);
                         if (type.IsArray) list[i] = item; else list.Add(item);
                     }

@@ -23,7 +23,8 @@ namespace UnityEngine.SceneManagement
             // ShopSelecter pages between the shop and the interior shop ("/ShopInterior" in Parts).
             ["Shop"] = new[] { "ShopController", "ShopSelecter" },
             // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
-            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
+            // HomeAdController shows Home's interstitial.
+            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController", "HomeAdController" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
@@ -38,7 +39,8 @@ namespace UnityEngine.SceneManagement
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
-                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
+                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true),
+                    ("/RoomCamera", "Camera", true), ("/SSCamera(Obj)", "Camera", true) },  // RoomController.CreateRoomImage draws the room with them
                 // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad". The game
                 // panel is off until a level is played (its fields are found when it is given the level).
                 ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true), ("game", "App.UI.UI_PuzzleGame", false) },
