@@ -78,7 +78,7 @@ public class ShopJobsTests
     {
         var s = Gacha();
         var coin = User.Coin;
-        Game.Run(s, "call GachaController.OnButtonGachaClick Gacha0", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 10");
+        Assert.Empty(Game.Exceptions(s, "call GachaController.OnButtonGachaClick Gacha0", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 10"));
         Assert.Equal(coin - 300, User.Coin); // Gacha 1 costs 300 coin
         var drawn = Object.FindObjectsOfType<UI_GachaElectItem>().Single(i => i.name == "GachaSelect0").GachaItem;
         var toy = Core.I.App.master.gachaItems[drawn.gachaItemId].itemId;

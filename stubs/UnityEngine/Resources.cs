@@ -272,6 +272,9 @@ namespace UnityEngine
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
             // A reference to the scene's controller is that controller (an item refers to the scene that lists it).
             if (SceneManagement.SceneBuilder.Controllers.FirstOrDefault(k => k != null && type.IsInstanceOfType(k)) is Component live) return live;
+            // A reference to another scene's controller (of the scenes in the tables) stays null: a scene holds no objects of another.
+            var scenes = SceneManagement.SceneBuilder.Roots.Keys.Concat(SceneManagement.SceneBuilder.Parts.Keys);
+            if (!owner.gameObject.asset && scenes.Any(scene => type.Name == scene + "Controller")) return null;
             Component s = null;
             var single = !owner.gameObject.asset && Singles.TryGetValue(type, out s);
             if (single && s != null) return s;
