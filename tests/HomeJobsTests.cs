@@ -99,8 +99,7 @@ public class HomeJobsTests
         var floor2 = Object.FindObjectsOfType<UI_DialogRoomRankListItem>().First(i => i.Json.id == 2);
         ((Button)Field(floor2, "buyCoin")).onClick.Invoke();
         Game.Run(session, "wait 1");
-        Object.FindObjectOfType<UI_DialogFloorConfirm>().GetComponent<UI_WindowController>().OnYes.Invoke();
-        Game.Run(session, "wait 3");
+        Game.Run(session, "call Button@buttonYes.OnPointerClick", "wait 3");  // the confirm window's Yes
         Assert.Equal(coin - App.master.floors[2].price, App.user.Coin);
         ((Button)Field(floor2, "move")).onClick.Invoke();
         Game.Run(session, "wait 5");

@@ -15,6 +15,8 @@ namespace UnityEngine
         internal bool asset;
         /// <summary>Made by Blank or SceneBuilder: stands for an unwritten scene or prefab object (see Blank).</summary>
         internal bool blank;
+        /// <summary>The frame in which the object was made.</summary>
+        internal readonly int frame = Time.frameCount;
         bool self = true;
 
         public GameObject() : this("New Game Object") { }

@@ -298,8 +298,9 @@ namespace UnityEngine
         }
 
         /// <summary>GetComponent on a blank object that lacks a concrete component type: the component, added
-        /// and filled before its Awake and started at once, as the prefab would have held it (a plain
-        /// Transform asked for a RectTransform becomes one); otherwise null.</summary>
+        /// and filled before its Awake and started at once, as the prefab would have held it (on an object made
+        /// this frame, it starts with the object's other scripts); a plain Transform asked for a RectTransform
+        /// becomes one. Otherwise null.</summary>
         internal static Component Add(GameObject go, Type type)
         {
             if (!go.blank || go.destroyed || go.components.Any(h => Without.TryGetValue(h.GetType().Name, out var w) && w.Contains(type.Name))) return null;
@@ -313,7 +314,7 @@ namespace UnityEngine
             Fill(c, Depth);
             go.SetActiveQuiet(active);
             foreach (var b in go.AllBehaviours().Except(before).ToList()) EngineLoop.Added(b);
-            if (c is Behaviour started) EngineLoop.StartNow(started);
+            if (c is Behaviour started && go.frame < Time.frameCount) EngineLoop.StartNow(started);
             return c;
         }
 

@@ -14,8 +14,9 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() { listeners.Clear(); }
-        /// <summary>Listeners wired in a scene's inspector: there are none, since no scene file is loaded.</summary>
-        public int GetPersistentEventCount() { return 0; }
+        /// <summary>Listeners wired in a scene's or prefab's inspector. No such file is loaded; a prefab wires the events that
+        /// its dialog's code listens to, so the listeners that the code has added count.</summary>
+        public int GetPersistentEventCount() { return listeners.Count; }
     }
 
     [Serializable]
