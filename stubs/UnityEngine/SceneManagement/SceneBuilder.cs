@@ -26,8 +26,11 @@ namespace UnityEngine.SceneManagement
             ["VisitingFriend"] = new[] { "VisitFriendController" },
             ["Minigames"] = new[] { "MinigameController" },
             ["Puzzle"] = new[] { "UI_Puzzle" },
+            // ShopSelecter pages between the shop and the interior shop ("/ShopInterior" in Parts).
+            ["Shop"] = new[] { "ShopController", "ShopSelecter" },
             // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
-            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController" },
+            // HomeAdController shows Home's interstitial.
+            ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController", "HomeAdController" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
@@ -42,10 +45,12 @@ namespace UnityEngine.SceneManagement
             new Dictionary<string, (string, string, bool)[]>
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
-                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
-                // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad".
-                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true) },
-                ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
+                ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true),
+                    ("/RoomCamera", "Camera", true), ("/SSCamera(Obj)", "Camera", true) },  // RoomController.CreateRoomImage draws the room with them
+                // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad". The game
+                // panel is off until a level is played (its fields are found when it is given the level).
+                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true), ("game", "App.UI.UI_PuzzleGame", false) },
+                ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false), ("/ShopInterior", "ShopController", true) },
                 ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
                     ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
                 // CleaningController.MainGame takes one piece of the trash away every 5 s of its 32 s.
@@ -78,16 +83,19 @@ namespace UnityEngine.SceneManagement
             ["Home"] = new[] { "FloorController", "CharacterManager", "PresentRackController", "HomeDialogController", "Script_SpriteStudio_ManagerDraw" },
             // The AppLovin video and interstitial share the one SDK listener (ApplovinCommon sets it up once).
             ["Boot"] = new[] { "ApplovinCommon" },
+            // The puzzle's in-game menu sells the puzzle chosen on the select panel.
+            ["Puzzle"] = new[] { "UI_PuzzleSelect" },
         };
 
-        /// <summary>Builds the named scene's objects; SceneManager.LoadScene calls it. A scene without a main
-        /// camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
+        /// <summary>Builds the named scene's objects, all of them before the roots wake; SceneManager.LoadScene calls it.
+        /// A scene without a main camera gets one ("Main Camera", tagged MainCamera, as the engine makes for a new scene).</summary>
         public static void Build(string scene)
         {
             var names = Roots.TryGetValue(scene, out var r) ? r : new[] { scene + "Controller" };
             Parts.TryGetValue(scene, out var parts);
             parts = parts ?? new (string, string, bool)[0];
             var controllers = Controllers = new List<Component>();
+            var roots = new List<GameObject>();
             Blank.Singles.Clear();
             foreach (var single in Singles.TryGetValue(scene, out var ss) ? ss : new string[0]) Blank.Singles[ProjectTypes.Find(single)] = null;
             foreach (var tagged in names)
@@ -117,7 +125,7 @@ namespace UnityEngine.SceneManagement
                         for (int i = 0; i < fields.Length; i++) items.SetValue(Field(controller, fields[i])?.GetValue(controller), i);
                         f.SetValue(controller, items);
                     }
-                root.SetActive(true);
+                roots.Add(root);
             }
             foreach (var (path, component, active) in parts)
             {
@@ -140,6 +148,7 @@ namespace UnityEngine.SceneManagement
             if (Places.TryGetValue(scene, out var places))
                 foreach (var (field, position) in places)
                     if (controllers.Select(c => Field(c, field)?.GetValue(c)).FirstOrDefault(v => v != null) is Component at) at.transform.localPosition = position;
+            foreach (var root in roots) root.SetActive(true);
             Blank.Singles.Clear();
             if (Camera.main == null) new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera", blank = true };
         }
