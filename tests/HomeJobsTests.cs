@@ -99,8 +99,7 @@ public class HomeJobsTests
         var floor2 = Object.FindObjectsOfType<UI_DialogRoomRankListItem>().First(i => i.Json.id == 2);
         ((Button)Field(floor2, "buyCoin")).onClick.Invoke();
         Game.Run(session, "wait 1");
-        Object.FindObjectOfType<UI_DialogFloorConfirm>().GetComponent<UI_WindowController>().OnYes.Invoke();
-        Game.Run(session, "wait 3");
+        Game.Run(session, "call Button@buttonYes.OnPointerClick", "wait 3");  // the confirm window's Yes
         Assert.Equal(coin - App.master.floors[2].price, App.user.Coin);
         ((Button)Field(floor2, "move")).onClick.Invoke();
         Game.Run(session, "wait 5");
@@ -120,6 +119,15 @@ public class HomeJobsTests
         Game.Run(session, "call UI_Header.OnButtonGetKeyClick", "wait 1", "call UI_DialogKeyLack.OnButtonDiaClick", "wait 1",
             "call UI_DialogKeyFromDia.OnButtonYesClick", "wait 2");
         Assert.Equal((keys + 1, dia - AppMain.KeyGetFromDia), (App.user.Key, App.user.Dia));  // as the server answered
+    }
+
+    [Fact]
+    public void A_room_posted_to_Twitter_from_the_header_menu_gets_the_days_SNS_gift()
+    {
+        var session = Game.Home();
+        Game.Run(session, "call UI_Header.OnButtonMenuClick ButtonMenu", "wait 1", "call UI_DialogMenu.OnButtonTwitterClick", "wait 3");
+        Assert.True(AppUtil.IsSnsPosted(AppMain.SnsCategory.Twitter));
+        Assert.IsType<UI_DialogGiftArrival>(App.dialogManager.GetTopDialog());
     }
 
     static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);

@@ -65,12 +65,14 @@ namespace UnityEngine
         /// DialogManager.OpenDialog takes every UI_Dialog as a prefab and instantiates it.</summary>
         public static readonly HashSet<string> PrefabBases = new HashSet<string> { "UI_Dialog" };
 
-        /// <summary>What the code shows a referenced prefab to hold: "Type.field" (or a child, "Type.field/A/B") -> component. AppMain.ShowLoading
-        /// sets the worldCamera of the Canvas on its uiConnectingPrefab's copies.</summary>
+        /// <summary>What the code shows a referenced prefab (or scene object) to hold: "Type.field" (or a child, "Type.field/A/B") -> component.
+        /// AppMain.ShowLoading sets the worldCamera of the Canvas on its uiConnectingPrefab's copies; the stock list's scroll views are
+        /// recycling lists from the load (its Start switches some off before their first use).</summary>
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
             ["CleaningController.chirashiPrefab"] = "DoTweenControllerEx",  // UI_Chirashi turns clickable once its tweens complete
+            ["StockListController.scrollView"] = "UI_ScrollExt",
             ["UI_WindowCustomController.prefabWindow"] = "UI_WindowCustom",  // its Start casts the window to it (made in place of the field's type)
             // UI_DialogStartDashBonus takes its days by these names from its children (ChildComponents).
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (1)"] = "UI_DialogStartDashBonusDay",
@@ -100,14 +102,25 @@ namespace UnityEngine
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
         };
 
-        /// <summary>Inspector values that a scene or prefab gives a component's plain fields (or a data asset's): "Type.field" -> value.
-        /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
+        /// <summary>Inspector values that a scene or prefab gives a component's fields (or a data asset's): "Type.field" (or "object/Type.field" for the
+        /// object of that name) -> value; for a reference, the path of the object below the owner's. A recycling grid list needs its
+        /// columns and visible rows; a list of labels, one per case the code has. The Shop scene's second shop sells interiors,
+        /// and the puzzle select pages through the frames that it copies into "Contents".</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["UI_ScrollExt.ColNum"] = 3,
             ["UI_ScrollExt.RowNum"] = 3,
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
             ["DoTweenControllerSetting.playOnAwake"] = true,  // a flyer's drop tweens, which UI_Chirashi waits for, start themselves
+            ["ShopInterior/ShopController.shopType"] = 1,  // ShopType.Interior
+            ["select/ScrollRect.content"] = "Contents",
+        };
+
+        /// <summary>Components that a blank object holding the type does not hold, where the code asks for them and does without:
+        /// the puzzle select's page snap counts the pages in its scroll content, as it does with no UI_ScrollExt.</summary>
+        public static readonly Dictionary<string, string[]> Without = new Dictionary<string, string[]>
+        {
+            ["UI_PuzzleSelect"] = new[] { "UI_ScrollExt" },
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -131,6 +144,7 @@ namespace UnityEngine
             ["UI_DialogTutorialMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_DialogStartDashBonus"] = Enumerable.Range(1, 7).Select(day => ("Window/Days/Row/LoginDay (" + day + ")", "UI_DialogStartDashBonusDay")).ToArray(),  // by name, four levels down (today's stamp moves up there)
             ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
+            ["UI_Header"] = new[] { ("ButtonMenu", "Cymemex.Library.DoTweenController") },  // OnButtonMenuClick plays the tapped button's tween
         };
 
         /// <summary>While SceneBuilder builds a scene: the component types of which it holds one object, with that object
@@ -200,8 +214,10 @@ namespace UnityEngine
             {
                 var type = f.FieldType;
                 var old = f.GetValue(owner);
-                if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v)
-                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type)))) f.SetValue(owner, v);
+                var key = owner.GetType().Name + "." + f.Name;
+                if ((Values.TryGetValue(owner.name + "/" + key, out var v) || Values.TryGetValue(key, out v))
+                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type))))
+                    f.SetValue(owner, old = v is string at && typeof(Component).IsAssignableFrom(type) ? owner.transform.Find(at).GetComponent(type) : v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && (old as System.Collections.IList)?.Cast<object>().All(o => o == null) != false && Make(owner, f.Name, element, depth) is Object one)
                 {
@@ -211,6 +227,7 @@ namespace UnityEngine
                     for (var i = 0; i < count; i++)
                     {
                         var item = i == 0 ? one : Make(owner, f.Name, element, depth);
+                        if (i > 0 && ((item as Component)?.gameObject ?? item as GameObject) is GameObject named) named.name = f.Name + i;  // named apart, as a scene's copies are
                         if (index != null) item.GetType().GetField(index)?.SetValue(item, i);
                         if (type.IsArray) list[i] = item; else list.Add(item);
                     }
@@ -258,12 +275,16 @@ namespace UnityEngine
             if (!typeof(Component).IsAssignableFrom(type)) return Asset(type, name);
             // A reference to the scene's controller is that controller (an item refers to the scene that lists it).
             if (SceneManagement.SceneBuilder.Controllers.FirstOrDefault(k => k != null && type.IsInstanceOfType(k)) is Component live) return live;
+            // A reference to another scene's controller (of the scenes in the tables) stays null: a scene holds no objects of another.
+            var scenes = SceneManagement.SceneBuilder.Roots.Keys.Concat(SceneManagement.SceneBuilder.Parts.Keys);
+            if (!owner.gameObject.asset && scenes.Any(scene => type.Name == scene + "Controller")) return null;
             Component s = null;
             var single = !owner.gameObject.asset && Singles.TryGetValue(type, out s);
             if (single && s != null) return s;
             var c = Child(owner, name).gameObject.AddComponent(type);
             if (single) Singles[type] = c;
             Fill(c, single ? Depth : depth - 1);
+            if (PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var also)) Fill(c.gameObject.AddComponent(ProjectTypes.Find(also)), depth - 1);
             return c;
         }
 
@@ -280,11 +301,12 @@ namespace UnityEngine
         }
 
         /// <summary>GetComponent on a blank object that lacks a concrete component type: the component, added
-        /// and filled before its Awake and started at once, as the prefab would have held it (a plain
-        /// Transform asked for a RectTransform becomes one); otherwise null.</summary>
+        /// and filled before its Awake and started at once, as the prefab would have held it (on an object made
+        /// this frame, it starts with the object's other scripts); a plain Transform asked for a RectTransform
+        /// becomes one. Otherwise null.</summary>
         internal static Component Add(GameObject go, Type type)
         {
-            if (!go.blank || go.destroyed) return null;
+            if (!go.blank || go.destroyed || go.components.Any(h => Without.TryGetValue(h.GetType().Name, out var w) && w.Contains(type.Name))) return null;
             if (type == typeof(RectTransform)) return ToRect(go);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface
                 || type.ContainsGenericParameters || typeof(Transform).IsAssignableFrom(type)) return null;
@@ -295,7 +317,7 @@ namespace UnityEngine
             Fill(c, Depth);
             go.SetActiveQuiet(active);
             foreach (var b in go.AllBehaviours().Except(before).ToList()) EngineLoop.Added(b);
-            if (c is Behaviour started) EngineLoop.StartNow(started);
+            if (c is Behaviour started && go.frame < Time.frameCount) EngineLoop.StartNow(started);
             return c;
         }
 
