@@ -102,7 +102,7 @@ public sealed partial class GameServer
         return Ok(("ranking", ranking));
     }
 
-    /// <summary>A mission row's reward (currency categories granted here) and the level reached per type.</summary>
+    /// <summary>A mission row's reward (currency categories granted here) and, per type, the level shown next (the one after the cleared one).</summary>
     static Dictionary<string, object> ClearMission(GameServer s, Req r, Player p)
     {
         Row m;
@@ -111,7 +111,7 @@ public sealed partial class GameServer
         {
             var eventId = r.I("eventId");
             m = s.Find(eventId > 0 ? "EventMission" : "PermanentMission", r.I("missionId"));
-            if (m != null) p.MissionLevels[(Math.Max(eventId, 0), r.I("missionType"))] = r.I("missionLevel");
+            if (m != null) p.MissionLevels[(Math.Max(eventId, 0), r.I("missionType"))] = r.I("missionLevel") + 1;
         }
         if (m == null) return Code(ErrArgument);
         var c = r.Has("missionType") && r.I("eventId") <= 0 ? 5 : 6; // rewardCategory column; PermanentMission has no groupId/eventId
