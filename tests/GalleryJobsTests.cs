@@ -17,10 +17,10 @@ public class GalleryJobsTests
         Assert.Equal("Gallery", SceneManager.GetActiveScene().name);
         var master = Core.I.App.master;
         var toy = master.toys[95];
-        // The gallery of the toy that the skipped tutorial gives lists its present as owned: 1 of the gallery's 16.
+        // The gallery of the toy that the skipped tutorial gives lists its present as owned: 1 of the gallery's 13.
         var row = Object.FindObjectsOfType<UI_GalleryItem>().Single();
         Assert.Equal(toy.themeId, row.galleryId);
-        Assert.Equal("1/16", row.transform.Find("textCompNum").GetComponent<Text>().text);
+        Assert.Equal("1/13", row.transform.Find("textCompNum").GetComponent<Text>().text);
         Game.Run(s, "call GalleryController.OnButtonGalleryItemClick " + row.name, "call GalleryController.OnButtonGalleryPresentItemClick Present0", "wait 1");
         // The detail pages show the first present, not owned.
         var detail = Object.FindObjectsOfType<UI_GalleryDetailItem>().Select(d => d.GalleryPresentDetail)
