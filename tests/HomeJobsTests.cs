@@ -90,6 +90,39 @@ public class HomeJobsTests
     }
 
     [Fact]
+    public void An_event_mission_met_gives_its_reward_and_the_next_level_follows()
+    {
+        var session = Game.Home();
+        // A room the player rated during the event, worth one event point.
+        App.api.SaveRoomScore(new RoomScoringController.Room { eventId = App.api.GetCurrentEvent().id, totalEventPoints = 1 }, _ => { });
+        var coin = App.user.Coin;
+        Game.Run(session, "wait 1", "call HomeController.OnMissionClick", "wait 2", "call UI_DialogMission2.OnCategoryTab 2");
+        var row = Object.FindObjectOfType<UI_DialogEventMission>();
+        ((GameObject)Field(row, "getButton")).GetComponent<Button>().onClick.Invoke();
+        Game.Run(session, "wait 3");
+        Assert.Equal(coin + App.master.eventMission[1].rewardNum, App.user.Coin);
+        // Opened again, the dialog shows the next level (1 of its 100 points), not the one received.
+        Game.Run(session, "call UI_DialogMissionRewardItem.OnButtonOkClick", "call UI_DialogMission2.OnButtonOkClick", "wait 1",
+            "call HomeController.OnMissionClick", "wait 2");
+        row = Object.FindObjectOfType<UI_DialogEventMission>();
+        Assert.Equal((2, false), ((int)Field(row, "missionLevel"), ((GameObject)Field(row, "getButton")).activeSelf));
+    }
+
+    [Fact]
+    public void The_permanent_missions_list_a_new_users_and_the_login_one_gives_its_reward()
+    {
+        var session = Game.Home();
+        var coin = App.user.Coin;
+        Game.Run(session, "call HomeController.OnMissionClick", "wait 2", "call UI_DialogMission2.OnCategoryTab 3");
+        // Level 0 lists the login and floor missions (the level-bound one waits for level 1); one day of login meets the first.
+        var rows = Object.FindObjectsOfType<UI_DialogPermanentMission>();
+        Assert.Equal(new[] { 6, 3 }, rows.Select(r => (int)Field(r, "missionType")));
+        ((GameObject)Field(rows[0], "getButton")).GetComponent<Button>().onClick.Invoke();
+        Game.Run(session, "wait 3");
+        Assert.Equal(coin + App.master.permanentMission[3].rewardNum, App.user.Coin);
+    }
+
+    [Fact]
     public void A_floor_bought_in_the_floor_list_is_moved_to_and_rated()
     {
         var session = Game.Home();

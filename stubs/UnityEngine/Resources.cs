@@ -121,11 +121,13 @@ namespace UnityEngine
         };
 
         /// <summary>Objects below a component that the code shows to be there: type -> (path, component). The mission
-        /// dialog's rows Mission0-2 (found by a pattern) are the day's three missions; a room's present area holds a
+        /// dialog's rows Mission0-2 (found by a pattern) are the day's three missions, and its event and permanent row
+        /// templates are rows already (their copies keep the dialog they point to); a room's present area holds a
         /// shelf, whose front and back colliders give the width the room score is divided by.</summary>
         public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
         {
-            ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
+            ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne"),
+                ("EventMission", "UI_DialogEventMission"), ("PermMission", "UI_DialogPermanentMission") },
             ["UI_DialogTutorialMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_DialogStartDashBonus"] = Enumerable.Range(1, 7).Select(day => ("Window/Days/Row/LoginDay (" + day + ")", "UI_DialogStartDashBonusDay")).ToArray(),  // by name, four levels down (today's stamp moves up there)
             ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
