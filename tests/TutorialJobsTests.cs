@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Cymemex.Framework;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -91,5 +95,25 @@ public class TutorialJobsTests
         Game.Run(s, "wait 2");
         Assert.True(read);
         Assert.Equal(coin + 1, User.Coin);
+    }
+    [Fact]
+    public void TheRelaxBearTappedInACleaningGivesItsRewardAfterTheVideo()
+    {
+        var s = Game.Home();
+        int coin = User.Coin, dia = User.Dia;
+        // The bear walks at the game's third second; a tap offers its reward for a video, watched to the end.
+        Game.Run(s, "call HomeController.OnCleanBoxClick", "wait 2", "call UI_DialogUseKey.OnButtonYesClick", "wait 9",
+            "call CleaningController.OnButtonRelaxBearClick", "wait 1", "call UI_DialogCleaningAd.OnButtonYesClick", "wait 2",
+            "call UI_DialogCleaningAdComplete.OnButtonOkClick", "wait 1");
+        var cleaning = Object.FindObjectOfType<CleaningController>();
+        var ids = (List<int>)typeof(CleaningController).GetField("gainRewardIds", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cleaning);
+        var reward = Core.I.App.master.rewardRelaxBear[ids.Single()];
+        // Its coins or diamonds fly out; each counts where its flight ends, in the bag.
+        foreach (var c in Object.FindObjectsOfType<CleaningCoin>()) cleaning.GetCoin(c.gameObject);
+        foreach (var d in Object.FindObjectsOfType<Transform>().Where(t => t.name == "diaOriginal(Clone)").ToList()) cleaning.GetDiamond(d.gameObject);
+        Game.Run(s, "wait 30", "call CleaningController.OnButtonFinishCleaningClick", "wait 10");
+        Assert.Equal("Home", Scene);
+        var coins = reward.category == (int)AppMain.RewardCategory.Coin;
+        Assert.Equal((coin + (coins ? reward.num : 0), dia + (coins ? 0 : reward.num)), (User.Coin, User.Dia));
     }
 }
