@@ -73,6 +73,32 @@ public class ShopJobsTests
         Assert.IsType<UI_DialogGachaComplete>(Core.I.App.dialogManager.GetTopDialog());
     }
 
+    [Fact]
+    public void TheDiaGachaDrawsForDia()
+    {
+        var s = Gacha();
+        var (coin, dia) = (User.Coin, User.Dia);
+        Game.Run(s, "call GachaController.OnButtonGachaClick Gacha2", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 10");
+        Assert.Equal((coin, dia - 25), (User.Coin, User.Dia)); // Gacha 3 costs 25 dia
+        Assert.Equal(2, Object.FindObjectsOfType<UI_GachaElectItem>().Count(i => i.name.StartsWith("GachaSelect")));
+    }
+
+    [Fact]
+    public void TheDiaPackIsBoughtForDiaUpToItsLimit()
+    {
+        var s = Shop();
+        var dia = User.Dia;
+        Game.Run(s, "call UI_Pack.OnButtonPackShopClick", "wait 2", "call Button@PackShopItem1/buttonBuy.OnPointerClick", "wait 2",
+            "call UI_DialogPackShopConfirm.OnButtonYesClick", "wait 3");
+        Assert.Equal(dia - 20, User.Dia); // Pack 2: 20 dia for present 11 and a key, once
+        Assert.Contains(User.PresentList, p => p.presentId == 11);
+        var bought = Object.FindObjectsOfType<UI_PackShopItem>().Single(i => i.name == "PackShopItem1");
+        Assert.Equal((false, true), (Shown(bought, "buttonBuy"), Shown(bought, "buttonPaid")));
+    }
+
+    static bool Shown(UI_PackShopItem item, string field) =>
+        ((Component)typeof(UI_PackShopItem).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item)).gameObject.activeSelf;
+
     /// <summary>From the gacha without tickets: the ticket gacha's shortfall dialog leads to the roulette.</summary>
     static void ToRoulette(Session s)
     {
