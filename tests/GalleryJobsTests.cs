@@ -33,6 +33,20 @@ public class GalleryJobsTests
     }
 
     [Fact]
+    public void OwningTheDrumListsItsGalleryTooAndTheSortOrdersTheTwo()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonShop", "call UI_Footer.OnButtonClick ButtonShopNormal", "wait 5",
+            "call ShopController.OnButtonShopItemClick content/Toy4", "call ShopController.OnButtonShopBuyClick", "wait 3",
+            "call ShopController.OnButtonHomeClick", "wait 5", "call UI_Footer.OnButtonClick ButtonGallery", "wait 3");
+        int[] Listed() => Object.FindObjectsOfType<UI_GalleryItem>().OrderBy(i => i.transform.GetSiblingIndex()).Select(i => i.galleryId).ToArray();
+        Assert.Equal(new[] { 2, 1 }, Listed()); // newest first
+        Game.Run(s, "call GalleryController.OnButtonGalleryListFilterClick", "wait 1", "call Toggle@toggleOld.OnPointerClick",
+            "call UI_DialogGalleryFilter.OnSortOrderClick toggleOld", "call UI_DialogGalleryFilter.OnOkClick", "wait 1");
+        Assert.Equal(new[] { 1, 2 }, Listed());
+    }
+
+    [Fact]
     public void MinigamesListTheMasterGamesAndStartOne()
     {
         var s = Game.Home();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using App.UI;
 using UniRx;
@@ -60,6 +61,17 @@ public class TitleJobsTests
         Assert.NotNull(Live<UI_DialogStartDashBonus>());
         Assert.Equal(0, app.userTemporary.startDashBonusId);
         Assert.Equal(2, app.master.gifts.Count);
+    }
+
+    [Fact]
+    public void TheNoticeListAfterTodaysTopicListsTheOpenNoticesAndOpensOne()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_DialogInfoDetail.OnButtonOkClick", "wait 1");
+        var titles = Object.FindObjectsOfType<UI_InfoItem>().OrderBy(i => i.transform.GetSiblingIndex()).Select(i => i.Title);
+        Assert.Equal(new[] { "おしらせ", "イベント" }, titles);
+        Game.Run(s, "call UI_DialogInfo.OnInfoItemClick InfoItem1", "wait 1");
+        Assert.EndsWith("page/info.html?2", Live<UI_DialogInfoDetail>().url);
     }
 
     [Fact]
