@@ -17,10 +17,10 @@ public class GalleryJobsTests
         Assert.Equal("Gallery", SceneManager.GetActiveScene().name);
         var master = Core.I.App.master;
         var toy = master.toys[95];
-        // The gallery of the toy that the skipped tutorial gives lists its present as owned: 1 of the gallery's 16.
+        // The gallery of the toy that the skipped tutorial gives lists its present as owned: 1 of the gallery's 13.
         var row = Object.FindObjectsOfType<UI_GalleryItem>().Single();
         Assert.Equal(toy.themeId, row.galleryId);
-        Assert.Equal("1/16", row.transform.Find("textCompNum").GetComponent<Text>().text);
+        Assert.Equal("1/13", row.transform.Find("textCompNum").GetComponent<Text>().text);
         Game.Run(s, "call GalleryController.OnButtonGalleryItemClick " + row.name, "call GalleryController.OnButtonGalleryPresentItemClick Present0", "wait 1");
         // The detail pages show the first present, not owned.
         var detail = Object.FindObjectsOfType<UI_GalleryDetailItem>().Select(d => d.GalleryPresentDetail)
@@ -30,6 +30,20 @@ public class GalleryJobsTests
         // A tap on the Complete toggle turns it on, which calls the handler wired to it.
         Game.Run(s, "call Toggle@toggleComplete.OnPointerClick", "call UI_DialogGalleryFilter.OnFilterStateClick toggleComplete", "call UI_DialogGalleryFilter.OnOkClick", "wait 1");
         Assert.Equal(0, GameObject.Find("scrGalleryTopList").GetComponent<UI_ScrollExt>().ItemNum);
+    }
+
+    [Fact]
+    public void OwningTheDrumListsItsGalleryTooAndTheSortOrdersTheTwo()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonShop", "call UI_Footer.OnButtonClick ButtonShopNormal", "wait 5",
+            "call ShopController.OnButtonShopItemClick content/Toy4", "call ShopController.OnButtonShopBuyClick", "wait 3",
+            "call ShopController.OnButtonHomeClick", "wait 5", "call UI_Footer.OnButtonClick ButtonGallery", "wait 3");
+        int[] Listed() => Object.FindObjectsOfType<UI_GalleryItem>().OrderBy(i => i.transform.GetSiblingIndex()).Select(i => i.galleryId).ToArray();
+        Assert.Equal(new[] { 2, 1 }, Listed()); // newest first
+        Game.Run(s, "call GalleryController.OnButtonGalleryListFilterClick", "wait 1", "call Toggle@toggleOld.OnPointerClick",
+            "call UI_DialogGalleryFilter.OnSortOrderClick toggleOld", "call UI_DialogGalleryFilter.OnOkClick", "wait 1");
+        Assert.Equal(new[] { 1, 2 }, Listed());
     }
 
     [Fact]
