@@ -93,7 +93,7 @@ public class GalleryJobsTests
             "call Button@game/Board/Bottom/Menu.OnPointerClick", "wait 1", "call Button@menu/Buy.OnPointerClick", "wait 1"));
         Assert.IsType<UI_DialogPuzzleFromDia>(Core.I.App.dialogManager.GetTopDialog());
         var coin = Core.I.App.user.Coin;
-        Game.Run(s, "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3");
+        Assert.Empty(Game.Exceptions(s, "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3"));  // the bought puzzle counts as solved
         Assert.Equal(coin - Core.I.App.master.puzzleItems[2].GetPriceByRarity(), Core.I.App.user.Coin);
     }
 

@@ -35,7 +35,7 @@ namespace App.UI
             select.HardAsObservable().Subscribe(_ => Choose(PuzzleLevel.Hard)).AddTo(this);
             loading.StartAsObservable().Subscribe(_ => Play()).AddTo(this);
             loading.SelectAsObservable().Subscribe(_ => Show(select)).AddTo(this);
-            game.MenuAsObservable().Subscribe(_ => { menu.Initialize(select.SelectSprite); Show(menu); }).AddTo(this);
+            game.MenuAsObservable().Subscribe(_ => { Show(menu); menu.Initialize(select.SelectSprite); }).AddTo(this);
             menu.GameAsObservable().Subscribe(_ => Show(game)).AddTo(this);
             game.ClearAsObservable().Subscribe(_ => Cleared()).AddTo(this);
         }
@@ -62,10 +62,13 @@ namespace App.UI
                 ok => App.api.GetPuzzle(_ => Show(select)));
         }
 
+        /// <summary>Shows one panel. It is switched on before the others are switched off: the menu, at its first
+        /// waking, finds the game's piece mover by type.</summary>
         void Show(MonoBehaviour panel)
         {
+            panel.gameObject.SetActive(true);
             foreach (var one in new MonoBehaviour[] { select, loading, game, menu })
-                one.gameObject.SetActive(one == panel);
+                if (one != panel) one.gameObject.SetActive(false);
         }
 
         /// <summary>Tells, also to late subscribers, that the user's puzzles have been fetched.</summary>

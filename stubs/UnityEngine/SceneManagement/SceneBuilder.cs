@@ -39,8 +39,8 @@ namespace UnityEngine.SceneManagement
         /// a root object, found by name: DialogManager and AppMain.ShowLoading look for "UILoadingCamera" (used
         /// in every scene, so kept under Core) or else "UICamera" (which only the Home scene holds);
         /// AppMain.UpdateHeader finds the header and footer under "UI". "field/field2" puts the object of a root
-        /// component's field2 under field's: a list's item template in its list, whose other children the code clears.
-        /// "Name*N" makes N such objects.</summary>
+        /// component's field2 under field's, switched on or off as given ("/field2" leaves it where it is): a list's item
+        /// template in its list, whose other children the code clears. "Name*N" makes N such objects.</summary>
         public static readonly Dictionary<string, (string path, string component, bool active)[]> Parts =
             new Dictionary<string, (string, string, bool)[]>
             {
@@ -48,8 +48,9 @@ namespace UnityEngine.SceneManagement
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true),
                     ("/RoomCamera", "Camera", true), ("/SSCamera(Obj)", "Camera", true) },  // RoomController.CreateRoomImage draws the room with them
                 // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad". The game
-                // panel is off until a level is played (its fields are found when it is given the level).
-                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true), ("game", "App.UI.UI_PuzzleGame", false) },
+                // panel is off until a level is played (its fields are found when it is given the level), the menu until it is
+                // opened from the game (it finds the game's piece mover when it wakes).
+                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true), ("game", "App.UI.UI_PuzzleGame", false), ("/menu", "", false) },
                 ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false), ("/ShopInterior", "ShopController", true) },
                 ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
                     ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
@@ -140,7 +141,7 @@ namespace UnityEngine.SceneManagement
                     var go = own as GameObject ?? (own as Component)?.gameObject;
                     if (own == null) { go = new GameObject(name[0]) { blank = true }; go.SetActive(false); }
                     if (parent != null) go.transform.SetParent(parent, false);
-                    if (own != null) continue;
+                    if (own != null) { go.SetActive(active); continue; }
                     foreach (var n in component.Split('+')) if (ProjectTypes.Find(n) is Type t) Blank.Fill(go.AddComponent(t), Blank.Depth);
                     go.SetActive(active);
                 }
