@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -53,5 +54,43 @@ public class EngineTests
         Assert.True(kept != null && child != null);
         Assert.True(left == null);
         Assert.Same(kept, GameObject.Find("Kept"));
+    }
+
+    /// <summary>Keeps the trigger messages its object gets, by private handlers as a game's script has them.</summary>
+    class TriggerLog : MonoBehaviour
+    {
+        public readonly List<string> Messages = new List<string>();
+        void OnTriggerEnter2D(Collider2D other) { Messages.Add("enter " + other.name); }
+        void OnTriggerStay2D(Collider2D other) { Messages.Add("stay " + other.name); }
+        void OnTriggerExit2D(Collider2D other) { Messages.Add("exit " + other.name); }
+    }
+
+    [Fact]
+    public void TriggersEnterStayAndExitOnceEachAsTheirBoundsOverlapAndPart()
+    {
+        EngineLoop.Reset();
+        var piece = new GameObject("Piece", typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(TriggerLog));
+        var place = new GameObject("Place", typeof(TriggerLog));
+        place.AddComponent<BoxCollider2D>().isTrigger = true;
+        place.transform.localScale = new Vector3(100, 20, 1);  // 100 wide, 20 high around the origin
+        piece.transform.position = new Vector3(60, 0, 0);
+        EngineLoop.Step(0.02f);
+        piece.transform.position = new Vector3(40, 0, 0);
+        EngineLoop.Step(0.02f);
+        EngineLoop.Step(0.02f);
+        piece.transform.position = new Vector3(40, 15, 0);
+        EngineLoop.Step(0.02f);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(new[] { "enter Place", "stay Place", "exit Place" }, piece.GetComponent<TriggerLog>().Messages);
+        Assert.Equal(new[] { "enter Piece", "stay Piece", "exit Piece" }, place.GetComponent<TriggerLog>().Messages);
+
+        // Without a Rigidbody2D on either, or with neither a trigger, nothing is sent.
+        Object.DestroyImmediate(piece.GetComponent<Rigidbody2D>());
+        piece.transform.position = Vector3.zero;
+        EngineLoop.Step(0.02f);
+        place.AddComponent<Rigidbody2D>();
+        place.GetComponent<BoxCollider2D>().isTrigger = false;
+        EngineLoop.Step(0.02f);
+        Assert.Equal(3, piece.GetComponent<TriggerLog>().Messages.Count);
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the engine's physics: colliders and rigidbodies keep their settings as plain values;
-// no simulation runs and no trigger messages are sent. 2D queries with a zero direction are point
-// queries (what the code uses them for): they return the enabled BoxCollider2D/PolygonCollider2D on
-// the masked layers that contain the point; other directions find nothing.
+// no simulation runs (nothing moves by physics). On the frame loop, 2D trigger messages are sent for
+// colliders whose world-space bounds (axis-aligned) overlap. 2D queries with a zero direction are
+// point queries (what the code uses them for): they return the enabled BoxCollider2D/PolygonCollider2D
+// on the masked layers that contain the point; other directions find nothing.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -138,6 +139,46 @@ namespace UnityEngine
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
+        }
+
+        /// <summary>The pairs of colliders that touched at the last step.</summary>
+        static List<(Collider2D a, Collider2D b)> touching = new List<(Collider2D, Collider2D)>();
+
+        /// <summary>One step's trigger messages (the frame loop calls it): for each pair of enabled colliders of which
+        /// one is a trigger and one has a Rigidbody2D (on its object or above; not the same one), OnTriggerEnter2D when
+        /// their bounds start to overlap, OnTriggerStay2D while they do and OnTriggerExit2D when they part (or one is
+        /// disabled or destroyed), to the scripts of both objects, each with the other collider.</summary>
+        internal static void SendTriggers()
+        {
+            var live = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && c.isActiveAndEnabled).ToList();
+            var now = new List<(Collider2D a, Collider2D b)>();
+            for (var i = 0; i < live.Count; i++)
+                for (var j = i + 1; j < live.Count; j++)
+                    if ((live[i].isTrigger || live[j].isTrigger) && !ReferenceEquals(Body(live[i]), Body(live[j])) && Overlap(live[i].bounds, live[j].bounds))
+                        now.Add((live[i], live[j]));
+            var before = touching;
+            touching = now;
+            foreach (var pair in before) if (!now.Any(p => Same(p, pair))) Send("OnTriggerExit2D", pair);
+            foreach (var pair in now) Send(before.Any(p => Same(p, pair)) ? "OnTriggerStay2D" : "OnTriggerEnter2D", pair);
+        }
+
+        static Rigidbody2D Body(Collider2D c) { return c.GetComponentInParent<Rigidbody2D>(); }
+
+        static bool Overlap(Bounds a, Bounds b)
+        {
+            return a.min.x < b.max.x && b.min.x < a.max.x && a.min.y < b.max.y && b.min.y < a.max.y;
+        }
+
+        static bool Same((Collider2D a, Collider2D b) p, (Collider2D a, Collider2D b) q)
+        {
+            return ReferenceEquals(p.a, q.a) && ReferenceEquals(p.b, q.b) || ReferenceEquals(p.a, q.b) && ReferenceEquals(p.b, q.a);
+        }
+
+        static void Send(string message, (Collider2D a, Collider2D b) pair)
+        {
+            foreach (var (to, other) in new[] { (pair.a, pair.b), (pair.b, pair.a) })
+                if (!to.gameObject.destroyed)
+                    foreach (var script in to.gameObject.GetComponents<MonoBehaviour>()) EngineLoop.Send(script, message, other);
         }
     }
 }
