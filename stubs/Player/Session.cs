@@ -61,9 +61,17 @@ public sealed class Session
     }
 
     /// <summary>Invokes a public method on the live object of a type ("Type@Parent/Child" picks it by its hierarchy
-    /// path), or on its static Current or I. Component arguments are given by path, as such objects.</summary>
+    /// path), or on its static Current or I. Component arguments are given by path, as such objects; "@x,y" is
+    /// the screen position of a pointer event (its event data's position, and the pointer's).</summary>
     static void Call(string target, string[] args)
     {
+        var at = args.FirstOrDefault(a => a.StartsWith("@"));
+        args = args.Where(a => a != at).ToArray();
+        if (at != null)
+        {
+            var xy = at.Substring(1).Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            Input.mousePosition = new Vector3(xy[0], xy[1]);
+        }
         var dot = target.LastIndexOf('.');
         var typeName = target.Substring(0, dot).Split('@');
         var type = ProjectTypes.Find(typeName[0]) ?? throw new ArgumentException("no type " + typeName[0]);
@@ -79,7 +87,7 @@ public sealed class Session
             ?? throw new ArgumentException("no public method " + target + " with " + args.Length + " arguments");
         if (!method.IsStatic && instance == null) throw new ArgumentException("no live " + type.Name);
         var next = 0;
-        var values = method.GetParameters().Select(p => IsEventData(p.ParameterType) ? Activator.CreateInstance(p.ParameterType, new object[] { EventSystem.current }) : Convert(args[next++], p.ParameterType)).ToArray();
+        var values = method.GetParameters().Select(p => IsEventData(p.ParameterType) ? EventData(p.ParameterType, at != null) : Convert(args[next++], p.ParameterType)).ToArray();
         var result = method.Invoke(method.IsStatic ? null : instance, values);
         if (result is IEnumerator routine && instance is MonoBehaviour mb) mb.StartCoroutine(routine);
     }
@@ -95,8 +103,17 @@ public sealed class Session
     /// <summary>A pointer handler's event data is made for the tap, not typed.</summary>
     static bool IsEventData(Type type) { return typeof(BaseEventData).IsAssignableFrom(type); }
 
+    /// <summary>The tap's event data; a pointer's is at the given position, if one was given.</summary>
+    static object EventData(Type type, bool positioned)
+    {
+        var data = Activator.CreateInstance(type, new object[] { EventSystem.current });
+        if (positioned && data is PointerEventData pointer) pointer.position = Input.mousePosition;
+        return data;
+    }
+
     static object Convert(string text, Type type)
     {
+        if (text == "\"\"") text = "";  // an empty field
         if (type.IsEnum) return Enum.Parse(type, text, true);
         // A button's GameObject, passed by its name: the tapped button.
         if (type == typeof(GameObject)) return GameObject.Find(text) ?? new GameObject(text);
