@@ -112,5 +112,23 @@ public class HomeJobsTests
         Assert.False(App.userTemporary.scoreRoom);
     }
 
+    [Fact]
+    public void A_present_dragged_onto_the_shelf_is_placed_and_counted_in_the_room_score()
+    {
+        var session = Game.Home();
+        Game.Run(session, "call UI_Footer.OnButtonClick ButtonStock", "wait 3", "call StockListController.OnPresentListButtonClick", "wait 1",
+            "call StockListController.OnItemClick ItemOriginal(Clone)", "call StockListController.OnButtonPutPresentClick", "wait 8");
+        // The new present starts above the shelf; the player drags it 150 down onto the shelf's front and submits.
+        var drag = "call UI_Draggable@presentOriginal(Clone).On";
+        Game.Run(session, drag + "BeginDrag @375,667", drag + "Drag @375,517", drag + "EndDrag @375,517", "wait 1");
+        Assert.True(Object.FindObjectOfType<UI_Present>().inEnterShelf);  // within the shelf: the submit button is on
+        Game.Run(session, "call PresentRackController.OnPresentControllerSubmit", "wait 2");
+        Assert.Equal("Rack1/shelf_1/Front", App.user.room.displayPresents.Single().place);
+        // Rating the room counts the present with its shelf's ratio.
+        Game.Run(session, "call UI_Footer.OnButtonClick ButtonHome", "wait 2", "call UI_DialogRoomRankList.OnButtonRateClick 1", "wait 10");
+        var counted = (System.Collections.Generic.List<RoomScoringController.ScorePresent>)Field(Object.FindObjectOfType<RoomScoringController>(), "scorePresents");
+        Assert.Equal((App.user.PresentList[0].presentId, 1f), (counted.Single().pId, counted.Single().shelfEvalRatio));
+    }
+
     static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 }

@@ -90,22 +90,30 @@ namespace UnityEngine
         };
 
         /// <summary>Serialized references whose object the code shows to lie below a panel of the owner: "Type.field" ->
-        /// the panel's path. UI_DialogNickName shows and hides textErrMsg's parent, DebugImageTestController hides
-        /// stateIcon's (not themselves).</summary>
+        /// the panel's path ("." for the owner's own object). UI_DialogNickName shows and hides textErrMsg's parent,
+        /// DebugImageTestController hides stateIcon's (not themselves); a present's draggable moves the present.</summary>
         public static readonly Dictionary<string, string> FieldParents = new Dictionary<string, string>
         {
             ["UI_DialogNickName.textErrMsg"] = "ErrorPanel",
             ["UI_DialogTutorialNickName.textErrMsg"] = "ErrorPanel",
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
+            ["UI_Present.draggable"] = ".",
         };
 
-        /// <summary>Inspector values that a scene or prefab gives a component's plain fields: "Type.field" -> value.
-        /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has.</summary>
+        /// <summary>Inspector values that a scene or prefab gives a component's plain fields (or properties): "Type.field"
+        /// -> value, or "Type@Name.field" for the one on the object of that name. A recycling grid list needs its
+        /// columns and visible rows; a list of labels, one per case the code has. The UI cameras show the canvas
+        /// (not scaled here) pixel for pixel; the 2D colliders only mark where things are dropped, as triggers; a
+        /// room's shelves are wider than a present and lie below where a new one starts (-400, -150).</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["UI_ScrollExt.ColNum"] = 3,
             ["UI_ScrollExt.RowNum"] = 3,
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
+            ["Camera.orthographicSize"] = 667f,  // half the screen's height
+            ["BoxCollider2D.isTrigger"] = true,
+            ["BoxCollider2D@Front.size"] = new Vector2(600, 40), ["BoxCollider2D@Front.offset"] = new Vector2(-320, -300),
+            ["BoxCollider2D@Back.size"] = new Vector2(600, 40), ["BoxCollider2D@Back.offset"] = new Vector2(-320, 0),
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -122,13 +130,14 @@ namespace UnityEngine
 
         /// <summary>Objects below a component that the code shows to be there: type -> (path, component). The mission
         /// dialog's rows Mission0-2 (found by a pattern) are the day's three missions; a room's present area holds a
-        /// shelf, whose front and back colliders give the width the room score is divided by.</summary>
+        /// rack's shelf, whose front and back colliders give the width the room score is divided by and take the
+        /// presents dropped on them (the area's Rigidbody2D lets them trigger).</summary>
         public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
         {
             ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_DialogTutorialMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_DialogStartDashBonus"] = Enumerable.Range(1, 7).Select(day => ("Window/Days/Row/LoginDay (" + day + ")", "UI_DialogStartDashBonusDay")).ToArray(),  // by name, four levels down (today's stamp moves up there)
-            ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
+            ["UI_Room"] = new[] { ("presentArea", "Rigidbody2D"), ("presentArea/Rack1/shelf_1/Front", "BoxCollider2D"), ("presentArea/Rack1/shelf_1/Back", "BoxCollider2D") },
         };
 
         /// <summary>While SceneBuilder builds a scene: the component types of which it holds one object, with that object
@@ -197,8 +206,7 @@ namespace UnityEngine
             {
                 var type = f.FieldType;
                 var old = f.GetValue(owner);
-                if (Values.TryGetValue(owner.GetType().Name + "." + f.Name, out var v)
-                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type)))) f.SetValue(owner, v);
+                if (Value(owner, f) is object v && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType)) f.SetValue(owner, v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && (old as System.Collections.IList)?.Cast<object>().All(o => o == null) != false && Make(owner, f.Name, element, depth) is Object one)
                 {
@@ -220,6 +228,14 @@ namespace UnityEngine
                 Fill(owner.transform.Find(path).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
         }
 
+        /// <summary>The Values entry for a field of the owner (an auto-property's by the property's name).</summary>
+        static object Value(Component owner, FieldInfo f)
+        {
+            var name = f.Name.StartsWith("<") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name;
+            var type = owner.GetType().Name;
+            return Values.TryGetValue(type + "@" + owner.name + "." + name, out var v) || Values.TryGetValue(type + "." + name, out v) ? v : null;
+        }
+
         /// <summary>A plain serializable object's null references (as GalleryController's detail header holds), made
         /// as the owner's children.</summary>
         static void FillPlain(Component owner, object plain, int depth)
@@ -232,8 +248,9 @@ namespace UnityEngine
         static Object Make(Component owner, string name, Type type, int depth)
         {
             if (type.IsAbstract) return null;
-            // A reference to a type that an object above holds is that object (a row pointing at its dialog).
-            if (typeof(Component).IsAssignableFrom(type) && owner.transform.parent?.gameObject.GetComponentsInParent(type, true).FirstOrDefault() is Component above) return above;
+            // A reference to a type that an object above holds is that object (a row pointing at its dialog); every
+            // object holds a Transform, so a Transform field is an object of its own.
+            if (typeof(Component).IsAssignableFrom(type) && !typeof(Transform).IsAssignableFrom(type) && owner.transform.parent?.gameObject.GetComponentsInParent(type, true).FirstOrDefault() is Component above) return above;
             if (IsPrefabReference(name, type))
             {
                 var t = PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) ? ProjectTypes.Find(part) : null;
@@ -258,7 +275,8 @@ namespace UnityEngine
             Component s = null;
             var single = !owner.gameObject.asset && Singles.TryGetValue(type, out s);
             if (single && s != null) return s;
-            var c = Child(owner, name).gameObject.AddComponent(type);
+            // A shared object lies at the scene's root object, not in the first object that refers to it.
+            var c = Child(single ? SceneManagement.SceneBuilder.Controllers[0] : owner, name).gameObject.AddComponent(type);
             if (single) Singles[type] = c;
             Fill(c, single ? Depth : depth - 1);
             return c;
@@ -320,7 +338,9 @@ namespace UnityEngine
 
         internal static Transform Child(Component owner, string name, bool rect = false)
         {
-            var parent = FieldParents.TryGetValue(owner.GetType().Name + "." + name, out var at) ? owner.transform.Find(at) ?? owner.transform : owner.transform;
+            FieldParents.TryGetValue(owner.GetType().Name + "." + name, out var at);
+            if (at == ".") return owner.transform;
+            var parent = at != null ? owner.transform.Find(at) ?? owner.transform : owner.transform;
             var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
             go.blank = true;
             go.transform.SetParentQuiet(parent);
