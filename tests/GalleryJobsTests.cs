@@ -59,9 +59,15 @@ public class GalleryJobsTests
         Game.Run(s, "call Button@select/buy.OnPointerClick", "wait 1", "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3");
         Assert.Equal(coin - price, app.user.Coin);
         Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).buy);
-        // Its easy level is played: the video hint completes the piece, the last piece clears the puzzle and the server gives its reward.
+        // Its easy level is played: the video hint completes a piece, the others are dropped on their places (the shuffle
+        // put them below the board, each place is a strip across it), the last piece clears the puzzle and the server gives its reward.
         Game.Run(s, "call Button@select/easy.OnPointerClick", "wait 1", "call Button@loading/start.OnPointerClick", "wait 3", "call UI_DialogOk.OnOkClick",
             "call Button@game/Board/Bottom/Hints.OnPointerClick", "wait 1", "call UI_DialogYesNo.OnYesClick", "wait 5");
+        Assert.False(app.user.PuzzleList.Single(p => p.productId == 1).easy);
+        foreach (var (piece, up) in new[] { ("Easy/Move/Cell00/Move00", 510), ("Easy/Move/Cell01/Move01", 360), ("Easy/Move/Cell02/Move02", 210) })
+            Game.Run(s, "call UI_PuzzleMoveItem@" + piece + ".OnBeginDrag @375,100", "call UI_PuzzleMoveItem@" + piece + ".OnDrag @375," + (100 + up),
+                "call UI_PuzzleMoveItem@" + piece + ".OnEndDrag @375," + (100 + up), "wait 1");
+        Game.Run(s, "wait 5");
         Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).easy);
         var gift = app.master.gifts.Single();
         Assert.Equal(app.master.puzzleItems[1].easyReward, gift.num);

@@ -36,7 +36,9 @@ namespace LSLibrary.AttributeLoader
         }
     }
 
-    /// <summary>All children (with traverse, all descendants), or those on a path whose first name may lie at any depth with traverse.</summary>
+    /// <summary>The nearest below that have the type: each child that has it, else the nearest below that child (UI_PuzzleMove's
+    /// pieces lie in the cells of its grid); with traverse, all descendants. Or those on a path whose first name may lie at
+    /// any depth with traverse.</summary>
     public class ChildComponentsAttribute : LoaderAttribute
     {
         readonly string path;
@@ -45,7 +47,8 @@ namespace LSLibrary.AttributeLoader
         public ChildComponentsAttribute(string path, bool traverse = false) { this.path = childPath = path; this.traverse = traverse; }
         internal override IEnumerable<Object> Find(MonoBehaviour owner, Type type, bool includeInactive, bool regex)
         {
-            return string.IsNullOrEmpty(path) ? AttributeLoader.Below(owner.transform, traverse, includeInactive) : AttributeLoader.Path(owner.transform, path, regex, traverse);
+            if (!string.IsNullOrEmpty(path)) return AttributeLoader.Path(owner.transform, path, regex, traverse);
+            return traverse ? AttributeLoader.Below(owner.transform, true, includeInactive) : AttributeLoader.Nearest(owner.transform, type, includeInactive);
         }
     }
 
@@ -193,6 +196,17 @@ namespace LSLibrary.AttributeLoader
                 if (!includeInactive && !c.gameObject.activeInHierarchy) continue;
                 yield return c.gameObject;
                 if (deep) foreach (var d in Below(c, true, includeInactive)) yield return d;
+            }
+        }
+
+        /// <summary>The nearest objects below t that have the type (a GameObject for each child).</summary>
+        internal static IEnumerable<Object> Nearest(Transform t, Type type, bool includeInactive)
+        {
+            foreach (Transform c in t)
+            {
+                if (!includeInactive && !c.gameObject.activeInHierarchy) continue;
+                if (type == typeof(GameObject) || c.gameObject.GetComponents(type).Length > 0) yield return c.gameObject;
+                else foreach (var d in Nearest(c, type, includeInactive)) yield return d;
             }
         }
 

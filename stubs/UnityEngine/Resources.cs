@@ -114,6 +114,11 @@ namespace UnityEngine
             ["BoxCollider2D.isTrigger"] = true,
             ["BoxCollider2D@Front.size"] = new Vector2(600, 40), ["BoxCollider2D@Front.offset"] = new Vector2(-320, -300),
             ["BoxCollider2D@Back.size"] = new Vector2(600, 40), ["BoxCollider2D@Back.offset"] = new Vector2(-320, 0),
+            // The puzzle's board: a place per piece, a strip across the board each (the shuffle puts up to three pieces
+            // below the board, at -210).
+            ["BoxCollider2D@Place00.size"] = new Vector2(616, 150), ["BoxCollider2D@Place00.offset"] = new Vector2(0, 300),
+            ["BoxCollider2D@Place01.size"] = new Vector2(616, 150), ["BoxCollider2D@Place01.offset"] = new Vector2(0, 150),
+            ["BoxCollider2D@Place02.size"] = new Vector2(616, 150), ["BoxCollider2D@Place02.offset"] = new Vector2(0, 0),
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -137,6 +142,9 @@ namespace UnityEngine
             ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_DialogTutorialMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_DialogStartDashBonus"] = Enumerable.Range(1, 7).Select(day => ("Window/Days/Row/LoginDay (" + day + ")", "UI_DialogStartDashBonusDay")).ToArray(),  // by name, four levels down (today's stamp moves up there)
+            // A puzzle level's grid holds three pieces, each in a cell that moves it; the board a place for each.
+            ["UI_PuzzleMove"] = Enumerable.Range(0, 3).SelectMany(i => new[] { ("Cell0" + i + "/Move0" + i, "UI_PuzzleMoveItem"), ("Cell0" + i + "/Move0" + i, "BoxCollider2D") }).ToArray(),
+            ["UI_PuzzleGame"] = Enumerable.Range(0, 3).Select(i => ("Board/Place0" + i, "BoxCollider2D")).Prepend(("Board", "Rigidbody2D")).ToArray(),
             ["UI_Room"] = new[] { ("presentArea", "Rigidbody2D"), ("presentArea/Rack1/shelf_1/Front", "BoxCollider2D"), ("presentArea/Rack1/shelf_1/Back", "BoxCollider2D") },
         };
 

@@ -37,8 +37,9 @@ namespace UnityEngine.SceneManagement
             {
                 ["Splash"] = new[] { ("core", "Cymemex.Framework.Core", false), ("core/UILoadingCamera", "Camera", true) },
                 ["Home"] = new[] { ("/UICamera", "Camera", true), ("/UI", "UI_Header+UI_Footer", true) },
-                // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad".
-                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true) },
+                // The puzzle pieces find "UICamera"; the loading and game panels find their ad banners under "Ad". The
+                // game's level panels are off until one is played (its pieces are shuffled when it starts).
+                ["Puzzle"] = new[] { ("/UICamera", "Camera", true), ("/Ad", "", true), ("game/Easy", "", false), ("game/Normal", "", false), ("game/Hard", "", false) },
                 ["Shop"] = new[] { ("objOyatuList/oyatuItemOriginal", "", false) },
                 ["Gacha"] = new[] { ("objTopGacha/gachaTopItemOriginal", "", false), ("objDrawGacha/gachaElectItemOriginal", "", false),
                     ("objDrawGacha/gachaElectCoinItemOriginal", "", false), ("/UI", "UI_Header", true) },
