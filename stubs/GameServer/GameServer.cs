@@ -81,12 +81,18 @@ public sealed partial class GameServer : IDisposable
             var path = ctx.Request.Url.AbsolutePath;
             var form = ReadForm(ctx.Request);
             var name = Path.GetFileName(path);
-            if (path.Contains("/app/") && name.EndsWith(".php"))
+            if (name == "master.php" && ctx.Request.HttpMethod == "GET")
+            {   // A plain GET of master.php?name=X, at any path, answers the bare encrypted text (NetworkTestController).
+                type = "text/plain"; body = Encoding.UTF8.GetBytes(EncryptedTable(form.Get("name")) ?? "");
+            }
+            else if (path.Contains("/app/") && name.EndsWith(".php"))
             {
                 var endpoint = name.Substring(0, name.Length - 4);
-                if (endpoint == "master" && ctx.Request.HttpMethod == "GET")
-                {   // A plain GET of master.php?name=X answers the bare encrypted text (NetworkTestController).
-                    type = "text/plain"; body = Encoding.UTF8.GetBytes(EncryptedTable(form.Get("name")) ?? "");
+                var forced = forcedAnswer;
+                if (forced != null)
+                {
+                    if (forced == "") status = 503;
+                    body = Encoding.UTF8.GetBytes(forced);
                 }
                 else if (Handlers.TryGetValue(endpoint, out var handler))
                 {
@@ -121,6 +127,22 @@ public sealed partial class GameServer : IDisposable
         }
         catch (Exception) { }
     }
+
+    /// <summary>The body that every app/*.php call answers while ForceAnswer is on ("" fails the request); null answers as usual.</summary>
+    static volatile string forcedAnswer;
+
+    /// <summary>Makes the following app/*.php calls answer only this code: a number (with the message, when one is
+    /// given), "none" (an answer without a code) or "fail" (a failed request, HTTP 503); "off" answers as usual again.
+    /// The player types it as <c>call GameServer.ForceAnswer 301 message</c>.</summary>
+    public static void ForceAnswer(string code, string message)
+    {
+        if (code == "off" || code == "fail") { forcedAnswer = code == "off" ? null : ""; return; }
+        var answer = code == "none" ? new Dictionary<string, object>() : Code(int.Parse(code, CultureInfo.InvariantCulture));
+        if (message != null) answer["message"] = message;
+        forcedAnswer = Json(answer);
+    }
+
+    public static void ForceAnswer(string code) => ForceAnswer(code, null);
 
     /// <summary>DataStore's config (the keys it reads); prod_host points the Prod api at this server.</summary>
     Dictionary<string, object> Config() => new Dictionary<string, object>

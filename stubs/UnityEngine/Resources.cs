@@ -70,6 +70,7 @@ namespace UnityEngine
         public static readonly Dictionary<string, string> PrefabParts = new Dictionary<string, string>
         {
             ["AppMain.uiConnectingPrefab"] = "Canvas",
+            ["CleaningController.chirashiPrefab"] = "DoTweenControllerEx",  // UI_Chirashi turns clickable once its tweens complete
             ["UI_WindowCustomController.prefabWindow"] = "UI_WindowCustom",  // its Start casts the window to it (made in place of the field's type)
             // UI_DialogStartDashBonus takes its days by these names from its children (ChildComponents).
             ["HomeDialogController.DialogStartDashBonus/Contents/Days/LoginDay (1)"] = "UI_DialogStartDashBonusDay",
@@ -100,8 +101,8 @@ namespace UnityEngine
             ["UI_Present.draggable"] = ".",
         };
 
-        /// <summary>Inspector values that a scene or prefab gives a component's plain fields (or properties): "Type.field"
-        /// -> value, or "Type@Name.field" for the one on the object of that name. A recycling grid list needs its
+        /// <summary>Inspector values that a scene or prefab gives a component's plain fields or properties (or a data asset's):
+        /// "Type.field" -> value, or "Type@Name.field" for the one on the object of that name. A recycling grid list needs its
         /// columns and visible rows; a list of labels, one per case the code has. The UI cameras show the canvas
         /// (not scaled here) pixel for pixel; the 2D colliders only mark where things are dropped, as triggers; a
         /// room's shelves are wider than a present and lie below where a new one starts (-400, -150).</summary>
@@ -119,6 +120,7 @@ namespace UnityEngine
             ["BoxCollider2D@Place00.size"] = new Vector2(616, 150), ["BoxCollider2D@Place00.offset"] = new Vector2(0, 300),
             ["BoxCollider2D@Place01.size"] = new Vector2(616, 150), ["BoxCollider2D@Place01.offset"] = new Vector2(0, 150),
             ["BoxCollider2D@Place02.size"] = new Vector2(616, 150), ["BoxCollider2D@Place02.offset"] = new Vector2(0, 0),
+            ["DoTweenControllerSetting.playOnAwake"] = true,  // a flyer's drop tweens, which UI_Chirashi waits for, start themselves
         };
 
         /// <summary>Serialized arrays that the code shows to hold more elements than one: "Type.field" -> (count, an int
@@ -179,7 +181,8 @@ namespace UnityEngine
                 // A data asset's references to prefabs and other assets are blank ones.
                 if (o is ScriptableObject)
                     foreach (var f in Cloner.SerializedFields(type))
-                        if (f.GetValue(o) == null && typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(o, Asset(f.FieldType, f.Name));
+                        if (Values.TryGetValue(type.Name + "." + f.Name, out var v)) f.SetValue(o, v);
+                        else if (f.GetValue(o) == null && typeof(Object).IsAssignableFrom(f.FieldType)) f.SetValue(o, Asset(f.FieldType, f.Name));
                 return o;
             }
             catch (MissingMethodException) { return null; }
@@ -270,8 +273,8 @@ namespace UnityEngine
                     if (ProjectTypes.Find(p.Value) is Type pt)
                     {   // "Type.field/A/B": the prefab's child at that path holds the component
                         var holder = p.Key == key ? go : go.transform.Find(p.Key.Substring(key.Length + 1)).gameObject;
-                        var held = holder.AddComponent(pt);
-                        if (holder != go) { Fill(held, depth - 1); MarkAsset(holder); }
+                        Fill(holder.AddComponent(pt), depth - 1);
+                        if (holder != go) MarkAsset(holder);
                     }
                 return value;
             }
