@@ -104,22 +104,21 @@ namespace UnityEngine
         /// <summary>Inspector values that a scene or prefab gives a component's plain fields or properties (or a data asset's):
         /// "Type.field" -> value, or "Type@Name.field" for the one on the object of that name. A recycling grid list needs its
         /// columns and visible rows; a list of labels, one per case the code has. The UI cameras show the canvas
-        /// (not scaled here) pixel for pixel; the 2D colliders only mark where things are dropped, as triggers; a
-        /// room's shelves are wider than a present and lie below where a new one starts (-400, -150).</summary>
+        /// (not scaled here) pixel for pixel; the places that things are dropped on are triggers: a room's shelves
+        /// are wider than a present and lie below where a new one starts (-400, -150).</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["UI_ScrollExt.ColNum"] = 3,
             ["UI_ScrollExt.RowNum"] = 3,
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
             ["Camera.orthographicSize"] = 667f,  // half the screen's height
-            ["BoxCollider2D.isTrigger"] = true,
-            ["BoxCollider2D@Front.size"] = new Vector2(600, 40), ["BoxCollider2D@Front.offset"] = new Vector2(-320, -300),
-            ["BoxCollider2D@Back.size"] = new Vector2(600, 40), ["BoxCollider2D@Back.offset"] = new Vector2(-320, 0),
+            ["BoxCollider2D@Front.isTrigger"] = true, ["BoxCollider2D@Front.size"] = new Vector2(600, 40), ["BoxCollider2D@Front.offset"] = new Vector2(-320, -300),
+            ["BoxCollider2D@Back.isTrigger"] = true, ["BoxCollider2D@Back.size"] = new Vector2(600, 40), ["BoxCollider2D@Back.offset"] = new Vector2(-320, 0),
             // The puzzle's board: a place per piece, a strip across the board each (the shuffle puts up to three pieces
             // below the board, at -210).
-            ["BoxCollider2D@Place00.size"] = new Vector2(616, 150), ["BoxCollider2D@Place00.offset"] = new Vector2(0, 300),
-            ["BoxCollider2D@Place01.size"] = new Vector2(616, 150), ["BoxCollider2D@Place01.offset"] = new Vector2(0, 150),
-            ["BoxCollider2D@Place02.size"] = new Vector2(616, 150), ["BoxCollider2D@Place02.offset"] = new Vector2(0, 0),
+            ["BoxCollider2D@Place00.isTrigger"] = true, ["BoxCollider2D@Place00.size"] = new Vector2(616, 150), ["BoxCollider2D@Place00.offset"] = new Vector2(0, 300),
+            ["BoxCollider2D@Place01.isTrigger"] = true, ["BoxCollider2D@Place01.size"] = new Vector2(616, 150), ["BoxCollider2D@Place01.offset"] = new Vector2(0, 150),
+            ["BoxCollider2D@Place02.isTrigger"] = true, ["BoxCollider2D@Place02.size"] = new Vector2(616, 150), ["BoxCollider2D@Place02.offset"] = new Vector2(0, 0),
             ["DoTweenControllerSetting.playOnAwake"] = true,  // a flyer's drop tweens, which UI_Chirashi waits for, start themselves
         };
 
