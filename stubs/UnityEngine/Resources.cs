@@ -102,7 +102,7 @@ namespace UnityEngine
         };
 
         /// <summary>Inspector values that a scene or prefab gives a component's plain fields or properties (or a data asset's):
-        /// "Type.field" -> value, or "Type@Name.field" for the one on the object of that name. A recycling grid list needs its
+        /// "Type.field" (or "object/Type.field" for the object of that name) -> value. A recycling grid list needs its
         /// columns and visible rows; a list of labels, one per case the code has. The UI cameras show the canvas
         /// (not scaled here) pixel for pixel; the places that things are dropped on are triggers: a room's shelves
         /// are wider than a present and lie below where a new one starts (-400, -150).</summary>
@@ -112,13 +112,13 @@ namespace UnityEngine
             ["UI_ScrollExt.RowNum"] = 3,
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
             ["Camera.orthographicSize"] = 667f,  // half the screen's height
-            ["BoxCollider2D@Front.isTrigger"] = true, ["BoxCollider2D@Front.size"] = new Vector2(600, 40), ["BoxCollider2D@Front.offset"] = new Vector2(-320, -300),
-            ["BoxCollider2D@Back.isTrigger"] = true, ["BoxCollider2D@Back.size"] = new Vector2(600, 40), ["BoxCollider2D@Back.offset"] = new Vector2(-320, 0),
+            ["Front/BoxCollider2D.isTrigger"] = true, ["Front/BoxCollider2D.size"] = new Vector2(600, 40), ["Front/BoxCollider2D.offset"] = new Vector2(-320, -300),
+            ["Back/BoxCollider2D.isTrigger"] = true, ["Back/BoxCollider2D.size"] = new Vector2(600, 40), ["Back/BoxCollider2D.offset"] = new Vector2(-320, 0),
             // The puzzle's board: a place per piece, a strip across the board each (the shuffle puts up to three pieces
             // below the board, at -210).
-            ["BoxCollider2D@Place00.isTrigger"] = true, ["BoxCollider2D@Place00.size"] = new Vector2(616, 150), ["BoxCollider2D@Place00.offset"] = new Vector2(0, 300),
-            ["BoxCollider2D@Place01.isTrigger"] = true, ["BoxCollider2D@Place01.size"] = new Vector2(616, 150), ["BoxCollider2D@Place01.offset"] = new Vector2(0, 150),
-            ["BoxCollider2D@Place02.isTrigger"] = true, ["BoxCollider2D@Place02.size"] = new Vector2(616, 150), ["BoxCollider2D@Place02.offset"] = new Vector2(0, 0),
+            ["Place00/BoxCollider2D.isTrigger"] = true, ["Place00/BoxCollider2D.size"] = new Vector2(616, 150), ["Place00/BoxCollider2D.offset"] = new Vector2(0, 300),
+            ["Place01/BoxCollider2D.isTrigger"] = true, ["Place01/BoxCollider2D.size"] = new Vector2(616, 150), ["Place01/BoxCollider2D.offset"] = new Vector2(0, 150),
+            ["Place02/BoxCollider2D.isTrigger"] = true, ["Place02/BoxCollider2D.size"] = new Vector2(616, 150), ["Place02/BoxCollider2D.offset"] = new Vector2(0, 0),
             ["DoTweenControllerSetting.playOnAwake"] = true,  // a flyer's drop tweens, which UI_Chirashi waits for, start themselves
         };
 
@@ -243,7 +243,7 @@ namespace UnityEngine
         {
             var name = f.Name.StartsWith("<") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name;
             var type = owner.GetType().Name;
-            return Values.TryGetValue(type + "@" + owner.name + "." + name, out var v) || Values.TryGetValue(type + "." + name, out v) ? v : null;
+            return Values.TryGetValue(owner.name + "/" + type + "." + name, out var v) || Values.TryGetValue(type + "." + name, out v) ? v : null;
         }
 
         /// <summary>A plain serializable object's null references (as GalleryController's detail header holds), made
