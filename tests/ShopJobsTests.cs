@@ -39,6 +39,21 @@ public class ShopJobsTests
         Assert.IsType<UI_DialogShopComplete>(Core.I.App.dialogManager.GetTopDialog());
     }
 
+    [Fact]
+    public void AnInteriorBoughtForCoinInTheInteriorShopIsListedInTheStockList()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Footer.OnButtonClick ButtonShop", "call UI_Footer.OnButtonClick ButtonShopInterior", "wait 5");
+        var coin = User.Coin;
+        // The Normal tab lists interior 1 for 500 coin (InteriorShop 1).
+        Game.Run(s, "call ShopController@ShopInterior.OnButtonInteriaShopListFilter 1", "call ShopController@ShopInterior.OnButtonShopItemClick ShopInterior/scrShopList/content/Present1",
+            "call ShopController@ShopInterior.OnButtonInteriorShopBuyClick", "wait 3");
+        Assert.Equal((coin - 500, 1), (User.Coin, User.GetInteriorNum(1)));
+        Assert.IsType<UI_DialogShopComplete>(Core.I.App.dialogManager.GetTopDialog());
+        Game.Run(s, "call ShopController.OnButtonStockListClick", "wait 3", "call StockListController.OnInteriorListButtonClick", "wait 1");
+        Assert.Equal(0, Object.FindObjectsOfType<UI_PresentItem>().Single().listIdx);
+    }
+
     [Theory]
     [InlineData("dia_10", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem2/buy.OnPointerClick")]
     [InlineData("vip_week", "call ShopController.OnButtonDiaShopClick", "call Button@DiaShopItem0/detailVip.OnPointerClick", "call UI_DialogVipBuyCheck.OnWeekClick")]
@@ -63,7 +78,7 @@ public class ShopJobsTests
     {
         var s = Gacha();
         var coin = User.Coin;
-        Game.Run(s, "call GachaController.OnButtonGachaClick Gacha0", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 10");
+        Assert.Empty(Game.Exceptions(s, "call GachaController.OnButtonGachaClick Gacha0", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 10"));
         Assert.Equal(coin - 300, User.Coin); // Gacha 1 costs 300 coin
         var drawn = Object.FindObjectsOfType<UI_GachaElectItem>().Single(i => i.name == "GachaSelect0").GachaItem;
         var toy = Core.I.App.master.gachaItems[drawn.gachaItemId].itemId;
@@ -72,6 +87,32 @@ public class ShopJobsTests
         Assert.Equal(before + 1, User.GetToyNum(toy));
         Assert.IsType<UI_DialogGachaComplete>(Core.I.App.dialogManager.GetTopDialog());
     }
+
+    [Fact]
+    public void TheDiaGachaDrawsForDia()
+    {
+        var s = Gacha();
+        var (coin, dia) = (User.Coin, User.Dia);
+        Game.Run(s, "call GachaController.OnButtonGachaClick Gacha2", "wait 1", "call UI_DialogGachaConfirm.OnButtonYesClick", "wait 10");
+        Assert.Equal((coin, dia - 25), (User.Coin, User.Dia)); // Gacha 3 costs 25 dia
+        Assert.Equal(2, Object.FindObjectsOfType<UI_GachaElectItem>().Count(i => i.name.StartsWith("GachaSelect")));
+    }
+
+    [Fact]
+    public void TheDiaPackIsBoughtForDiaUpToItsLimit()
+    {
+        var s = Shop();
+        var dia = User.Dia;
+        Game.Run(s, "call UI_Pack.OnButtonPackShopClick", "wait 2", "call Button@PackShopItem1/buttonBuy.OnPointerClick", "wait 2",
+            "call UI_DialogPackShopConfirm.OnButtonYesClick", "wait 3");
+        Assert.Equal(dia - 20, User.Dia); // Pack 2: 20 dia for present 11 and a key, once
+        Assert.Contains(User.PresentList, p => p.presentId == 11);
+        var bought = Object.FindObjectsOfType<UI_PackShopItem>().Single(i => i.name == "PackShopItem1");
+        Assert.Equal((false, true), (Shown(bought, "buttonBuy"), Shown(bought, "buttonPaid")));
+    }
+
+    static bool Shown(UI_PackShopItem item, string field) =>
+        ((Component)typeof(UI_PackShopItem).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(item)).gameObject.activeSelf;
 
     /// <summary>From the gacha without tickets: the ticket gacha's shortfall dialog leads to the roulette.</summary>
     static void ToRoulette(Session s)
