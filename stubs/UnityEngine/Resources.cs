@@ -93,24 +93,35 @@ namespace UnityEngine
         };
 
         /// <summary>Serialized references whose object the code shows to lie below a panel of the owner: "Type.field" ->
-        /// the panel's path. UI_DialogNickName shows and hides textErrMsg's parent, DebugImageTestController hides
-        /// stateIcon's (not themselves).</summary>
+        /// the panel's path ("." for the owner's own object). UI_DialogNickName shows and hides textErrMsg's parent,
+        /// DebugImageTestController hides stateIcon's (not themselves); a present's draggable moves the present.</summary>
         public static readonly Dictionary<string, string> FieldParents = new Dictionary<string, string>
         {
             ["UI_DialogNickName.textErrMsg"] = "ErrorPanel",
             ["UI_DialogTutorialNickName.textErrMsg"] = "ErrorPanel",
             ["DebugImageTestController.stateIcon"] = "StrokeIcon",
+            ["UI_Present.draggable"] = ".",
         };
 
-        /// <summary>Inspector values that a scene or prefab gives a component's fields (or a data asset's): "Type.field" (or "object/Type.field" for the
-        /// object of that name) -> value; for a reference, the path of the object below the owner's. A recycling grid list needs its
-        /// columns and visible rows; a list of labels, one per case the code has. The Shop scene's second shop sells interiors,
-        /// and the puzzle select pages through the frames that it copies into "Contents".</summary>
+        /// <summary>Inspector values that a scene or prefab gives a component's fields or properties (or a data asset's): "Type.field"
+        /// (or "object/Type.field" for the object of that name) -> value; for a reference, the path of the object below the owner's.
+        /// A recycling grid list needs its columns and visible rows; a list of labels, one per case the code has. The Shop scene's
+        /// second shop sells interiors, and the puzzle select pages through the frames that it copies into "Contents". The UI
+        /// cameras show the canvas (not scaled here) pixel for pixel; the places that things are dropped on are triggers: a
+        /// room's shelves are wider than a present and lie below where a new one starts (-400, -150).</summary>
         public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
         {
             ["UI_ScrollExt.ColNum"] = 3,
             ["UI_ScrollExt.RowNum"] = 3,
             ["ShopController.strSortTypes"] = new[] { "新着順", "価格順", "テーマ順" }, // the labels of SortShopList's three orders
+            ["Camera.orthographicSize"] = 667f,  // half the screen's height
+            ["Front/BoxCollider2D.isTrigger"] = true, ["Front/BoxCollider2D.size"] = new Vector2(600, 40), ["Front/BoxCollider2D.offset"] = new Vector2(-320, -300),
+            ["Back/BoxCollider2D.isTrigger"] = true, ["Back/BoxCollider2D.size"] = new Vector2(600, 40), ["Back/BoxCollider2D.offset"] = new Vector2(-320, 0),
+            // The puzzle's board: a place per piece, a strip across the board each (the shuffle puts up to three pieces
+            // below the board, at -210).
+            ["Place00/BoxCollider2D.isTrigger"] = true, ["Place00/BoxCollider2D.size"] = new Vector2(616, 150), ["Place00/BoxCollider2D.offset"] = new Vector2(0, 300),
+            ["Place01/BoxCollider2D.isTrigger"] = true, ["Place01/BoxCollider2D.size"] = new Vector2(616, 150), ["Place01/BoxCollider2D.offset"] = new Vector2(0, 150),
+            ["Place02/BoxCollider2D.isTrigger"] = true, ["Place02/BoxCollider2D.size"] = new Vector2(616, 150), ["Place02/BoxCollider2D.offset"] = new Vector2(0, 0),
             ["DoTweenControllerSetting.playOnAwake"] = true,  // a flyer's drop tweens, which UI_Chirashi waits for, start themselves
             ["ShopInterior/ShopController.shopType"] = 1,  // ShopType.Interior
             ["select/ScrollRect.content"] = "Contents",
@@ -137,15 +148,19 @@ namespace UnityEngine
 
         /// <summary>Objects below a component that the code shows to be there: type -> (path, component). The mission
         /// dialog's rows Mission0-2 (found by a pattern) are the day's three missions, and its event and permanent row
-        /// templates are rows already (their copies keep the dialog they point to); a room's present area holds a
-        /// shelf, whose front and back colliders give the width the room score is divided by.</summary>
+        /// templates are rows already (their copies keep the dialog they point to); a room's present area holds a rack's
+        /// shelf, whose front and back colliders give the width the room score is divided by and take the presents dropped
+        /// on them (the area's Rigidbody2D lets them trigger).</summary>
         public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
         {
             ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne"),
                 ("EventMission", "UI_DialogEventMission"), ("PermMission", "UI_DialogPermanentMission") },
             ["UI_DialogTutorialMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne") },
             ["UI_DialogStartDashBonus"] = Enumerable.Range(1, 7).Select(day => ("Window/Days/Row/LoginDay (" + day + ")", "UI_DialogStartDashBonusDay")).ToArray(),  // by name, four levels down (today's stamp moves up there)
-            ["UI_Room"] = new[] { ("presentArea/shelf_1/Front", "BoxCollider2D"), ("presentArea/shelf_1/Back", "BoxCollider2D") },
+            // A puzzle level's grid holds three pieces, each in a cell that moves it; the board a place for each.
+            ["UI_PuzzleMove"] = Enumerable.Range(0, 3).SelectMany(i => new[] { ("Cell0" + i + "/Move0" + i, "UI_PuzzleMoveItem"), ("Cell0" + i + "/Move0" + i, "BoxCollider2D") }).ToArray(),
+            ["UI_PuzzleGame"] = Enumerable.Range(0, 3).Select(i => ("Board/Place0" + i, "BoxCollider2D")).Prepend(("Board", "Rigidbody2D")).ToArray(),
+            ["UI_Room"] = new[] { ("presentArea", "Rigidbody2D"), ("presentArea/Rack1/shelf_1/Front", "BoxCollider2D"), ("presentArea/Rack1/shelf_1/Back", "BoxCollider2D") },
             ["UI_Header"] = new[] { ("ButtonMenu", "Cymemex.Library.DoTweenController") },  // OnButtonMenuClick plays the tapped button's tween
         };
 
@@ -216,9 +231,7 @@ namespace UnityEngine
             {
                 var type = f.FieldType;
                 var old = f.GetValue(owner);
-                var key = owner.GetType().Name + "." + f.Name;
-                if ((Values.TryGetValue(owner.name + "/" + key, out var v) || Values.TryGetValue(key, out v))
-                    && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType && Equals(old, Activator.CreateInstance(type))))
+                if (Value(owner, f) is object v && (old is null or System.Collections.IList { Count: 0 } || type.IsValueType))
                     f.SetValue(owner, old = v is string at && typeof(Component).IsAssignableFrom(type) ? owner.transform.Find(at).GetComponent(type) : v);
                 var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                 if (element != null && typeof(Object).IsAssignableFrom(element) && (old as System.Collections.IList)?.Cast<object>().All(o => o == null) != false && Make(owner, f.Name, element, depth) is Object one)
@@ -242,6 +255,14 @@ namespace UnityEngine
                 Fill(owner.transform.Find(path).gameObject.AddComponent(ProjectTypes.Find(component)), depth - 1);
         }
 
+        /// <summary>The Values entry for a field of the owner (an auto-property's by the property's name).</summary>
+        static object Value(Component owner, FieldInfo f)
+        {
+            var name = f.Name.StartsWith("<") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name;
+            var type = owner.GetType().Name;
+            return Values.TryGetValue(owner.name + "/" + type + "." + name, out var v) || Values.TryGetValue(type + "." + name, out v) ? v : null;
+        }
+
         /// <summary>A plain serializable object's null references (as GalleryController's detail header holds), made
         /// as the owner's children.</summary>
         static void FillPlain(Component owner, object plain, int depth)
@@ -254,8 +275,9 @@ namespace UnityEngine
         static Object Make(Component owner, string name, Type type, int depth)
         {
             if (type.IsAbstract) return null;
-            // A reference to a type that an object above holds is that object (a row pointing at its dialog).
-            if (typeof(Component).IsAssignableFrom(type) && owner.transform.parent?.gameObject.GetComponentsInParent(type, true).FirstOrDefault() is Component above) return above;
+            // A reference to a type that an object above holds is that object (a row pointing at its dialog); every
+            // object holds a Transform, so a Transform field is an object of its own.
+            if (typeof(Component).IsAssignableFrom(type) && !typeof(Transform).IsAssignableFrom(type) && owner.transform.parent?.gameObject.GetComponentsInParent(type, true).FirstOrDefault() is Component above) return above;
             if (IsPrefabReference(name, type))
             {
                 var t = PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var part) ? ProjectTypes.Find(part) : null;
@@ -283,7 +305,8 @@ namespace UnityEngine
             Component s = null;
             var single = !owner.gameObject.asset && Singles.TryGetValue(type, out s);
             if (single && s != null) return s;
-            var c = Child(owner, name).gameObject.AddComponent(type);
+            // A shared object lies at the scene's root object, not in the first object that refers to it.
+            var c = Child(single ? SceneManagement.SceneBuilder.Controllers[0] : owner, name).gameObject.AddComponent(type);
             if (single) Singles[type] = c;
             Fill(c, single ? Depth : depth - 1);
             if (PrefabParts.TryGetValue(owner.GetType().Name + "." + name, out var also)) Fill(c.gameObject.AddComponent(ProjectTypes.Find(also)), depth - 1);
@@ -347,7 +370,9 @@ namespace UnityEngine
 
         internal static Transform Child(Component owner, string name, bool rect = false)
         {
-            var parent = FieldParents.TryGetValue(owner.GetType().Name + "." + name, out var at) ? owner.transform.Find(at) ?? owner.transform : owner.transform;
+            FieldParents.TryGetValue(owner.GetType().Name + "." + name, out var at);
+            if (at == ".") return owner.transform;
+            var parent = at != null ? owner.transform.Find(at) ?? owner.transform : owner.transform;
             var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
             go.blank = true;
             go.transform.SetParentQuiet(parent);
