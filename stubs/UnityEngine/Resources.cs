@@ -150,7 +150,7 @@ namespace UnityEngine
         /// dialog's rows Mission0-2 (found by a pattern) are the day's three missions, and its event and permanent row
         /// templates are rows already (their copies keep the dialog they point to); a room's present area holds a rack's
         /// shelf, whose front and back colliders give the width the room score is divided by and take the presents dropped
-        /// on them (the area's Rigidbody2D lets them trigger).</summary>
+        /// on them (the shelf's Rigidbody2D lets them trigger, also for a present in the area, as Tutorial4's is).</summary>
         public static readonly Dictionary<string, (string name, string component)[]> Children = new Dictionary<string, (string, string)[]>
         {
             ["UI_DialogMission2"] = new[] { ("Mission0", "UI_DialogMissionOne"), ("Mission1", "UI_DialogMissionOne"), ("Mission2", "UI_DialogMissionOne"),
@@ -160,7 +160,7 @@ namespace UnityEngine
             // A puzzle level's grid holds three pieces, each in a cell that moves it; the board a place for each.
             ["UI_PuzzleMove"] = Enumerable.Range(0, 3).SelectMany(i => new[] { ("Cell0" + i + "/Move0" + i, "UI_PuzzleMoveItem"), ("Cell0" + i + "/Move0" + i, "BoxCollider2D") }).ToArray(),
             ["UI_PuzzleGame"] = Enumerable.Range(0, 3).Select(i => ("Board/Place0" + i, "BoxCollider2D")).Prepend(("Board", "Rigidbody2D")).ToArray(),
-            ["UI_Room"] = new[] { ("presentArea", "Rigidbody2D"), ("presentArea/Rack1/shelf_1/Front", "BoxCollider2D"), ("presentArea/Rack1/shelf_1/Back", "BoxCollider2D") },
+            ["UI_Room"] = new[] { ("presentArea/Rack1/shelf_1", "Rigidbody2D"), ("presentArea/Rack1/shelf_1/Front", "BoxCollider2D"), ("presentArea/Rack1/shelf_1/Back", "BoxCollider2D") },
             ["UI_Header"] = new[] { ("ButtonMenu", "Cymemex.Library.DoTweenController") },  // OnButtonMenuClick plays the tapped button's tween
         };
 
