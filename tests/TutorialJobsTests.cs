@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Cymemex.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -22,25 +23,100 @@ public class TutorialJobsTests
         }
     }
 
+    const string Message = "call UI_MessageWindow.OnPointerClick", Cursor = "call UI_TutorialCursor.OnPointerClick";
+
+    /// <summary>Taps once a second for the given seconds.</summary>
+    static void TapEachSecond(Session s, int seconds, params string[] taps)
+    {
+        for (var i = 0; i < seconds; i++) Game.Run(s, taps.Append("wait 1").ToArray());
+    }
+
+    /// <summary>Strokes Rilakkuma: StrokeController counts drags a second apart on the real clock, and the fifth one
+    /// ends the wait through the StrokeEvent that the scene wires to the cursor's OnStroke.</summary>
+    static void Stroke(Session s)
+    {
+        for (var i = 0; i < 5; i++)
+        {
+            if (i > 0) Thread.Sleep(1010);
+            s.Run("call StrokeController@cursorStroke/strokeController.OnDrag");
+        }
+        s.Run("call UI_TutorialCursor@cursorStroke.OnStroke");
+    }
+
     [Fact]
-    public void FirstRunStartsTheTutorialFromTheMovieAndTutorial1LeadsToTutorial2()
+    public void ANewUserTapsThroughTheWholeTutorialToHomeAndTheServerKeepsWhatItGave()
     {
         var s = Game.Boot();
         Game.Run(s, "call TitleController.OnButtonStartClick", "wait 1", "call UI_DialogFirstRunPrivacyPolicy.OnYesClick", "wait 1",
-            "call TitleController.OnButtonStartClick", "wait 3", "call UI_DialogTutorialSkip.OnYesClick", "wait 15");
-        // Step 0 plays the intro movie, which records step 2 and goes on to Tutorial1.
-        Assert.Equal("Tutorial1", Scene);
-        Assert.Equal(2, User.TutorialStep);
-        Game.Run(s, "call UI_DialogTutorialNickName.set_Nickname くま", "call UI_DialogTutorialNickName.set_Term true",
+            "call TitleController.OnButtonStartClick", "wait 3", "call UI_DialogTutorialSkip.OnYesClick", "wait 15",
+            "call UI_DialogTutorialNickName.set_Nickname くま", "call UI_DialogTutorialNickName.set_Term true",
             "call UI_DialogTutorialNickName.OnButtonOkClick", "wait 3");
-        Assert.Equal(3, User.TutorialStep);
-        Assert.Equal("くま", User.Nickname);
-        TapThrough(s, "Tutorial1", "UI_MessageWindow.OnPointerClick", "UI_TutorialCursor.OnPointerClick",
-            "UI_DialogTutorialToyGet.OnButtonPlaceClick", "UI_DialogTutorialSummary.OnButtonOkClick");
+        Assert.Equal("Tutorial1", Scene); // after the movie
+        TapEachSecond(s, 25, Message, Cursor);
+        Game.Run(s, "call UI_DialogTutorialToyGet.OnButtonPlaceClick");
+        TapEachSecond(s, 25, Message, Cursor);
+        Game.Run(s, "call UI_DialogTutorialSummary.OnButtonOkClick", "wait 5");
         Assert.Equal("Tutorial2", Scene);
-        Assert.Equal(8, User.TutorialStep);
-        Assert.False(User.Tutorial);
-        Assert.Contains(User.ToyList, t => t.toyId == 95);
+        TapEachSecond(s, 8, Message, Cursor);
+        Stroke(s);
+        TapEachSecond(s, 28, Message, Cursor);
+        Thread.Sleep(2100); // a 2 s pause resets the count
+        Game.Run(s, "wait 0.1");
+        Stroke(s);
+        TapEachSecond(s, 14, Message, Cursor);
+        Game.Run(s, "call UI_DialogTutorialSummary.OnButtonOkClick");
+        TapEachSecond(s, 8, Message, Cursor);
+        Game.Run(s, "wait 5");
+        Assert.Equal("Tutorial3", Scene);
+        TapEachSecond(s, 12, Message, Cursor);
+        Game.Run(s, "wait 3");
+        Assert.Equal("Tutorial4", Scene);
+        TapEachSecond(s, 3, Message);
+        // Rilakkuma's present starts beside the shelf: dragged 200 down, it lies on the shelf's front and the submit is on.
+        var drag = "call UI_Draggable@presentOriginal(Clone).On";
+        Game.Run(s, "wait 3", drag + "BeginDrag @375,667", drag + "Drag @375,467", drag + "EndDrag @375,467", "wait 1");
+        Assert.True(Object.FindObjectOfType<App.UI.UI_Present>().inEnterShelf);
+        Game.Run(s, Cursor, "call Tutorial4Controller.OnPresentControllerSubmit");
+        TapEachSecond(s, 6, Message);
+        Game.Run(s, "call UI_DialogTutorialSummary.OnButtonOkClick");
+        TapEachSecond(s, 22, Message, Cursor);
+        Game.Run(s, "call UI_DialogTutorialUseKeyCleaning.OnButtonYesClick", "wait 5");
+        Assert.Equal("TutorialCleaning", Scene);
+        TapEachSecond(s, 60, Message, "call TutorialCleaningController.OnButtonGetCoinClick", Cursor);
+        Game.Run(s, "call TutorialCleaningController.GetCoin coinOriginal(Clone)", "call TutorialCleaningController.OnButtonFinishCleaningClick", "wait 4",
+            "call UI_DialogTutorialSummary.OnButtonOkClick", "wait 5");
+        Assert.Equal("Tutorial6", Scene);
+        TapEachSecond(s, 14, Message, Cursor);
+        Game.Run(s, "call UI_DialogTutorialMissionRewardItem.OnButtonOkClick");
+        TapEachSecond(s, 8, Message);
+        Game.Run(s, "call UI_DialogTutorialMissionRewardLevel.OnButtonShopClick", "wait 4", "call UI_DialogTutorialSummary.OnButtonOkClick", "wait 5");
+        Assert.Equal("Tutorial7", Scene);
+        TapEachSecond(s, 16, Message);
+        Game.Run(s, "call Tutorial7Controller.OnButtonShopItemClick content/Toy1", "wait 1", "call Tutorial7Controller.OnButtonShopBuyClick", "wait 2");
+        TapEachSecond(s, 2, Message);
+        Game.Run(s, "call UI_DialogTutorialToyGet.OnButtonPlaceClick", "wait 5");
+        Assert.Equal("Tutorial8", Scene);
+        TapEachSecond(s, 22, Message, Cursor);
+        Game.Run(s, "call UI_DialogTutorialDressWall.OnOkButtonClick");
+        TapEachSecond(s, 2, Message);
+        Game.Run(s, "call UI_DialogTutorialDressFloor.OnOkButtonClick");
+        TapEachSecond(s, 3, Message);
+        Game.Run(s, "wait 4", "call UI_DialogTutorialSummary.OnButtonOkClick");
+        TapEachSecond(s, 5, Message);
+        Game.Run(s, "wait 10");
+        Assert.Equal("Home", Scene);
+        Assert.True(User.Tutorial);
+
+        // The server keeps the save that the tutorial's end sent: read back, it holds the tutorial's toy, the present from
+        // Rilakkuma on the shelf, the cleared mission whose reward was received and the toy bought in the shop.
+        var read = false;
+        Core.I.App.api.GetUserData(ok => read = ok);
+        Game.Run(s, "wait 2");
+        Assert.True(read);
+        Assert.Equal(new[] { 95, 1 }, User.ToyList.Select(t => t.toyId));
+        Assert.Equal(951, Assert.Single(User.PresentList).presentId);
+        Assert.Equal("Rack1/shelf_1/Front", Assert.Single(User.room.displayPresents).place);
+        Assert.Contains(User.dailyMissionCleared, m => m.missionId == 2);
     }
 
     static readonly string[] Taps = { "UI_MessageWindow.OnPointerClick", "UI_TutorialCursor.OnPointerClick",
