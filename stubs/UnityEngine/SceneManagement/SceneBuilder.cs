@@ -31,6 +31,8 @@ namespace UnityEngine.SceneManagement
             // HomeController gets the room and scoring controllers with GetComponent, PutToyController the room's.
             // HomeAdController shows Home's interstitial.
             ["Home"] = new[] { "HomeController+RoomController+RoomScoringController+PutToyController", "HomeAdController" },
+            // Tutorial3Controller.Awake reads the room that FloorController's Awake loads: the floor wakes first.
+            ["Tutorial3"] = new[] { "FloorController", "Tutorial3Controller" },
         };
 
         /// <summary>Scene objects that the code shows to hold a component: scene -> (path, component, active at load).
