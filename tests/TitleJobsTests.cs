@@ -86,7 +86,7 @@ public class TitleJobsTests
             "call DebugSoundTestController.OnBackButtonClick", "wait 3", "call DevelopController.OnButtonBack", "wait 10",
             "call TitleController.OnButtonImageTestClick", "wait 3", "call DebugImageTestController.OnButtonTypeClick 1", "call DebugImageTestController.OnButtonClick 1");
         var name = (UnityEngine.UI.Text)typeof(DebugImageTestController).GetField("textName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Live<DebugImageTestController>());
-        Assert.Equal("12. くまのボールとコリラックマ", name.text); // the second present
+        Assert.Equal("12. くまのボールとこぐま", name.text); // the second present
     }
 
     [Theory]
