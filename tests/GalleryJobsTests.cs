@@ -78,14 +78,25 @@ public class GalleryJobsTests
         Game.Run(s, "call Button@select/easy.OnPointerClick", "wait 1", "call Button@loading/start.OnPointerClick", "wait 3", "call UI_DialogOk.OnOkClick",
             "call Button@game/Board/Bottom/Hints.OnPointerClick", "wait 1", "call UI_DialogYesNo.OnYesClick", "wait 5");
         Assert.False(app.user.PuzzleList.Single(p => p.productId == 1).easy);
-        foreach (var (piece, up) in new[] { ("Easy/Move/Cell00/Move00", 510), ("Easy/Move/Cell01/Move01", 360), ("Easy/Move/Cell02/Move02", 210) })
-            Game.Run(s, "call UI_PuzzleMoveItem@" + piece + ".OnBeginDrag @375,100", "call UI_PuzzleMoveItem@" + piece + ".OnDrag @375," + (100 + up),
-                "call UI_PuzzleMoveItem@" + piece + ".OnEndDrag @375," + (100 + up), "wait 1");
-        Game.Run(s, "wait 5");
+        void Drags(string level)
+        {
+            foreach (var (piece, up) in new[] { ("/Move/Cell00/Move00", 510), ("/Move/Cell01/Move01", 360), ("/Move/Cell02/Move02", 210) })
+                Game.Run(s, "call UI_PuzzleMoveItem@" + level + piece + ".OnBeginDrag @375,100", "call UI_PuzzleMoveItem@" + level + piece + ".OnDrag @375," + (100 + up),
+                    "call UI_PuzzleMoveItem@" + level + piece + ".OnEndDrag @375," + (100 + up), "wait 1");
+            Game.Run(s, "wait 5");
+        }
+        Drags("Easy");
         Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).easy);
         var gift = app.master.gifts.Single();
         Assert.Equal(app.master.puzzleItems[1].easyReward, gift.num);
         Assert.True(Object.FindObjectOfType<UI_PuzzleSelect>().gameObject.activeInHierarchy);
+        // In the same visit, back on the first puzzle, its normal level is played: the hint (the video one is used up) is paid with coins and places a piece.
+        coin = app.user.Coin;
+        Assert.Empty(Game.Exceptions(s, "call Button@select/normal.OnPointerClick", "wait 1", "call Button@loading/start.OnPointerClick", "wait 3",
+            "call Button@game/Board/Bottom/Hints.OnPointerClick", "wait 1", "call UI_DialogYesNo.OnYesClick", "wait 5"));
+        Assert.Equal((coin - app.master.puzzle[1].hintPrice, 2), (app.user.Coin, Object.FindObjectOfType<UI_PuzzleMove>().RemainPiece));
+        Drags("Normal");
+        Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).normal);
     }
 
     [Fact]

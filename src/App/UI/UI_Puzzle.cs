@@ -9,7 +9,7 @@ namespace App.UI
     /// <summary>
     /// The puzzle scene's root. It fetches the user's puzzles, then runs its panels: choosing a
     /// puzzle and a level, the loading page, the game and the in-game menu. A solved level is
-    /// reported to the server and the choice comes back.
+    /// reported to the server and the scene is loaded again, paged to the puzzle last chosen.
     /// </summary>
     public class UI_Puzzle : MonoBehaviour
     {
@@ -59,7 +59,7 @@ namespace App.UI
         void Cleared()
         {
             App.api.PuzzleClear(select.SelectId, level == PuzzleLevel.Easy, level == PuzzleLevel.Normal, level == PuzzleLevel.Hard,
-                ok => App.api.GetPuzzle(_ => Show(select)));
+                ok => Core.I.ChangeScene("Puzzle"));
         }
 
         /// <summary>Shows one panel. It is switched on before the others are switched off: the menu, at its first
