@@ -125,6 +125,10 @@ namespace UnityEngine
             ["DoTweenControllerSetting.playOnAwake"] = true,  // a flyer's drop tweens, which UI_Chirashi waits for, start themselves
             ["ShopInterior/ShopController.shopType"] = 1,  // ShopType.Interior
             ["select/ScrollRect.content"] = "Contents",
+            // The OK dialogs that neither their opener closes nor sets to close themselves have AutoClose ticked.
+            ["dialogPutToy/UI_DialogPutToy.AutoClose"] = true, ["DialogUserBackup/UI_DialogUserBackup.AutoClose"] = true,
+            ["takePresentDialog/UI_DialogOk.AutoClose"] = true, ["takeInteriorDialog/UI_DialogOk.AutoClose"] = true,
+            ["UI_DialogExtendRoom/UI_DialogOk.AutoClose"] = true,
         };
 
         /// <summary>Components that a blank object holding the type does not hold, where the code asks for them and does without:
