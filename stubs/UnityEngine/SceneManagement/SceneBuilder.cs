@@ -15,12 +15,13 @@ namespace UnityEngine.SceneManagement
             // them later with FindObjectOfType ("A+B": one object holding both components).
             // The relay of the named loggers comes first, so that it hears the other objects' Awake.
             // The full-screen ads are found by tag ("A+B#Tag"): the cleaning's flyer ads, Home's and the debug panel's.
+            // SSCameraSizeManager keeps itself and computes the SSCamera cameras' size from the screen.
             ["Boot"] = new[] { "DebugLogPresenter+DontDestroyOnLoadObject", "DataStore+DontDestroyOnLoadObject", "BootToSplash",
                 "MaioVideo+DontDestroyOnLoadObject", "ApplovinVideo+DontDestroyOnLoadObject", "AtsurilaAdbrix",
                 "ApplovinInterstitial+DontDestroyOnLoadObject#ApplovinInterstitial", "AdmobInterstitial+DontDestroyOnLoadObject#AdmobInterstitial",
                 "AdmobInterstitial+DontDestroyOnLoadObject#AdmobInterstitialNative", "NendInterstitial+DontDestroyOnLoadObject#NendInterstitial",
                 "NendFullboard+DontDestroyOnLoadObject#NendInterstitialNative", "FANInterstitial+DontDestroyOnLoadObject#FANInterstitial",
-                "AdmobRewardVideo+DontDestroyOnLoadObject", "CustomUrlScheme+DontDestroyOnLoadObject" },
+                "AdmobRewardVideo+DontDestroyOnLoadObject", "CustomUrlScheme+DontDestroyOnLoadObject", "SSCameraSizeManager" },
             // The splash plays while Invoke loads the asset bundle manifest and then opens Title.
             ["Splash"] = new[] { "SplashController", "InvokeController" },
             ["VisitingFriend"] = new[] { "VisitFriendController" },
