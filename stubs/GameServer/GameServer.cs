@@ -149,6 +149,7 @@ public sealed partial class GameServer : IDisposable
     {
         ["prod_host"] = BaseAddress, ["vip"] = true, ["staging"] = false, ["minigames"] = true, ["interior"] = true,
         ["follow_limit"] = FollowLimit, ["follower_limit"] = FollowLimit,
+        ["admob_b"] = 50, ["admob_r"] = 50, ["nend_b"] = 50, ["nend_r"] = 50,  // the puzzle banners' shares in percent: AdMob below admob_*, nend the rest
     };
 
     // ---- request fields ----
