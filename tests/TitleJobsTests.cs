@@ -75,6 +75,22 @@ public class TitleJobsTests
     }
 
     [Fact]
+    public void TheMenusBackupCodeMovesTheDataToAFreshInstallAtTheTitle()
+    {
+        var s = Game.Home();
+        Game.Run(s, "call UI_Header.OnButtonMenuClick ButtonMenu", "wait 1", "call UI_DialogMenu.OnButtonBackupClick", "wait 3");
+        var (id, code) = (Live<UI_DialogUserBackup>().UserId, Live<UI_DialogUserBackup>().Password);
+        Game.Run(s, "call UI_DialogUserBackup.OnOkClick", "wait 1");
+        Assert.IsType<UI_DialogMenu>(Core.I.App.dialogManager.GetTopDialog());  // OK closed the code's dialog
+        s = Game.Boot();
+        Game.Run(s, "call TitleController.OnButtonUserMoveClick", "wait 1", "call InputField@inputUserId.set_text " + id,
+            "call InputField@inputPassword.set_text " + code, "call UI_DialogUserMove.OnButtonYesClick", "wait 3");
+        Assert.Equal("データを引き継ぎました", ((UI_DialogOk)Core.I.App.dialogManager.GetTopDialog()).text);
+        Game.Run(s, "call UI_DialogOk.OnOkClick", "call TitleController.OnButtonStartClick", "wait 10");
+        Assert.Equal(("Home", id), (SceneManager.GetActiveScene().name, Core.I.App.user.id));
+    }
+
+    [Fact]
     public void TitleDebugButtonsRunTheDevelopSoundAndImageScreens()
     {
         var s = Game.Boot();

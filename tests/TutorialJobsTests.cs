@@ -31,7 +31,7 @@ public class TutorialJobsTests
         for (var i = 0; i < seconds; i++) Game.Run(s, taps.Append("wait 1").ToArray());
     }
 
-    /// <summary>Strokes Rilakkuma: StrokeController counts drags a second apart on the real clock, and the fifth one
+    /// <summary>Strokes the bear: StrokeController counts drags a second apart on the real clock, and the fifth one
     /// ends the wait through the StrokeEvent that the scene wires to the cursor's OnStroke.</summary>
     static void Stroke(Session s)
     {
@@ -72,7 +72,7 @@ public class TutorialJobsTests
         Game.Run(s, "wait 3");
         Assert.Equal("Tutorial4", Scene);
         TapEachSecond(s, 3, Message);
-        // Rilakkuma's present starts beside the shelf: dragged 200 down, it lies on the shelf's front and the submit is on.
+        // The bear's present starts beside the shelf: dragged 200 down, it lies on the shelf's front and the submit is on.
         var drag = "call UI_Draggable@presentOriginal(Clone).On";
         Game.Run(s, "wait 3", drag + "BeginDrag @375,667", drag + "Drag @375,467", drag + "EndDrag @375,467", "wait 1");
         Assert.True(Object.FindObjectOfType<App.UI.UI_Present>().inEnterShelf);
@@ -108,7 +108,7 @@ public class TutorialJobsTests
         Assert.True(User.Tutorial);
 
         // The server keeps the save that the tutorial's end sent: read back, it holds the tutorial's toy, the present from
-        // Rilakkuma on the shelf, the cleared mission whose reward was received and the toy bought in the shop.
+        // the bear on the shelf, the cleared mission whose reward was received and the toy bought in the shop.
         var read = false;
         Core.I.App.api.GetUserData(ok => read = ok);
         Game.Run(s, "wait 2");
