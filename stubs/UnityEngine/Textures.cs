@@ -20,8 +20,9 @@ namespace UnityEngine
     public partial class Texture2D : Texture
     {
         Color32[] pixels;
-        /// <summary>A blank texture, as a scene's or bundle's missing art.</summary>
-        Texture2D() : this(0, 0) { }
+        /// <summary>A blank texture, as a scene's or bundle's missing art: a placeholder of one plain size.</summary>
+        internal Texture2D() : this(BlankSize, BlankSize) { }
+        internal const int BlankSize = 100;
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) { Resize(width, height); }
         void Resize(int w, int h) { base.width = w; base.height = h; pixels = new Color32[Math.Max(0, w * h)]; }
@@ -87,6 +88,9 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, name = texture?.name ?? "" }; }
+        /// <summary>A blank sprite, as a scene's or bundle's missing art: the whole of a blank texture.</summary>
+        Sprite() : this(new Texture2D(), new Rect(0, 0, Texture2D.BlankSize, Texture2D.BlankSize)) { }
+        Sprite(Texture2D texture, Rect rect) { this.texture = texture; this.rect = rect; name = texture?.name ?? ""; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(texture, rect); }
     }
 }
