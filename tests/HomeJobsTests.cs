@@ -93,18 +93,16 @@ public class HomeJobsTests
     public void An_event_mission_met_gives_its_reward_and_the_next_level_follows()
     {
         var session = Game.Home();
-        // A room the player rated during the event, worth one event point.
-        App.api.SaveRoomScore(new RoomScoringController.Room { eventId = App.api.GetCurrentEvent().id, totalEventPoints = 1 }, _ => { });
+        // The player rates the room during the event with a present on the shelf: its event points meet the first level (1 point).
+        PutPresentOnShelfAndRate(session);
         var coin = App.user.Coin;
-        Game.Run(session, "wait 1", "call HomeController.OnMissionClick", "wait 2", "call UI_DialogMission2.OnCategoryTab 2");
-        var row = Object.FindObjectOfType<UI_DialogEventMission>();
-        ((GameObject)Field(row, "getButton")).GetComponent<Button>().onClick.Invoke();
-        Game.Run(session, "wait 3");
+        Game.Run(session, "call UI_DialogRoomScoreResult.OnClose", "wait 1", "call HomeController.OnMissionClick", "wait 2",
+            "call UI_DialogMission2.OnCategoryTab 2", "call Button@EventMission(Clone)/Buttons/Get.OnPointerClick", "wait 3");
         Assert.Equal(coin + App.master.eventMission[1].rewardNum, App.user.Coin);
-        // Opened again, the dialog shows the next level (1 of its 100 points), not the one received.
+        // Opened again, the dialog shows the next level (the room's points fall short of its 100), not the one received.
         Game.Run(session, "call UI_DialogMissionRewardItem.OnButtonOkClick", "call UI_DialogMission2.OnButtonOkClick", "wait 1",
             "call HomeController.OnMissionClick", "wait 2");
-        row = Object.FindObjectOfType<UI_DialogEventMission>();
+        var row = Object.FindObjectOfType<UI_DialogEventMission>();
         Assert.Equal((2, false), ((int)Field(row, "missionLevel"), ((GameObject)Field(row, "getButton")).activeSelf));
     }
 
@@ -167,18 +165,26 @@ public class HomeJobsTests
     public void A_present_dragged_onto_the_shelf_is_placed_and_counted_in_the_room_score()
     {
         var session = Game.Home();
+        PutPresentOnShelfAndRate(session);
+        Assert.Equal("Rack1/shelf_1/Front", App.user.room.displayPresents.Single().place);
+        // Rating the room counts the present with its shelf's ratio and its size: the total rises above the empty floor's 24.
+        var scoring = Object.FindObjectOfType<RoomScoringController>();
+        var counted = (System.Collections.Generic.List<RoomScoringController.ScorePresent>)Field(scoring, "scorePresents");
+        Assert.Equal((App.user.PresentList[0].presentId, 1f), (counted.Single().pId, counted.Single().shelfEvalRatio));
+        Assert.InRange(((RoomScoringController.Room)Field(scoring, "RoomData")).totalScore, 25, int.MaxValue);
+    }
+
+    /// <summary>The player puts the stock list's first present, drags it onto the shelf, submits and rates floor 1.</summary>
+    static void PutPresentOnShelfAndRate(Session session)
+    {
         Game.Run(session, "call UI_Footer.OnButtonClick ButtonStock", "wait 3", "call StockListController.OnPresentListButtonClick", "wait 1",
             "call StockListController.OnItemClick ItemOriginal(Clone)", "call StockListController.OnButtonPutPresentClick", "wait 8");
         // The new present starts above the shelf; the player drags it 150 down onto the shelf's front and submits.
         var drag = "call UI_Draggable@presentOriginal(Clone).On";
         Game.Run(session, drag + "BeginDrag @375,667", drag + "Drag @375,517", drag + "EndDrag @375,517", "wait 1");
         Assert.True(Object.FindObjectOfType<UI_Present>().inEnterShelf);  // within the shelf: the submit button is on
-        Game.Run(session, "call PresentRackController.OnPresentControllerSubmit", "wait 2");
-        Assert.Equal("Rack1/shelf_1/Front", App.user.room.displayPresents.Single().place);
-        // Rating the room counts the present with its shelf's ratio.
-        Game.Run(session, "call UI_Footer.OnButtonClick ButtonHome", "wait 2", "call UI_DialogRoomRankList.OnButtonRateClick 1", "wait 10");
-        var counted = (System.Collections.Generic.List<RoomScoringController.ScorePresent>)Field(Object.FindObjectOfType<RoomScoringController>(), "scorePresents");
-        Assert.Equal((App.user.PresentList[0].presentId, 1f), (counted.Single().pId, counted.Single().shelfEvalRatio));
+        Game.Run(session, "call PresentRackController.OnPresentControllerSubmit", "wait 2",
+            "call UI_Footer.OnButtonClick ButtonHome", "wait 2", "call UI_DialogRoomRankList.OnButtonRateClick 1", "wait 10");
     }
 
     static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
