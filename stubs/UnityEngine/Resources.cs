@@ -202,12 +202,19 @@ namespace UnityEngine
             catch (MissingMethodException) { return null; }
         }
 
-        /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene.</summary>
+        /// <summary>The components of the prefabs being filled, from the outermost one to the prefab filled now.</summary>
+        static readonly HashSet<Type> filling = new HashSet<Type>();
+
+        /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene. It holds its own objects
+        /// whichever object refers to it, so it is filled to Depth; only a prefab of a component that is being filled
+        /// already (prefabs that refer to each other) is filled to the depth given, which counts down.</summary>
         public static GameObject Prefab(string name, Type component, int depth = -1)
         {
             var go = new GameObject(name) { blank = true };
             go.SetActiveQuiet(false);
-            if (component != null) Fill(go.AddComponent(component), depth < 0 ? Depth : depth);
+            if (component != null && filling.Add(component))
+                try { Fill(go.AddComponent(component), Depth); } finally { filling.Remove(component); }
+            else if (component != null) Fill(go.AddComponent(component), depth < 0 ? Depth : depth);
             MarkAsset(go);
             go.SetActiveQuiet(true);
             return go;
