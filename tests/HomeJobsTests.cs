@@ -196,4 +196,26 @@ public class HomeJobsTests
         Assert.Equal(new[] { "campaign_test_dia" }, App.user.GiftUrlList);
         Assert.Equal(10, Assert.Single(App.master.gifts, g => g.msg == "キャンペーンのダイヤ").num);
     }
+
+    [Fact]
+    public void Receiving_all_gifts_lists_them_and_turns_a_toy_over_its_limit_into_coin()
+    {
+        var session = Game.Home();
+        Game.Run(session, "call UI_DialogInfoDetail.OnButtonOkClick", "wait 1", "call UI_DialogInfo.OnButtonOkClick", "wait 1",
+            "call UI_DialogLoginBonus.OnButtonOkClick", "wait 1", "call UI_DialogStartDashBonus.OnButtonOkClick", "wait 1",
+            "call SROptions.CustomUrlSchemeGetToy", "wait 2", "call UI_Footer.OnButtonClick ButtonShop", "call UI_Footer.OnButtonClick ButtonShopNormal",
+            "wait 5", "call ShopController.OnButtonShopItemClick content/Toy1");
+        for (var i = 0; i < 3; i++) Game.Run(session, "call ShopController.OnButtonShopBuyClick", "wait 3");  // toy 1's limit: the URL toy is over it
+        Game.Run(session, "call ShopController.OnButtonHomeClick", "wait 5", "call UI_Header.OnButtonMenuClick ButtonMenu", "wait 1",
+            "call UI_DialogMenu.OnButtonGiftClick", "wait 3");
+        var coin = App.user.Coin + App.master.gifts.Where(g => g.category == (int)AppMain.RewardCategory.Coin).Sum(g => g.num) + App.master.toys[1].sellPrice;
+        Game.Run(session, "call UI_DialogGift.OnButtonReceiveAllClick", "wait 3");
+        Assert.Equal(2, Object.FindObjectsOfType<UI_GiftCompleteItem>().Count(item => item.name.StartsWith("GiftCompleteItem")));  // the coin gifts
+        Game.Run(session, "call UI_DialogGiftComplete.OnButtonOkClick", "wait 2");
+        Assert.Equal(App.master.toys[1].sellPrice, Assert.IsType<UI_DialogPresentToCoin>(App.dialogManager.GetTopDialog()).Coin);
+        // The server counted gift_exchange.php's coin: reading the currencies back keeps it.
+        App.api.GetUserCurrencies(_ => { });
+        Game.Run(session, "wait 2");
+        Assert.Equal((coin, 3), (App.user.Coin, App.user.GetToyNum(1)));
+    }
 }
