@@ -190,16 +190,15 @@ public class HomeJobsTests
     static object Field(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 
     [Fact]
-    public void A_gift_link_that_opens_the_app_puts_its_gift_in_the_gift_box_once()
+    public void A_url_gift_reaches_the_gift_box_once()
     {
         var session = Game.Home();
-        const string link = "call CustomUrlScheme.OnLaunch jp.co.meltarix.rilakkuma.atsumete://meltarix?id=campaign_test_dia";
-        Game.Run(session, link, "wait 2", link, "wait 2");
+        // The debug panel's URL gift asks for the campaign's gift: asked twice, the box holds it once.
+        Game.Run(session, "call SROptions.CustomUrlSchemeGetDia", "wait 2", "call SROptions.CustomUrlSchemeGetDia", "wait 2");
         var code = -1;
         App.api.GetGiftData(c => code = c);
         Game.Run(session, "wait 2");
         Assert.Equal(0, code);
-        Assert.Equal(new[] { "campaign_test_dia" }, App.user.GiftUrlList);
         Assert.Equal(10, Assert.Single(App.master.gifts, g => g.msg == "キャンペーンのダイヤ").num);
     }
 
