@@ -206,7 +206,7 @@ namespace UnityEngine
             catch (MissingMethodException) { return null; }
         }
 
-        /// <summary>The components of the prefabs being filled, from the outermost one to the prefab filled now.</summary>
+        /// <summary>The components of the prefabs being filled now: the outermost one and those it is filling, down to the current one.</summary>
         static readonly HashSet<Type> filling = new HashSet<Type>();
 
         /// <summary>A prefab: a GameObject (with the component, filled) that is not in the scene. It holds its own objects
