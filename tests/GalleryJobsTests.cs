@@ -69,8 +69,9 @@ public class GalleryJobsTests
         var app = Core.I.App;
         var coin = app.user.Coin;
         var price = Object.FindObjectOfType<UI_PuzzleSelect>().Price;
-        // The first puzzle is bought with coins.
-        Game.Run(s, "call Button@select/buy.OnPointerClick", "wait 1", "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3");
+        // The first puzzle is bought with coins; the buyer closes the buy-complete dialog.
+        Game.Run(s, "call Button@select/buy.OnPointerClick", "wait 1", "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3",
+            "call UI_Dialog@buyCompleteDialogPrefab(Clone).Close", "wait 1");
         Assert.Equal(coin - price, app.user.Coin);
         Assert.True(app.user.PuzzleList.Single(p => p.productId == 1).buy);
         // Its easy level is played: the video hint completes a piece, the others are dropped on their places (the shuffle
@@ -112,6 +113,13 @@ public class GalleryJobsTests
         var coin = Core.I.App.user.Coin;
         Assert.Empty(Game.Exceptions(s, "call UI_DialogPuzzleFromDia.OnButtonYesClick", "wait 3"));  // the bought puzzle counts as solved
         Assert.Equal(coin - Core.I.App.master.puzzleItems[2].GetPriceByRarity(), Core.I.App.user.Coin);
+        // The buy-complete dialog stays open over the game until it is closed; then the choice comes back on puzzle 2, bought and its easy level cleared.
+        Assert.Equal("buyCompleteDialogPrefab(Clone)", Core.I.App.dialogManager.GetTopDialog()?.name);
+        Game.Run(s, "call UI_Dialog@buyCompleteDialogPrefab(Clone).Close", "wait 3");
+        var select = Object.FindObjectOfType<UI_PuzzleSelect>();
+        Assert.True(select.gameObject.activeInHierarchy);
+        var bought = Core.I.App.user.PuzzleList.Single(p => p.productId == select.SelectId);
+        Assert.Equal((2, true, true), (select.SelectId, bought.buy, bought.easy));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 using UniRx;
 using Cymemex.Framework;
@@ -9,7 +10,7 @@ namespace App.UI
     /// <summary>
     /// The puzzle scene's root. It fetches the user's puzzles, then runs its panels: choosing a
     /// puzzle and a level, the loading page, the game and the in-game menu. A solved level is
-    /// reported to the server and the scene is loaded again, paged to the puzzle last chosen.
+    /// reported to the server and, once no dialog is open, the scene is loaded again, paged to the puzzle last chosen.
     /// </summary>
     public class UI_Puzzle : MonoBehaviour
     {
@@ -59,7 +60,15 @@ namespace App.UI
         void Cleared()
         {
             App.api.PuzzleClear(select.SelectId, level == PuzzleLevel.Easy, level == PuzzleLevel.Normal, level == PuzzleLevel.Hard,
-                ok => Core.I.ChangeScene("Puzzle"));
+                ok => StartCoroutine(ReloadWhenNoDialog()));
+        }
+
+        /// <summary>Loads the scene again once no dialog is open: buying a puzzle from the menu clears it
+        /// and opens the buy-complete dialog, which the buyer closes first.</summary>
+        IEnumerator ReloadWhenNoDialog()
+        {
+            while (App.dialogManager.GetTopDialog() != null) yield return null;
+            Core.I.ChangeScene("Puzzle");
         }
 
         /// <summary>Shows one panel. It is switched on before the others are switched off: the menu, at its first
