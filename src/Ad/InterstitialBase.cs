@@ -58,6 +58,8 @@ namespace Ad
 		/// </summary>
 		protected void OnShow()
 		{
+			// A shown ad is consumed; the next one must load before it is ready.
+			ready = false;
 			if (showSubject != null)
 				showSubject.OnNext(Unit.Default);
 		}

@@ -147,8 +147,7 @@ namespace Ad
 
 		public override void Show()
 		{
-			// IsReady is set by OnReady and never cleared in the shown code, so after the first
-			// load this branch is always taken.
+			// IsReady is set by OnReady and cleared once an ad is shown, until the next one loads.
 			if (IsReady)
 			{
 				if (interstitial != null)

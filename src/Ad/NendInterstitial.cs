@@ -87,7 +87,8 @@ namespace Ad
 		void AdClicked(object sender, NendAdInterstitialClickEventArgs e)
 		{
 			logger.LogFormat("AdClicked Id: {0} ClickType: {1}", e.SpotId, e.ClickType);
-			// A click is reported as a close.
+			// A click is reported as a close. The shown ad is spent, so the next one is loaded first.
+			interstitial.Load(Id.apiKey, Id.spotID);
 			OnClose();
 		}
 
