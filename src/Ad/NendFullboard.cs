@@ -170,9 +170,11 @@ namespace Ad
 			if (interstitial != null)
 			{
 				logger.Log("Hide");
-				// Hide and Cancel dispose the plugin instance but keep the reference, so a later
-				// Show still calls into it.
+				// Hide and Cancel dispose the plugin instance and then create and load a new one,
+				// so a later Show calls into a live instance.
 				interstitial.Dispose();
+				OnDestroy();
+				Start();
 			}
 		}
 
@@ -184,6 +186,8 @@ namespace Ad
 			{
 				logger.Log("Cancel");
 				interstitial.Dispose();
+				OnDestroy();
+				Start();
 			}
 		}
 
