@@ -68,6 +68,10 @@ namespace Ad
 			{
 				OnReady();
 			}
+			else
+			{
+				OnFailed();
+			}
 		}
 
 		void AdShown(object sender, NendAdInterstitialShowEventArgs e)
