@@ -41,9 +41,8 @@ namespace App.Entity
             }
             else
             {
-                // When the column is absent the fallback is 4, not 0, so productId4 is never left
-                // at its default.
-                this.productId4 = 4;
+                // When the column is absent the fallback is 0, meaning no fourth product.
+                this.productId4 = 0;
             }
         }
     }
