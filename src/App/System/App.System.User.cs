@@ -919,7 +919,7 @@ namespace App.System {
 		}
 		
 		public void Delete() {
-			Core.I.file.Delete("user.txt");
+			Core.I.file.Delete("kuma.dat");
 		}
 		
 		/// <summary>
