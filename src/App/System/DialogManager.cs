@@ -181,7 +181,7 @@ namespace App.System {
 							dlg.backButton = window.buttonNo;
 						}
 						// OkボタンをアクティブだったらOkボタンを戻るボタンとして登録する
-						if (window.buttonOk.gameObject.activeSelf) {
+						else if (window.buttonOk.gameObject.activeSelf) {
 							dlg.backButton = window.buttonOk;
 						}
 					}
@@ -193,9 +193,8 @@ namespace App.System {
 							if (window.buttonNo.gameObject.activeSelf) {
 								dlg.backButton = window.buttonNo;
 							}
-
 							// OkボタンをアクティブだったらOkボタンを戻るボタンとして登録する
-							if (window.buttonOk.gameObject.activeSelf) {
+							else if (window.buttonOk.gameObject.activeSelf) {
 								dlg.backButton = window.buttonOk;
 							}
 
