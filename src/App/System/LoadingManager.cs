@@ -284,17 +284,25 @@ namespace App.System
         public IEnumerator GetMaster(List<string> renewList) {
             Core.I.App.ShowLoading( true );
 
+            var allSaved = true;
             foreach( var data in renewList ) {
+                var saved = false;
                 yield return GetMasterTable( data, ( jsonObject ) => {
                     Debug.Log( data + " を保存しました" );
                     Core.I.file.SaveText( data, jsonObject ); // キャッシュを作る
+                    saved = true;
                 } );
+                if( !saved ) {
+                    allSaved = false;
+                }
             }
 
-            // Save the whole table list after the single tables, so the update times stored on the
-            // device are the ones these tables were fetched with.
-            var jsonText = JsonUtility.ToJson( Master.masterTables, true );
-            Core.I.file.SaveText( "MasterTable", jsonText );
+            // Save the whole table list after the single tables, and only when every table was
+            // saved, so the update times stored on the device are the ones these tables were fetched with.
+            if( allSaved ) {
+                var jsonText = JsonUtility.ToJson( Master.masterTables, true );
+                Core.I.file.SaveText( "MasterTable", jsonText );
+            }
 
             Core.I.App.ShowLoading( false );
         }
