@@ -647,13 +647,12 @@ namespace App.System
             Cymemex.Framework.Core.I.file.SaveText("PermanentMission", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("EventMission", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("EventInfo", string.Empty);
-            Cymemex.Framework.Core.I.file.SaveText("Minigame", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("Vip", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("VipDescription", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("Puzzle", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("PuzzleItem", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("PuzzlePresent", string.Empty);
-            Cymemex.Framework.Core.I.file.SaveText("VipDescription", string.Empty);
+            Cymemex.Framework.Core.I.file.SaveText("Minigame", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("VipDiscount", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("InteriorShop", string.Empty);
             Cymemex.Framework.Core.I.file.SaveText("InteriorItem", string.Empty);
