@@ -242,7 +242,7 @@ namespace App.UI
 								// divide by 1 and give 1.0, the other states divide by 2 and give
 								// 0.5. Clamp01 keeps the scroll position within 0..1. Category 0
 								// always gives 0.
-								this.scrollView.horizontalNormalizedPosition = Mathf.Clamp01 (1.0f * categoryNum / (this.User.RoomLevel - 2));
+								this.scrollView.horizontalNormalizedPosition = Mathf.Clamp01 (1.0f * categoryNum / Mathf.Max (1, this.User.RoomLevel - 2));
 							} else {
 								this.scrollView.horizontalNormalizedPosition = Mathf.Clamp01 (1.0f * categoryNum / (this.User.RoomLevel - 1));
 							}
