@@ -340,13 +340,15 @@ namespace App.UI
 			}
 		}
 		
+		private string stockFormat = null;
 		public int Stock
 		{
 			set
 			{
 				// The label's authored text is the pattern, so "×{0}" with 5 becomes "×5". The
-				// result replaces the pattern, so a later set finds no placeholder.
-				this.textStock.text = string.Format(this.textStock.text, value);
+				// pattern is kept on the first set, so a later set formats it again.
+				if (this.stockFormat == null) { this.stockFormat = this.textStock.text; }
+				this.textStock.text = string.Format(this.stockFormat, value);
 			}
 		}
 		
