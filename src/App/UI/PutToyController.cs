@@ -310,7 +310,7 @@ namespace App.UI
             // Maps a character index to a scroll position over RoomLevel - 1 pages. At level 3,
             // index 1 gives 0.5 and index 2 gives 1; at level 2, index 1 gives 1. Clamp01 keeps an
             // index beyond the unlocked pages at the right edge.
-            scrollView.horizontalNormalizedPosition = Mathf.Clamp01(index / (float)(Core.I.App.user.RoomLevel - 1));
+            scrollView.horizontalNormalizedPosition = index == 0 ? 0f : Mathf.Clamp01(index / (float)(Core.I.App.user.RoomLevel - 1));
             if (scrollSnap != null)
             {
                 scrollSnap.enabled = true;
