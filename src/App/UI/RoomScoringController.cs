@@ -365,9 +365,8 @@ namespace App.UI
         /// <summary>
         /// Visibility is sampled at 20 points along the diagonal of the item's collider, from min +
         /// size/20 up to bounds.max. A point counts as visible when no collider on the "Present"
-        /// layer with a higher sibling index lies under it. Example: 15 clear points give 0.75. The
-        /// sibling-index check compares positions under different parents as though they were one
-        /// list.
+        /// layer that comes later in hierarchy order lies under it. Example: 15 clear points give
+        /// 0.75.
         /// </summary>
         private float CalcShowingRatio(UI_Present present)
         {
@@ -390,9 +389,9 @@ namespace App.UI
                 int covered = 0;
                 foreach (var hit in hits)
                 {
-                    // Higher sibling index means drawn later, so on top. The item's own hit has an
-                    // equal index and is not counted.
-                    if (presentCollider.transform.GetSiblingIndex() < hit.collider.transform.GetSiblingIndex())
+                    // Later in hierarchy order means drawn later, so on top. The item's own hit is
+                    // not counted.
+                    if (IsDrawnAfter(presentCollider.transform, hit.collider.transform))
                     {
                         covered++;
                     }
@@ -404,6 +403,20 @@ namespace App.UI
 
             float showingRatio = (float)hitPoint / rays;
             return showingRatio;
+        }
+
+        private static bool IsDrawnAfter(Transform self, Transform other)
+        {
+            List<int> a = new List<int>();
+            List<int> b = new List<int>();
+            for (Transform t = self; t != null; t = t.parent) a.Insert(0, t.GetSiblingIndex());
+            for (Transform t = other; t != null; t = t.parent) b.Insert(0, t.GetSiblingIndex());
+            for (int i = 0; i < a.Count && i < b.Count; i++)
+            {
+                if (a[i] != b[i])
+                    return b[i] > a[i];
+            }
+            return b.Count > a.Count;
         }
 
         /// <summary>
