@@ -120,9 +120,8 @@ namespace App.UI
 		public void OnClose()
 		{
 			// Sends the change only if the chosen floor differs from the last fetched public room.
-			// When the fetch failed, publicRoomId stays 0 and is compared against whatever
-			// visitingData holds.
-			if(SingletonMonoBehaviour<Core>.I.App.userTemporary.visitingData.roomId != publicRoomId)
+			// When the fetch failed, publicRoomId stays 0 and nothing is sent.
+			if(publicRoomId != 0 && SingletonMonoBehaviour<Core>.I.App.userTemporary.visitingData.roomId != publicRoomId)
 			{
 				userProfileDialog.OnPublicRoomChange(publicRoomId);
 				OnButtonSetPublic(publicRoomId);
