@@ -113,12 +113,12 @@ namespace App.UI
 		}
 
 		/// <summary>
-		/// Reading this returns the New marker's state, not the inactive objects, so it does not
-		/// reflect what was set.
+		/// Reading this returns the state of the first inactive object, so it
+		/// reflects what was set.
 		/// </summary>
 		public bool Inactive
 		{
-			get { return this.objNew.activeSelf; }
+			get { return this.objInactives.Length > 0 && this.objInactives[0].activeSelf; }
 			set
 			{
 				for (int cnt = 0; cnt < this.objInactives.Length; cnt++)
