@@ -59,7 +59,7 @@ namespace App.UI
 			ABCtrl.LoadGachaImage(this.gachaId, sprite => { this.imageThumb.sprite = sprite;});
 			// Only coin gachas are checked against the balance here; diamond and ticket prices
 			// stay clickable and are checked on confirm.
-			if (kind == ShopController.CurrencyKind.Coin && User.Coin < gacha.price)
+			if (kind == ShopController.CurrencyKind.Coin && User.Coin < Master.vipDiscount.GetPrice(gacha))
             {
                 this.buttonGacha.interactable = false;
             }
