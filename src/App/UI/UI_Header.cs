@@ -106,6 +106,8 @@ namespace App.UI
 				}
 				if (value >= 3) {
 					buttonAddKey.interactable = false;
+				} else {
+					buttonAddKey.interactable = true;
 				}
 
 			}
