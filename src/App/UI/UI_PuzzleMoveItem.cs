@@ -245,7 +245,7 @@ namespace App.UI
             transform.parent.DOMove(startPos, 1.0f, true).SetEase(Ease.OutCubic).OnComplete(() =>
             {
                 isBlocked = false;
-                canMove = true;
+                canMove = !IsCompleted;
             });
         }
 
