@@ -36,7 +36,7 @@ namespace App.UI {
 				var target = targetTransform;
 				// The sequence is built only once, in Awake. Editing tweenSettings later has no
 				// effect.
-				seq = DOTween.Sequence();
+				seq = DOTween.Sequence().SetAutoKill(false).Pause();
 				for (var i = 0; i < tweenSettings.Length; i ++)
 				{
 					var setting = tweenSettings[i];
@@ -63,13 +63,18 @@ namespace App.UI {
 		{
 			if (seq != null)
 			{
-				// The callback is appended at the end, so it runs after every step has finished.
-				if (endCallback != null)
-					seq.AppendCallback(endCallback);
-		        seq.Play();
+				// The callback is set as the completion callback, so it runs after every step has finished.
+				seq.OnComplete(endCallback);
+		        seq.Restart();
 		    }
 		    else if (endCallback != null)
 		        endCallback();
+		}
+
+		void OnDestroy()
+		{
+			if (seq != null)
+				seq.Kill();
 		}
 	}
 }
