@@ -5040,8 +5040,6 @@ public partial class AppMain : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 
                      complete(false);
                  });
-
-            complete(true);
         }
 
         public Dictionary<string, object> GetRoomScores(string userId, System.Action<bool> complete)
