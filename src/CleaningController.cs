@@ -397,12 +397,15 @@ public class CleaningController : CoreAccessBehaviour
         Api.AddMissionCount(AppMain.MissionType.CleaningGetDia, gainDiaNum);
 
         bool isSaved = false;
+        bool isFailed = false;
 
-        // isSaved becomes true only on success. If saving fails, the finish button stays disabled.
+        // isSaved becomes true only on success. If saving fails, isFailed is set and the failure is logged.
         Api.FinishCleaning(gainCoinNum, gainDiaNum, gainRewardIds, (isSuccess) =>
         {
             if (isSuccess == false)
             {
+                Debug.LogWarning("CleaningController FinishCleaning failed");
+                isFailed = true;
                 return;
             }
 
@@ -413,8 +416,8 @@ public class CleaningController : CoreAccessBehaviour
 
         // 終了アニメが走ってる間は終了ボタンを押せないようにした
         yield return new WaitForSeconds(1f);
-        // Both the end animation and the save must be done before finishing is allowed.
-        yield return new WaitWhile(() => gameEndObj.AnimationCheckPlay() == true || isSaved == false);
+        // Both the end animation and the save attempt must be done before finishing is allowed.
+        yield return new WaitWhile(() => gameEndObj.AnimationCheckPlay() == true || (isSaved == false && isFailed == false));
 
         uiResult.SetFinishButtonEnabled(true);
         uiResult.ShowPromptTap(true);
