@@ -163,8 +163,10 @@ namespace Cymemex.Framework
             }
             else if (IsLoadingManifest)
             {
-                yield return new WaitWhile(() => assetBundleManifest == null);
+                yield return new WaitWhile(() => IsLoadingManifest);
             }
+
+            if (assetBundleManifest == null) { yield break; }
 
             Hash128 hash = assetBundleManifest.GetAssetBundleHash(assetName);
             // バージョンが登録されていない＝ないアセットバンドルだろうので終了
@@ -265,12 +267,19 @@ namespace Cymemex.Framework
             } 
         }
 
+        private IEnumerator LoadAndMarkFinished(string assetName, bool permanent, HashSet<string> finished)
+        {
+            yield return LoadAssetBundle(assetName, permanent);
+            finished.Add(assetName);
+        }
+
         public IEnumerator LoadAllReserveAssetBundles()
         {
             var reserves = assetBundleList.Where(one => one.Value.state == AssetBundleData.State.Reserve ).ToDictionary(one => one.Key, one => one.Value);
 
             var sources = new Dictionary<string, AssetBundleData>(reserves);
             var dest = new Dictionary<string, AssetBundleData>();
+            var finished = new HashSet<string>();
             while(true)
             {
                 while (sources.Count > 0 && dest.Count < 5)
@@ -279,11 +288,11 @@ namespace Cymemex.Framework
                     var one = sources.ElementAt(0);
                     sources.Remove(one.Key);
                     dest.Add(one.Key, one.Value);
-                    StartCoroutine(LoadAssetBundle(one.Key, one.Value.permanent));
+                    StartCoroutine(LoadAndMarkFinished(one.Key, one.Value.permanent, finished));
                 }
 
                 // ダウンロードが完了したアセットバンドルを削除
-                var removals = dest.Where(one => one.Value.state == AssetBundleData.State.Loaded).Select(one => one.Key).ToList();
+                var removals = dest.Where(one => finished.Contains(one.Key)).Select(one => one.Key).ToList();
                 foreach (var one in removals)
                 {
                     dest.Remove(one);
