@@ -283,7 +283,11 @@ public class DataStore : MonoBehaviour {
   bool GetValue<T>(Dictionary<string, object> dict, string key, System.Action<T> callback) {
     if (dict.ContainsKey(key)) {
       // MiniJSON gives integers as long and booleans as bool, which is why numeric keys are read
-      // with T = long; a value of another JSON type makes this cast throw an InvalidCastException.
+      // with T = long; a value of another JSON type, or null, is logged and skipped.
+      if (!(dict[key] is T)) {
+        logger.WarningFormat("GetValue type mismatch key={0} value={1}", key, dict[key]);
+        return false;
+      }
       var value = (T)dict[key];
       logger.LogFormat("GetValue key={0} value={1}", key, value);
       callback(value);
