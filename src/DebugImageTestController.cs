@@ -265,7 +265,7 @@ public class DebugImageTestController : MonoBehaviour {
     {
         // Stroking only works while the icon is shown, which happens only after a present
         // animation loaded colliders; toy mode hides it.
-        if (!stateIcon.gameObject.activeSelf) return;
+        if (!stateIcon.gameObject.activeInHierarchy) return;
 
         Debug.Log("撫でる！！");
 
