@@ -337,7 +337,7 @@ public class GalleryController : CoreAccessBehaviour
             App.Entity.Present present = Master.presents[item.presentId];
 
             //ギャラリー非表示フラグが立っていれば、リストに追加しない
-            if (present.hiddenInGallery == 1)
+            if (present.hiddenInGallery == 1 || (present.galleryId == 55 && present.id == 1134))
             {
                 continue;
             }
