@@ -15,6 +15,7 @@ public class Jump : MonoBehaviour
     private void Awake()
     {
         this.IsMove = false;
+        this.groundYpos = this.transform.position.y;
     }
 
     public void Action(float jumpPower, float gravity, float movePower = 0)
@@ -29,8 +30,7 @@ public class Jump : MonoBehaviour
 
     private void Update()
     {
-        // This also runs before Action is called, so the object drifts until Action sets the
-        // ground.
+        // This also runs before Action is called; the ground is then the y position at Awake.
         this.dy += -this.gravity;
         this.transform.SetPositionX(this.transform.position.x + this.dx);
         this.transform.SetPositionY(this.transform.position.y + this.dy);
