@@ -64,10 +64,9 @@ public class NetworkTestController : MonoBehaviour {
     // Old and new entries are paired by position, so both lists must keep the same order.
     for (var i = 0; i < table.Count; i++) {
       var item = table.GetByIndex(i);
-      var oldItem = currentMasterTables.GetByIndex(i);
       // DateTime.Parse throws on an unreadable updateAt, which ends the coroutine.
       var newDate = DateTime.Parse(item.updateAt);
-      var oldDate = DateTime.Parse(oldItem.updateAt);
+      var oldDate = i < currentMasterTables.Count ? DateTime.Parse(currentMasterTables.GetByIndex(i).updateAt) : DateTime.MinValue;
 
       // マスタテーブルの更新日が新しくなっていたらマスタデータを更新する
       if (newDate > oldDate) {
@@ -77,8 +76,10 @@ public class NetworkTestController : MonoBehaviour {
         Debug.Log(item.name + " " + newDate + " / " + oldDate + " 更新が必要です");
         // データ取得と保存を行う
         Core.I.App.api.GetMasterData(item.name, (isSuccess, jsonObject) => {
-          Debug.Log(item.name + " を保存しました");
-          Core.I.file.SaveText(item.name, jsonObject);
+          if (isSuccess) {
+            Debug.Log(item.name + " を保存しました");
+            Core.I.file.SaveText(item.name, jsonObject);
+          }
           isLoaded = true;
         });
         yield return new WaitWhile(() => !isLoaded);
