@@ -563,6 +563,7 @@ public class PresentController : MonoBehaviour
 			App.UI.UI_DialogDiaLack dialog;
 			dialog = CoreApp.I.App.OpenDialog<App.UI.UI_DialogDiaLack> (DialogDiaLack);
 			dialog.OnNo = () => {};
+			buttonRetry.interactable = true;
 		} else {
 			// ダイヤを消費
 			int presentId = -1;
@@ -578,6 +579,7 @@ public class PresentController : MonoBehaviour
 			// screen stays as it is.
 			CoreApp.I.App.api.UseDia ("present_draw_retry", retryDia, presentId, (isSuccess) => {
 				if (!isSuccess) {
+					buttonRetry.interactable = true;
 					return;
 				}
 				StartCoroutine(RetryProc());
