@@ -139,11 +139,11 @@ public class RoomRankingController : MonoBehaviour
                         Score score = new Score(playerData["rank"].ToString(), playerData["name"].ToString() + "さん", playerData["point"].ToString(), playerData["userId"].ToString());
                         if (playerData.ContainsKey("user_id"))
                         {
-                            // Player rows go into userScores under column key plus the next key
-                            // down. UpdatePlayerScore looks them up with category digit plus time
-                            // digit, so it only finds one when the server keys match those digits.
-                            // A repeated key makes Add throw.
-                            userScores.Add(col.Key + love.Key, score);
+                            // Player rows go into userScores under the mapped category digit plus
+                            // the next key down. UpdatePlayerScore looks them up with category digit
+                            // plus time digit, so it only finds one when the server keys match those digits.
+                            // A repeated key keeps the later row.
+                            userScores[(int.Parse(col.Key) > 10 ? 5 : int.Parse(col.Key)) + love.Key] = score;
                         }
 
                         int cat = int.Parse(col.Key);
@@ -152,6 +152,11 @@ public class RoomRankingController : MonoBehaviour
                             cat = 5;
                         }
 
+                        // Rows are keyed by category, time filter and rank concatenated, e.g. "4"
+                        // + "2" + "17" gives "4217" for Total, Weekly, 17th place. FilterRankList
+                        // builds the same prefix from the enum values. The category digit comes
+                        // from the column key, so the server's column order does not decide which
+                        // tab shows which data.
                         // Categories above 10 are written under 5 (Event). Keys can collide, e.g.
                         // category 1 with time 11 and rank 1 against category 11 with time 1 and
                         // rank 1 both give "1111". The later write wins.
@@ -165,13 +170,6 @@ public class RoomRankingController : MonoBehaviour
                         {
                             score.isPrivate = "1";
                         }
-
-                        // Rows are keyed by category, time filter and rank concatenated, e.g. "4"
-                        // + "2" + "17" gives "4217" for Total, Weekly, 17th place. FilterRankList
-                        // builds the same prefix from the enum values. Here the category digit
-                        // comes from the position of the column in "ranking" (counter i), so the
-                        // server's column order decides which tab shows which data.
-                        sortedData[i + love.Key + timePeriod.Key] = score;
                     }
                 }
                 i++;
