@@ -181,8 +181,8 @@ public class RouletteController : MonoBehaviour
 			if (User.Coin < totalCost) {
 				return;
 			}
-			// Coins are deducted locally at once, before the server reply. The reply only sets
-			// isFinished, which OnSpinComplete waits on.
+			// Coins are deducted locally at once, before the server reply. On success the reply sets
+			// isFinished, which OnSpinComplete waits on; on failure the coins are returned and the round reset.
 			Core.I.App.api.AddCoin(-totalCost);
             UpdateCoinLabel();
             App.api.RouletteStart(totalCost, (complete) => {
@@ -191,6 +191,9 @@ public class RouletteController : MonoBehaviour
                 }
                 else {
                     isFinished.Value = false;
+                    Core.I.App.api.AddCoin(totalCost);
+                    roulette.DOKill();
+                    Init();
                 }
                 UpdateCoinLabel();
             });

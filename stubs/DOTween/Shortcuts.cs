@@ -1,5 +1,5 @@
 // Replacement for DOTween's shortcut extension methods on Transform and RectTransform
-// (DOMove, DOLocalMove, DOScale, DORotate, DOAnchorPos and their one-axis forms).
+// (DOMove, DOLocalMove, DOScale, DORotate, DOAnchorPos and their one-axis forms, DOKill).
 using UnityEngine;
 
 namespace DG.Tweening
@@ -46,6 +46,14 @@ namespace DG.Tweening
                 return Tweener.Make(t, () => { start = t.rotation; return Vector3.zero; }, v => t.rotation = start * Quaternion.Euler(v), endValue, duration, Vector3.LerpUnclamped);
             }
             return Tweener.Make(t, () => t.rotation, q => t.rotation = q, Quaternion.Euler(endValue), duration, Quaternion.Lerp);
+        }
+
+        /// <summary>Kills the live tweens of this component; with complete each first jumps to its end.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            var tweens = DOTween.active.FindAll(one => ReferenceEquals(one.target, target));
+            foreach (var one in tweens) one.Kill(complete);
+            return tweens.Count;
         }
 
         public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false)
