@@ -431,7 +431,7 @@ public class ShopController : MonoBehaviour
 			{
 				galleryPresentId = m.presentIdTori;
 			}
-			toyGalleryList[m.id] = Master.presents[galleryPresentId].galleryId;
+			toyGalleryList[m.id] = galleryPresentId > 0 ? Master.presents[galleryPresentId].galleryId : 0;
 		}
 
 		DateTime now = DateTime.Now;
@@ -453,9 +453,9 @@ public class ShopController : MonoBehaviour
 				}
 
 				// すでにぬいぐるみの数が満タンだったらリストに表示しない
-				Toy toy = Master.toys[product.itemId];
+				Toy toy = product.IsCategoryToy() ? Master.toys[product.itemId] : null;
 				// Toys that are already full are left out of productList completely.
-				if (toyNumList[toy.id] >= toyMaxNumList[toy.id]) {
+				if (toy != null && toyNumList[toy.id] >= toyMaxNumList[toy.id]) {
 					continue;
 				}
 
@@ -577,9 +577,14 @@ public class ShopController : MonoBehaviour
 			}
 
 			// NOTE enableSnackProductIdを探す
-			enableSnackProductId = product.id;
+			if (product.endDate.Length >= 1
+				&& (product.openDate.Length < 1 || DateTime.Parse(product.openDate) <= now)
+				&& now < DateTime.Parse(product.endDate))
+			{
+				enableSnackProductId = product.id;
 
-            break;
+				break;
+			}
 		}
 
         // 販売中
