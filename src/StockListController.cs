@@ -933,8 +933,8 @@ public class StockListController : MonoBehaviour
         var item = obj.GetComponent<UI_StockListDetailItem>();
         var present = MasterPresents[UserPresents[index].presentId];
         item.Rarity = present.rare;
-        // This indexer has no ContainsKey guard, unlike the list row.
-        item.CharaAttr = presentCategory[present.id];
+        // Presents missing from the map show as None, like the list row.
+        item.CharaAttr = presentCategory.ContainsKey(present.id) ? presentCategory[present.id] : AppMain.CharaAttr.None;
         item.Name = present.name;
         item.Description = present.desc;
         Framework.I.App.assetBundleController.LoadPresentDetail(present.id, s => item.Thumb.sprite = s);
