@@ -301,10 +301,10 @@ public class Tutorial7Controller : TutorialBaseController
 				var product = Master.products [productList [i]];
 
 				// Locked items are still shown if they unlock at the next level; anything two or
-				// more levels away is hidden. Master.toys is indexed by itemId here even for
-				// present products.
+				// more levels away is hidden. Master.toys is indexed by itemId here only for
+				// toy products.
 				if (User.Level < product.openLevel ||
-				   User.Level < Master.toys [product.itemId].openLevel) {
+				   (product.IsCategoryToy () && User.Level < Master.toys [product.itemId].openLevel)) {
 						if (User.Level + 1 < product.openLevel) {
 							continue;
 						}
