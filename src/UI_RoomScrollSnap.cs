@@ -86,9 +86,9 @@ public class UI_RoomScrollSnap : MonoBehaviour, IBeginDragHandler, IEndDragHandl
 		Debug.Log (pos + "/" + maxLevel + "/" + pos * maxLevel);
 		Debug.Log ((float)snapPos / (float)maxLevel);
 
-		// With maxLevel 0 this divides by zero; Clamp01 bounds overshoot from a flick at either
-		// end, e.g. page 3 of 2 gives 1.
-		nextPos = Mathf.Clamp01 ((float)snapPos / (float)maxLevel);
+		// With maxLevel 0 there is a single page and the target is 0; Clamp01 bounds overshoot
+		// from a flick at either end, e.g. page 3 of 2 gives 1.
+		nextPos = maxLevel > 0 ? Mathf.Clamp01 ((float)snapPos / (float)maxLevel) : 0f;
 	}
 	#endregion
 }
