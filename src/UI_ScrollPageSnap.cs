@@ -117,7 +117,7 @@ public class UI_ScrollPageSnap : MonoBehaviour,IBeginDragHandler,IEndDragHandler
 				Debug.Log (currentPos + "/" + contentsNum + "/" + (currentPos * contentsNum));
 				Debug.Log ((float)Offset / contentsNum);
 				// The clamp keeps a flick on the first or last page from targeting past the ends.
-				nextPos = Mathf.Clamp01 ((float)Offset / contentsNum);
+				nextPos = contentsNum > 0 ? Mathf.Clamp01 ((float)Offset / contentsNum) : 0f;
 				if (snapSubject != null) {
 						snapSubject.OnNext (this);
 				}
