@@ -55,6 +55,18 @@ public static class VipDiscountExtensions
     return null;
   }
 
+  /// <summary>
+  /// Returns the first row in table order that is a discount for the item at the given time.
+  /// </summary>
+  private static VipDiscount FindDiscount(this Table<VipDiscount> self, int kind, int id, DateTime now)
+  {
+    foreach (var one in self)
+    {
+      if (one.IsDiscount(kind, id, now)) return one;
+    }
+    return null;
+  }
+
   public static VipDiscount Find(this Table<VipDiscount> self, Gacha gacha)
   {
     return self.Find(1, gacha.id);
@@ -74,7 +86,7 @@ public static class VipDiscountExtensions
   {
     // Non-VIP users, no matching row, or a row outside its period all fall back to the list price.
     if (Core.I.App.iAPController.hasVip.Value == false) return gacha.price;
-    var discount = self.Find(gacha);
+    var discount = self.FindDiscount(1, gacha.id, now);
     if (discount == null) return gacha.price;
     if (discount.IsDiscount(1, gacha.id, now))
     {
@@ -96,7 +108,7 @@ public static class VipDiscountExtensions
   public static string GetPriceImage(this Table<VipDiscount> self, PackProduct pack, DateTime now)
   {
     if (Core.I.App.iAPController.hasVip.Value == false) return pack.buttonImage;
-    var discount = self.Find(pack);
+    var discount = self.FindDiscount(2, pack.id, now);
     if (discount == null) return pack.buttonImage;
     if (discount.IsDiscount(2, pack.id, now))
     {
@@ -115,7 +127,7 @@ public static class VipDiscountExtensions
   public static int GetPrice(this Table<VipDiscount> self, PackProduct pack, DateTime now)
   {
     if (Core.I.App.iAPController.hasVip.Value == false) return pack.price;
-    var discount = self.Find(pack);
+    var discount = self.FindDiscount(2, pack.id, now);
     if (discount == null) return pack.price;
     if (discount.IsDiscount(2, pack.id, now))
     {
