@@ -28,6 +28,8 @@ public class HomeJobsTests
         Assert.Equal(0, App.user.room.playArea[0].toyListIndex);
         Assert.Equal(toy.presentIdKuma, App.user.room.playArea[0].presentId);
         Assert.Equal(AppMain.AppState.Normal, App.appState);
+        // A new user's room is one page wide, so the view stays on it (0, not NaN).
+        Assert.Equal(0f, App.roomPos.x);
 
         // Each time the character's wait is over, the player strokes it; once the toy is played out it has a present.
         var room = Object.FindObjectOfType<RoomController>();
