@@ -147,8 +147,7 @@ namespace Ad
 
 		public override void Show()
 		{
-			// IsReady is set by OnReady and never cleared in the shown code, so after the first
-			// load this branch is always taken.
+			// IsReady is set by OnReady and cleared once an ad is shown, until the next one loads.
 			if (IsReady)
 			{
 				if (interstitial != null)
@@ -171,9 +170,11 @@ namespace Ad
 			if (interstitial != null)
 			{
 				logger.Log("Hide");
-				// Hide and Cancel dispose the plugin instance but keep the reference, so a later
-				// Show still calls into it.
+				// Hide and Cancel dispose the plugin instance and then create and load a new one,
+				// so a later Show calls into a live instance.
 				interstitial.Dispose();
+				OnDestroy();
+				Start();
 			}
 		}
 
@@ -185,6 +186,8 @@ namespace Ad
 			{
 				logger.Log("Cancel");
 				interstitial.Dispose();
+				OnDestroy();
+				Start();
 			}
 		}
 
