@@ -104,7 +104,7 @@ namespace App.UI
 				for (int i = 0; i < objKey.Length; i++) {
 					objKey [i].SetActive (i < value);
 				}
-				if (value >= 3) {
+				if (value >= AppMain.KeyMax) {
 					buttonAddKey.interactable = false;
 				} else {
 					buttonAddKey.interactable = true;
