@@ -113,7 +113,6 @@ public class RoomRankingController : MonoBehaviour
     {
         string id = User.id;
         bool tabSet = false;
-        int i = 1;
         if (data.Count > 0)
         {
             var ranking = data["ranking"] as Dictionary<string, System.Object>;
@@ -172,7 +171,6 @@ public class RoomRankingController : MonoBehaviour
                         }
                     }
                 }
-                i++;
             }
             EventInfo eventInfo = Api.GetCurrentEventForRanking();
             if (eventInfo != null)
