@@ -1077,9 +1077,9 @@ public static class AppUtil
 				Core.I.App.user.room.playArea[idx].putTime = DateTime.Now;
 				Core.I.App.user.room.playArea[idx].baseTime = DateTime.Now;
 				Core.I.App.user.room.playArea[idx].turn = 0;
+				Core.I.App.user.room.playArea[idx].specialPresentId = specialPresentId;
 				Core.I.App.user.room.playArea[idx].heartLevel = GetPlayAreaDefaultHeartLevel(idx, true);
 				Core.I.App.user.room.playArea[idx].isSnack = 0;
-				Core.I.App.user.room.playArea[idx].specialPresentId = specialPresentId;
 				specialIndex = Mathf.Min(specialIndex, idx);
 
 				// プレゼント初回時のみ

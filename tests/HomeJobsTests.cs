@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using App.Entity;
 using App.UI;
 using Cymemex.Framework;
 using UnityEngine;
@@ -106,6 +107,10 @@ public class HomeJobsTests
             "call HomeController.OnMissionClick", "wait 2");
         var row = Object.FindObjectOfType<UI_DialogEventMission>();
         Assert.Equal((2, false), ((int)Field(row, "missionLevel"), ((GameObject)Field(row, "getButton")).activeSelf));
+        // Cleared as in the tutorial, the row takes its target as its progress.
+        App.user.Tutorial = false;
+        row.TutorialClear();
+        Assert.Equal(((EventMission)Field(row, "masterMission")).num, (int)Field(row, "missionProgression"));
     }
 
     [Fact]
@@ -117,9 +122,27 @@ public class HomeJobsTests
         // Level 0 lists the login and floor missions (the level-bound one waits for level 1); one day of login meets the first.
         var rows = Object.FindObjectsOfType<UI_DialogPermanentMission>();
         Assert.Equal(new[] { 6, 3 }, rows.Select(r => (int)Field(r, "missionType")));
+        App.user.Tutorial = false;  // cleared as in the tutorial, the floor row takes its target as its progress
+        rows[1].TutorialClear();
+        Assert.Equal(((PermanentMission)Field(rows[1], "masterMission")).num, (int)Field(rows[1], "missionProgression"));
+        App.user.Tutorial = true;
         ((GameObject)Field(rows[0], "getButton")).GetComponent<Button>().onClick.Invoke();
         Game.Run(session, "wait 3");
         Assert.Equal(coin + App.master.permanentMission[3].rewardNum, App.user.Coin);
+    }
+
+    [Fact]
+    public void A_special_starts_its_areas_at_the_heart_level_of_its_own_stages()
+    {
+        Game.Home();
+        // A special of two stages for the five-stage toy in Kuma's area.
+        var special = App.master.specials[1];
+        special.strokeTime3 = special.strokeTime4 = special.strokeTime5 = 0;
+        var area = App.user.room.playArea[0];
+        area.toyListIndex = 0;
+        special.goodsIdKuma = App.user.ToyList[0].toyId;
+        Assert.Equal(0, AppUtil.SetSpecial(special.presentId));
+        Assert.Equal((special.presentId, AppMain.HeartLevelMax - 1 - 2), (area.specialPresentId, area.heartLevel));
     }
 
     [Fact]

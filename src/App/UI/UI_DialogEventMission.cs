@@ -322,7 +322,7 @@ namespace App.UI
 			// This applies only while the user's Tutorial flag is false.
 			if (!SingletonMonoBehaviour<Core>.I.App.user.Tutorial)
 			{
-				userMission.num = masterMission.num;
+				missionProgression = masterMission.num;
 			}
 		}
 

@@ -412,9 +412,8 @@ namespace App.UI
            
             if (!Core.I.App.user.Tutorial)
             {
-                // Forces progress to the target when the tutorial flag is false. userMission is
-                // never assigned in this class, so it must be set before this is called.
-                userMission.num = masterMission.num;
+                // Forces progress to the target when the tutorial flag is false.
+                missionProgression = masterMission.num;
             }
             
 
